@@ -1,0 +1,20 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace PelbeLor
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	[XamlFilePath("DevicesStyleSmall.xaml")]
+	public partial class DevicesStyleSmall : ResourceDictionary
+	{
+        /// <summary>
+        /// One shared instance so every page reuses the same small-device styles rather than
+        /// loading the dictionary again.
+        /// </summary>
+        public static DevicesStyleSmall SharedInstance { get; } = new DevicesStyleSmall();
+
+        private void __InitComponentRuntime() {
+			global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml (this, typeof(global::PelbeLor.DevicesStyleSmall));
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using System.Net.Http;
+
+namespace SafetyIncidents.ViewModels
+{
+    /// <summary>
+    /// Records what started a back navigation, so each source can be handled differently.
+    /// </summary>
+    public enum BackNavigationSource
+    {
+        Other,
+        ShellNavigation,
+        AndroidHardwareButton,
+        iOSBackSwipe
+    }
+}

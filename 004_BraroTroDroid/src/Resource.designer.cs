@@ -1,0 +1,18 @@
+#pragma warning disable 1591
+
+namespace BraroTro.Droid {
+    
+    
+    public partial class Resource {
+        
+        public partial class Style {
+            
+            static Style() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Style() {
+            }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BrilaRio
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class DevicesStyleGeneral : ResourceDictionary
+    {
+        /// <summary>
+        /// Built once on first class access, so every user shares one dictionary and its merged
+        /// styles.
+        /// </summary>
+        public static DevicesStyleGeneral SharedInstance { get; } = new DevicesStyleGeneral();
+    }
+}
