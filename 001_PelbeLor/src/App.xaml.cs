@@ -1,10 +1,9 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
-using Quararel.Xamarin.Logging;
-using Quararel.Xamarin.Models;
-using Platform = Quararel.Xamarin.Platform;
-using Quararel.Xamarin.Services;
+using Sri.Xamarin.Logging;
+using Sri.Xamarin.Models;
+using Sri.Xamarin.Services;
 using PelbeLor.LocalizationResources;
 using PelbeLor.Models;
 using PelbeLor.Services;
@@ -13,7 +12,6 @@ using PelbeLor.Services.Routing;
 using Splat;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Quararel.Xamarin.Control;
 using System.Windows.Input;
 
 namespace PelbeLor
@@ -31,7 +29,7 @@ namespace PelbeLor
             // resolve them.
             InitializeDi();
 
-            Platform.Init();
+            Sri.Xamarin.Platform.Init();
 
             // Styles are merged after InitializeComponent because the named dictionary only exists
             // once the XAML has loaded.
@@ -40,7 +38,7 @@ namespace PelbeLor
             MainPage = new AppShell();
             // Blocks the constructor until the connection check finishes, so the first page may
             // appear with connectivity already known.
-            Task.Run(async () => await Platform.CheckInternetConnection()).Wait();
+            Task.Run(async () => await Sri.Xamarin.Platform.CheckInternetConnection()).Wait();
         }
         public static Database Database
         {

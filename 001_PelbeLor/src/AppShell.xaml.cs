@@ -14,7 +14,6 @@ using MenuItem = PelbeLor.Models.MenuItem;
 
 namespace PelbeLor
 {	
-	[XamlFilePath("AppShell.xaml")]
 	public partial class AppShell : Xamarin.Forms.Shell
 	{
 		private readonly IVariables                       _Variables;
@@ -188,13 +187,13 @@ namespace PelbeLor
 						case "docs":
 							Dictionary<string, string> queryStringParams = new Dictionary<string, string>() { { "accountId", _Variables.AccountID.ToString() }, { "productId", "9" }, { "syskey", "<SYSKEY>" } };
 
-							var safetyDocsProvider = new Quararel.Xamarin.Models.WebServiceSafetyDocItemProvider(Services.RestService.SafetyDocsUrl, queryStringParams);
+							var safetyDocsProvider = new Sri.Xamarin.Models.WebServiceSafetyDocItemProvider(Services.RestService.SafetyDocsUrl, queryStringParams);
 							var noResultsText = _Variables.IsValvoToEHS ? PelbeLor.LocalizationResources.AppResources.LblDocsCentral : PelbeLor.LocalizationResources.AppResources.LblSafetyDocs;
 
-							pageViewModel = new Quararel.Xamarin.Pages.SafetyDocsPage
+							pageViewModel = new Sri.Xamarin.Pages.SafetyDocsPage
 							{
 								SafetyDocProvider    = safetyDocsProvider,	
-								ShellTitleView       = Xamarin.Forms.Application.Current.Resources["HeaderTitleGrid"] as Grid,
+								ShellTitleView       = Xamarin.Forms.Application.Current.Resources["HeaderTitleViewGrid"] as Grid,
 								PlaceholderText      = noResultsText
 							};
 

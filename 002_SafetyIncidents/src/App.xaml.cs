@@ -143,7 +143,7 @@ namespace SafetyIncidents
 		}
 		void LoadStyles()
 		{
-			var stylerDictionary = DevicesStyleGeneral.SharedInstance;
+			ResourceDictionary stylerDictionary = DevicesStyleGeneral.SharedInstance;
 			if (IsASmallDevice())
 			{
 				stylerDictionary = DevicesStyleSmall.SharedInstance;

@@ -15,6 +15,7 @@ using Sri.Xamarin.Pages;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using MenuItem = SafetyIncidents.Models.MenuItem;
 
 namespace SafetyIncidents
 {
@@ -86,7 +87,7 @@ namespace SafetyIncidents
 
         private void GetDefaultMenu()
         {
-            var page = new ShellContent();
+            DataTemplate page = null;
             var title = "";
             var route = "";
             var icon = "";
@@ -99,16 +100,14 @@ namespace SafetyIncidents
                 switch (i)
                 {
                     case 1:
-                        page = new LoginPage();
-                        _ = new DataTemplate(typeof(LoginPage));
+                        page = new DataTemplate(typeof(LoginPage));
                         title = AppResources.LblMenuTitleSettings;
                         route = "login";
                         icon = "icon_about.png";
                         break;
 
                     case 2:
-                        page = new MainPage();
-                        _ = new DataTemplate(typeof(MainPage));
+                        page = new DataTemplate(typeof(MainPage));
                         title = AppResources.LblMenuTitleSafetyIncidents;
                         route = "main";
                         icon = "icon_feed.png";
@@ -126,9 +125,9 @@ namespace SafetyIncidents
                     IsEnabled = isEnabled
                 };
 
-                // Only the page's Content is moved into a new ShellContent; the page object itself
-                // is not shown, so its title and lifecycle events are not used.
-                shellSection.Items.Add(new ShellContent { Content = page.Content });
+                // The page is built from its template when the section is first shown, so its
+                // lifecycle events fire.
+                shellSection.Items.Add(new ShellContent { ContentTemplate = page });
 
                 MainShell.Items.Insert(0, shellSection);
             }
@@ -196,7 +195,7 @@ namespace SafetyIncidents
                 // entry is re-added at the end.
                 MainShell.Items.Clear();
 
-                var page = new ShellContent();
+                var page = new DataTemplate(typeof(ContentPage));
                 var title = "";
                 var route = "";
                 var icon = "";
@@ -205,19 +204,19 @@ namespace SafetyIncidents
                 foreach (var menu in menus)
                 {
                     // An unknown Action keeps the previous iteration's page, title and route, so
-                    // that section is added again. Before any match, an empty ShellContent with
-                    // empty strings is used.
+                    // that section is added again. Before any match, an empty page with empty
+                    // strings is used.
                     switch (menu.Action)
                     {
                         case "settings":
-                            page = new LoginPage();
+                            page = new DataTemplate(typeof(LoginPage));
                             title = AppResources.LblMenuTitleSettings;
                             route = "login";
                             icon = "icon_about.png";
                             break;
 
                         case "inc":
-                            page = new MainPage();
+                            page = new DataTemplate(typeof(MainPage));
                             title = AppResources.LblMenuTextIncident;
                             route = "main";
                             icon = "icon_feed.png";
@@ -240,12 +239,12 @@ namespace SafetyIncidents
                             };
 
                             ISafetyDocItemProvider safetyDocsProvider = new WebServiceSafetyDocItemProvider(SafetyIncidents.Services.RestService.SafetyDocsUrl, urlParms);
-                            page = new SafetyDocsPage
+                            page = new DataTemplate(() => new SafetyDocsPage
                             {
                                 SafetyDocProvider = safetyDocsProvider,
                                 ShellTitleView = (Application.Current.Resources["HeaderTitleGrid"] as Grid),
                                 PlaceholderText = placeholderText
-                            };
+                            });
                             title = docsTitle;
                             route = "docs";
                             icon = "icon_feed.png";
@@ -260,7 +259,7 @@ namespace SafetyIncidents
                         Style = GenFunctions.GetStyleFromLocalResource(Resources, style)
                     };
 
-                    shellSection.Items.Add(new ShellContent { Content = page.Content });
+                    shellSection.Items.Add(new ShellContent { ContentTemplate = page });
 
                     MainShell.Items.Add(shellSection);
                 }

@@ -3,8 +3,6 @@ using Xamarin.Forms.Xaml;
 using static System.Net.Mime.MediaTypeNames;
 using Xamarin.Essentials;
 using SQLite;
-using Xamarin.CommunityToolkit.Extensions;
-using Xamarin.CommunityToolkit.UI.Controls;
 
 namespace SafetyJSA
 {

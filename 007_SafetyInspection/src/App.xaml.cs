@@ -73,8 +73,8 @@ namespace SafetyInspection
         {
             // Services must be registered before any code resolves them through Splat.
             InitializeDi();
-            Platform.Init();
-            Platform.ShouldBeAvailableOffline = true;
+            Sri.Xamarin.Platform.Init();
+            Sri.Xamarin.Platform.ShouldBeAvailableOffline = true;
             InitializeComponent();
             LoadStyles();
             MainPage = new AppShell();

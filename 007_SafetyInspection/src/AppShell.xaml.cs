@@ -9,7 +9,7 @@ using SafetyInspection.Models;
 using SafetyInspection.Services;
 using SafetyInspection.Services.Dialogs;
 using SafetyInspection.Views;
-using ObdaRix.Resources;
+using SafetyReports.Resources;
 using Sri.Xamarin.Models;
 using Sri.Xamarin.Pages;
 using Xamarin.Essentials;

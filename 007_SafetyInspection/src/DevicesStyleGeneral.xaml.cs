@@ -7,6 +7,12 @@ namespace SafetyInspection
     public partial class DevicesStyleGeneral : ResourceDictionary
     {
         /// <summary>
+        /// Built once when the class is first used; the constructor stays public, so separate
+        /// copies can still be created.
+        /// </summary>
+        public static DevicesStyleGeneral SharedInstance { get; } = new DevicesStyleGeneral();
+
+        /// <summary>
         /// Code-behind for the XAML resource dictionary; merge it into page or app resources.
         /// </summary>
         public DevicesStyleGeneral()

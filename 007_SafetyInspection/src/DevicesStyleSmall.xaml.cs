@@ -6,6 +6,9 @@ namespace SafetyInspection
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DevicesStyleSmall : ResourceDictionary
     {
+        // SharedInstance
+        public static DevicesStyleSmall SharedInstance { get; } = new DevicesStyleSmall();
+
         /// <summary>
         /// Entries exist only after InitializeComponent loads the compiled XAML.
         /// </summary>

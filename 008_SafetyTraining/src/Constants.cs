@@ -74,5 +74,9 @@ namespace SafetyTraining
 
         //these are used for the user preferences
         public const string LanguageKeyName = "UserPreferedLanguage";
+
+        public static class VersionConstant
+        {
+        }
     }
 }

@@ -10,7 +10,6 @@ using Sri.Xamarin.Extensions;
 using Splat;
 using Xamarin.Forms;
 using MenuItem = PelbeLor.Models.MenuItem;
-using PelbeLor.Resources.Texts;
 using System.Windows.Input;
 using System.IO;
 using System;

@@ -79,33 +79,33 @@ namespace PelbeLor.ViewModels
             // can be used from XAML.
             _Service = service ?? Locator.Current.GetService<IRestService>();
 
-            // All five default providers get this same dictionary instance. The accountId written
-            // by one Load method is therefore seen by the others that share it.
+            // Each default provider gets its own copy of these parameters, so what one Load method
+            // writes (accountId, customerGroupId) stays with its own provider.
             Dictionary<string, string> serviceParameters = _Service.CreateServiceParameters();
 
             _SubAccountItemProvider = subAccountItemProvider
                                         ?? new WebServiceListItemProvider(RestService.GetSubAccountsUrl,
-                                                                          serviceParameters,
+                                                                          new Dictionary<string, string>(serviceParameters),
                                                                           "aid",
                                                                           "an");
             _FormsItemProvider = formsItemProvider
                                     ?? new WebServiceListItemProvider(RestService.LoadChecklistsUrl,
-                                                                      serviceParameters,
+                                                                      new Dictionary<string, string>(serviceParameters),
                                                                       "c",
                                                                       "cn");
             _CustomerGroupsProvider = customerGroupsProvider
                                         ?? new WebServiceListItemProvider(RestService.GetCustomerGroupsUrl,
-                                                                          serviceParameters,
+                                                                          new Dictionary<string, string>(serviceParameters),
                                                                           "c",
                                                                           "cn");
             _CustomersProvider = customersProvider
                                         ?? new WebServiceListItemProvider(RestService.GetCustomersUrl,
-                                                                          serviceParameters,
+                                                                          new Dictionary<string, string>(serviceParameters),
                                                                           "c",
                                                                           "cn");
             _LocationsProvider = locationsProvider
                                         ?? new WebServiceListItemProvider(RestService.LoadLocationsUrl,
-                                                                          serviceParameters,
+                                                                          new Dictionary<string, string>(serviceParameters),
                                                                           "l",
                                                                           "ln");
 

@@ -10,7 +10,7 @@ using PelbeLor.Services;
 using PelbeLor.Services.Routing;
 using PelbeLor.ViewModels.Questions;
 using Splat;
-using Quararel.Xamarin.Services;
+using Sri.Xamarin.Services;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;

@@ -9,14 +9,14 @@ namespace PelbeLor.ViewModels
     {
         readonly IIdentityService _IdentityService;
         readonly IVariables _Variables;
-        readonly Quararel.Xamarin.Logging.ISentryLogger _SentryLogger;
+        readonly Sri.Xamarin.Logging.ISentryLogger _SentryLogger;
 
         public LoadingViewModel(IRoutingService navigationService = null, IIdentityService identityService = null, IVariables variables = null,
-                                Quararel.Xamarin.Logging.ISentryLogger sentryLogger = null) : base(navigationService)
+                                Sri.Xamarin.Logging.ISentryLogger sentryLogger = null) : base(navigationService)
         {
             _IdentityService = identityService ?? Locator.Current.GetService<IIdentityService>();
             _Variables = variables ?? Locator.Current.GetService<IVariables>();
-            _SentryLogger = sentryLogger ?? Locator.Current.GetService<Quararel.Xamarin.Logging.ISentryLogger>();
+            _SentryLogger = sentryLogger ?? Locator.Current.GetService<Sri.Xamarin.Logging.ISentryLogger>();
         }
 
         public LoadingViewModel() : this(null, null, null, null)

@@ -163,19 +163,20 @@ namespace PelbeLor.Views
             await _Routing.LoginAssistance();
         }
         /// <summary>
-        /// The steps run in a fixed order and each check only gates its own step: username lookup,
-        /// then password step, then the access-code step if that entry is showing. A blank username
-        /// does not stop the password step.
+        /// The steps run in a fixed order: username lookup, then the password step, then the
+        /// access-code step if that entry is showing. A blank username, or a lookup that does not
+        /// accept it, ends the login before the password step.
         /// </summary>
         private async Task Login()
         {
             if (string.IsNullOrWhiteSpace(EmailEntry.Text))
             {
                 await _DialogService.DisplayAlert(AppResources.TitleNotification, AppResources.AlertMessEnterUsername, AppResources.AlertBtnOK);
+                return;
             }
-            else
+            if (await SendLoginStepOne() != "Valid Username")
             {
-                await SendLoginStepOne();
+                return;
             }
 
             if(string.IsNullOrWhiteSpace(PasswordEntry.Text))

@@ -10,6 +10,9 @@ namespace SafetyIncidents.Models
         NearMiss = 3,
         Vehicle = 4,
         GeneralLiability = 5,
-        PropertyDamage = 6
+        PropertyDamage = 6,
+        PositiveObservation = 7,
+        Inspection = 8,
+        InterimControl = 9
     }
 }

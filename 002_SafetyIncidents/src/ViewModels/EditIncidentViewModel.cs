@@ -9,7 +9,6 @@ using Xamarin.Forms;
 using SafetyIncidents.Models;
 using SafetyIncidents.Services;
 using SafetyIncidents.ViewModels.Sections;
-using SafetyIncidents.Extensions;
 using Sri.Xamarin.Services;
 using Splat;
 using System.Linq;

@@ -1,4 +1,3 @@
-using SafetyIncidents.Helpers.SIExtensions.Commands;
 using SafetyIncidents.LocalizationResources;
 using SafetyIncidents.Models;
 using SafetyIncidents.Services;

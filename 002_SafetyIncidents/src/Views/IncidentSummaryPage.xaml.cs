@@ -6,16 +6,17 @@ namespace SafetyIncidents.Views
     /// <summary>
     /// code behind for IncidentSummaryPage.
     /// </summary>
-    [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Views/IncidentSummaryPage.xaml")]
     [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class IncidentSummaryPage : global::Xamarin.Forms.ContentPage
     {
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private global::Xamarin.Forms.Grid FauxPager;
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private global::Xamarin.Forms.ImageButton PreviousSectionButton;
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private global::Xamarin.Forms.Button BackToHomeButton;
+        public IncidentSummaryPage()
+        {
+            InitializeComponent();
+            BindableLayout.SetItemTemplate(PhotosList, CreateFileImageTemplate());
+            BindableLayout.SetItemTemplate(VehiclePhotosList, CreateFileImageTemplate());
+            BindableLayout.SetItemTemplate(OtherDamagePhotosList, CreateFileImageTemplate());
+        }
+
         [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private void __InitComponentRuntime ()
         {

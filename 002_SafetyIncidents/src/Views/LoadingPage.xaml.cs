@@ -79,7 +79,7 @@ namespace SafetyIncidents.Views
                 bindingextension1.Path = "BackButtonCommand";
                 // Passing a null service provider is enough for a plain path binding. The
                 // translate extension below is given a real provider instead.
-                var bindingBase1 = bindingextension1.ProvideValue(null);
+                var bindingBase1 = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)bindingextension1).ProvideValue(null);
                 backbuttonbehavior1.SetBinding(global::Xamarin.Forms.BackButtonBehavior.CommandProperty, bindingBase1);
                 // The fixed ShellNavigation value tells BackButtonCommand that the back press came
                 // from the Shell back button.
@@ -91,7 +91,7 @@ namespace SafetyIncidents.Views
                 // invoked, and no compile-time check catches it.
                 eventhandlerbehavior1.SetValue(global::Sri.Xamarin.Behaviors.EventHandlerBehavior.EventNameProperty, "Appearing");
                 bindingextension2.Path = "PageAppearingCommand";
-                var bindingBase2 = bindingextension2.ProvideValue(null);
+                var bindingBase2 = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)bindingextension2).ProvideValue(null);
                 invokecommandaction1.SetBinding(global::Sri.Xamarin.Behaviors.InvokeCommandAction.CommandProperty, bindingBase2);
                 ((global::System.Collections.ObjectModel.Collection<global::Sri.Xamarin.Behaviors.IAction>)eventhandlerbehavior1.GetValue(global::Sri.Xamarin.Behaviors.BehaviorPropertiesBase.ActionsProperty)).Add(invokecommandaction1);
                 ((global::System.Collections.Generic.ICollection<global::Xamarin.Forms.Behavior>)loadingpage1.GetValue(global::Xamarin.Forms.VisualElement.BehaviorsProperty)).Add(eventhandlerbehavior1);
@@ -99,7 +99,7 @@ namespace SafetyIncidents.Views
                 // page's visible lifetime. Each behavior carries its own single action.
                 eventhandlerbehavior2.SetValue(global::Sri.Xamarin.Behaviors.EventHandlerBehavior.EventNameProperty, "Disappearing");
                 bindingextension3.Path = "PageDisappearingCommand";
-                var bindingBase3 = bindingextension3.ProvideValue(null);
+                var bindingBase3 = ((global::Xamarin.Forms.Xaml.IMarkupExtension<global::Xamarin.Forms.BindingBase>)bindingextension3).ProvideValue(null);
                 invokecommandaction2.SetBinding(global::Sri.Xamarin.Behaviors.InvokeCommandAction.CommandProperty, bindingBase3);
                 ((global::System.Collections.ObjectModel.Collection<global::Sri.Xamarin.Behaviors.IAction>)eventhandlerbehavior2.GetValue(global::Sri.Xamarin.Behaviors.BehaviorPropertiesBase.ActionsProperty)).Add(invokecommandaction2);
                 ((global::System.Collections.Generic.ICollection<global::Xamarin.Forms.Behavior>)loadingpage1.GetValue(global::Xamarin.Forms.VisualElement.BehaviorsProperty)).Add(eventhandlerbehavior2);
@@ -128,8 +128,13 @@ namespace SafetyIncidents.Views
                 valueProvider.Add(typeof(global::Xamarin.Forms.Xaml.IReferenceProvider), valueTargetProvider);
                 // The prefixes mirror the XAML namespace declarations, so type names inside the
                 // extension resolve the same way they would from markup.
-                valueProvider.Add(typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver), new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver { {"", "http://xamarin.com/schemas/2014/forms"}, {"x", "http://schemas.microsoft.com/winfx/2009/xaml"}, {"vm", "clr-namespace:SafetyIncidents.ViewModels"}, {"behaviors", "clr-namespace:Sri.Xamarin.Behaviors;assembly=Sri.Xamarin"}, {"helpers", "clr-namespace:SafetyIncidents.Helpers"}
-						}, typeof(global::SafetyIncidents.Views.LoadingPage).Assembly));
+                var namespaceResolver = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
+                namespaceResolver.Add("", "http://xamarin.com/schemas/2014/forms");
+                namespaceResolver.Add("x", "http://schemas.microsoft.com/winfx/2009/xaml");
+                namespaceResolver.Add("vm", "clr-namespace:SafetyIncidents.ViewModels");
+                namespaceResolver.Add("behaviors", "clr-namespace:Sri.Xamarin.Behaviors;assembly=Sri.Xamarin");
+                namespaceResolver.Add("helpers", "clr-namespace:SafetyIncidents.Helpers");
+                valueProvider.Add(typeof(global::Xamarin.Forms.Xaml.IXamlTypeResolver), new global::Xamarin.Forms.Xaml.Internals.XamlTypeResolver(namespaceResolver, typeof(global::SafetyIncidents.Views.LoadingPage).Assembly));
                 valueProvider.Add(typeof(global::Xamarin.Forms.Xaml.IXmlLineInfoProvider), new global::Xamarin.Forms.Xaml.Internals.XmlLineInfoProvider(new global::Xamarin.Forms.Xaml.XmlLineInfo(34, 20)));
                 // The extension returns a binding rather than a fixed string, so the caption is
                 // set through SetBinding.

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using PelvoLor;
 using PelvoLor.Helpers;
 using PelvoLor.Models;
@@ -32,8 +31,6 @@ namespace PelvoLor
             }
         }
 
-		public static Stream Stream { get; set; }
-
 		public App()
 		{
 			DependencyResolver.ResolveUsing(new DependencyRegistrar());
@@ -59,49 +56,5 @@ namespace PelvoLor
 		{
 			// Handle when your app resumes
 		}
-
-
-        public static string BaseImageUrl()
-        {
-#if DEBUG
-            return "https://storage-test.example/";
-#endif
-            return "https://storage.example/";
-        }
-
-        public enum Screen
-        {
-            Twin,
-            SinglePortrait,
-            SingleLandscape
-        }
-        public static Screen DeviceScreen
-        {
-            get
-            {
-                var height = Math.Max(Xamarin.Forms.Application.Current.MainPage.Width, Xamarin.Forms.Application.Current.MainPage.Height);
-                var width = Math.Min(Xamarin.Forms.Application.Current.MainPage.Width, Xamarin.Forms.Application.Current.MainPage.Height);
-                var ratio = height / width;
-
-                //check for Surface duo.
-                if (ratio < 1.5)
-                {
-                    return Screen.Twin;
-                }
-                else if (Device.RuntimePlatform == Device.Android && UserModel.CurrentUser != null && UserModel.CurrentUser.UserID != 0)
-                {
-                    if (App.Current.MainPage.Width < 850)
-                    {
-                        return Screen.SinglePortrait;
-                    }
-                    else
-                    {
-                        return Screen.SingleLandscape;
-                    }
-                }
-                return Screen.SinglePortrait;
-            }
-
-        }
     }
 }

@@ -9,6 +9,7 @@ using Sri.Xamarin;
 using Sri.Xamarin.Logging;
 using System;
 using System.Globalization;
+using System.IO;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Essentials;
@@ -141,6 +142,51 @@ namespace PelvoLor
             {
                 return false;
             }
+        }
+
+        public static Stream Stream { get; set; }
+
+        public static string BaseImageUrl()
+        {
+#if DEBUG
+            return "https://storage-test.example/";
+#endif
+            return "https://storage.example/";
+        }
+
+        public enum Screen
+        {
+            Twin,
+            SinglePortrait,
+            SingleLandscape
+        }
+        public static Screen DeviceScreen
+        {
+            get
+            {
+                var height = Math.Max(Xamarin.Forms.Application.Current.MainPage.Width, Xamarin.Forms.Application.Current.MainPage.Height);
+                var width = Math.Min(Xamarin.Forms.Application.Current.MainPage.Width, Xamarin.Forms.Application.Current.MainPage.Height);
+                var ratio = height / width;
+
+                //check for Surface duo.
+                if (ratio < 1.5)
+                {
+                    return Screen.Twin;
+                }
+                else if (Device.RuntimePlatform == Device.Android && UserModel.CurrentUser != null && UserModel.CurrentUser.UserID != 0)
+                {
+                    if (App.Current.MainPage.Width < 850)
+                    {
+                        return Screen.SinglePortrait;
+                    }
+                    else
+                    {
+                        return Screen.SingleLandscape;
+                    }
+                }
+                return Screen.SinglePortrait;
+            }
+
         }
 
         protected override void OnStart()

@@ -8,7 +8,6 @@ using PelvoLor.Models;
 using PelvoLor.Resources;
 using PelvoLor.Services;
 using Splat;
-using Xamarin.CommunityToolkit.Extensions;
 using PelvoLor.Views;
 using PelvoLor.Helpers;
 

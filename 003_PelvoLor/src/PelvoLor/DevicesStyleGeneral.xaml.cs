@@ -7,6 +7,11 @@ namespace PelvoLor
     public partial class DevicesStyleGeneral : ResourceDictionary
     {
         /// <summary>
+        /// One instance built at type initialization; XAML parsing happens once, and every screen
+        /// shares these styles.
+        /// </summary>
+        public static DevicesStyleGeneral SharedInstance { get; } = new DevicesStyleGeneral();
+        /// <summary>
         /// Code-behind for XAML styles; pages merge this dictionary to share them.
         /// </summary>
         public DevicesStyleGeneral()

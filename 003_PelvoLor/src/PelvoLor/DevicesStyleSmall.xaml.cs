@@ -7,6 +7,10 @@ namespace PelvoLor
     public partial class DevicesStyleSmall : ResourceDictionary
     {
         /// <summary>
+        /// One instance built at type initialization, merged by App on small screens.
+        /// </summary>
+        public static DevicesStyleSmall SharedInstance { get; } = new DevicesStyleSmall();
+        /// <summary>
         /// Loads the XAML-defined styles into this dictionary; XAML is compiled at build time.
         /// </summary>
         public DevicesStyleSmall()

@@ -1,4 +1,3 @@
-using Sri.Xamarin.Helpers;
 using SafetyJSA.Models;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Sri.Xamarin.Helpers;
 using SafetyJSA.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -337,19 +337,19 @@ namespace SafetyJSA.ViewModels
             catch { return null; }
         }
 
-        async Task<List<PPE>> TryToGetPPEFromService()
+        async Task<List<Models.PPE>> TryToGetPPEFromService()
         {
             try { return await _Service.GetPPE(); }
             catch { return null; }
         }
 
-        async Task<List<Training>> TryToGetTrainingsFromService()
+        async Task<List<Models.Training>> TryToGetTrainingsFromService()
         {
             try { return await _Service.GetTrainings(); }
             catch { return null; }
         }
 
-        async Task<List<Chemical>> TryToGetChemicalsFromService()
+        async Task<List<Models.Chemical>> TryToGetChemicalsFromService()
         {
             try { return await _Service.GetChemicals(0, string.Empty); }
             catch { return null; }
@@ -379,19 +379,19 @@ namespace SafetyJSA.ViewModels
             catch { return false; }
         }
 
-        async Task<bool> TryToSavePPEToDatabase(List<PPE> ppe)
+        async Task<bool> TryToSavePPEToDatabase(List<Models.PPE> ppe)
         {
             try { return await _Database.Save(ppe); }
             catch { return false; }
         }
 
-        async Task<bool> TryToSaveTrainingsToDatabase(List<Training> training)
+        async Task<bool> TryToSaveTrainingsToDatabase(List<Models.Training> training)
         {
             try { return await _Database.Save(training); }
             catch { return false; }
         }
 
-        async Task<bool> TryToSaveChemicalsToDatabase(List<Chemical> chemicals)
+        async Task<bool> TryToSaveChemicalsToDatabase(List<Models.Chemical> chemicals)
         {
             try { return await _Database.Save(chemicals); }
             catch { return false; }

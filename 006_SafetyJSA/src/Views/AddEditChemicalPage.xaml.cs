@@ -1,5 +1,4 @@
 using SafetyJSA.ViewModels.Chemical;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

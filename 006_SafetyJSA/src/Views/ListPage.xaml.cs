@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SafetyJSA.Views
 {
-    [XamlFilePath("Views/ListPage.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListPage : ContentPage
     {

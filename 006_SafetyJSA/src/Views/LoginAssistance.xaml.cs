@@ -5,7 +5,6 @@ using Xamarin.Essentials;
 
 using Newtonsoft.Json;
 
-using SafetyJSA.Messages;
 using SafetyJSA.LocalizationResources;
 using SafetyJSA.Services;
 

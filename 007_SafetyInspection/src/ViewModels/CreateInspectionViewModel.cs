@@ -6,8 +6,6 @@ using SafetyInspection.Models;
 using SafetyInspection.Services;
 using SafetyInspection.Services.Dialogs;
 using SafetyInspection.Services.Routing;
-using SafetyInspection.Services.Storage;
-using SafetyInspection.Services.Storage.Sql;
 using SafetyInspection.Views;
 using Splat;
 using Sri.Xamarin.Models;
@@ -23,8 +21,7 @@ using System.Net.Http.Headers;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using ObdaRix.Resources;
-using Syncfusion.SfPicker.XForms;
+using SafetyReports.Resources;
 
 namespace SafetyInspection.ViewModels
 {

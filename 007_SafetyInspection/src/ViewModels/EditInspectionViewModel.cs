@@ -9,7 +9,6 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Splat;
-using Sri.Xamarin.Abstractions;
 using Sri.Xamarin.Models;
 using Sri.Xamarin.Models.Enums;
 using SafetyInspection.Models;
@@ -20,7 +19,6 @@ using SafetyInspection.Views;
 using Xamarin.Forms;
 using SafetyReports.Resources;
 using System.Net;
-using SafetyReports.Config;
 using SafetyReports.Models;
 
 namespace SafetyInspection.ViewModels

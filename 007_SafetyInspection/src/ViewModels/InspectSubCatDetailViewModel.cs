@@ -21,7 +21,6 @@ using System.Runtime.CompilerServices;
 using System.Globalization;
 using Sri.Xamarin.Models;
 using Sri.Xamarin.Models.Enums;
-using SafetyInspection.Models.NoneDb;
 using resx = SafetyReports.Resources;
 using SafetyInspection.Services;
 

@@ -16,7 +16,6 @@ using SafetyReports.Services;
 using SafetyReports.Models;
 using SafetyInspection.Models;
 using SafetyReports.Resources;
-using SafetyReports.Domain.Replacement;
 using SafetyReports.Utilities;
 
 

@@ -1,5 +1,3 @@
-using SafetyInspection.Lib.Entities;
-using SafetyInspection.ViewModels.EditInspectionPageVMs;
 using Splat;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

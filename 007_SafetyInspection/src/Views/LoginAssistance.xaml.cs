@@ -60,7 +60,7 @@ namespace SafetyInspection.Views
             if (string.IsNullOrWhiteSpace(EmailEntry.Text))
             {
                 //Please enter a email to reset password.
-                await _DialogService.DisplayAlert(ObdaRix.Resources.AppResources.NotificationAlertTitle, ObdaRix.Resources.AppResources.ResetValidateEmailMsg, ObdaRix.Resources.AppResources.BtnOkay);
+                await _DialogService.DisplayAlert(SafetyReports.Resources.AppResources.NotificationAlertTitle, SafetyReports.Resources.AppResources.ResetValidateEmailMsg, SafetyReports.Resources.AppResources.BtnOkay);
                 return ("0");
             }
             else
@@ -69,7 +69,7 @@ namespace SafetyInspection.Views
                 // exception keeps it from showing.
                 await _RestService.ResetPassword(EmailEntry.Text);
                 
-                await _DialogService.DisplayAlert(ObdaRix.Resources.AppResources.NotificationAlertTitle, ObdaRix.Resources.AppResources.ResetSuccessMsg, ObdaRix.Resources.AppResources.BtnOkay);
+                await _DialogService.DisplayAlert(SafetyReports.Resources.AppResources.NotificationAlertTitle, SafetyReports.Resources.AppResources.ResetSuccessMsg, SafetyReports.Resources.AppResources.BtnOkay);
 
                 return ("1");
             }
@@ -192,7 +192,7 @@ namespace SafetyInspection.Views
 
             // On Android the credentials button shows its label in upper case.
             if (vari.IsAndroid())
-                BtnEmailCredentials.Text = ObdaRix.Resources.AppResources.LblEmailCredentials.ToUpper();
+                BtnEmailCredentials.Text = SafetyReports.Resources.AppResources.LblEmailCredentials.ToUpper();
         }
     }
 }

@@ -2,16 +2,11 @@ using SafetyInspection.Models;
 using SafetyInspection.Services;
 using SafetyInspection.Services.Dialogs;
 using SafetyInspection.Services.Routing;
-using SafetyInspection.Services.Routing.Args;
-using SafetyInspection.Services.Routing.Extensions;
-using SafetyInspection.Utils;
 using Sri.Xamarin.Controls;
-using Sri.Xamarin.Enumerations;
 using Sri.Xamarin.Extensions;
 using Sri.Xamarin.Logging;
 using Sri.Xamarin.Models;
 using Sri.Xamarin.Models.Enums;
-using Sri.Xamarin.Templates.Interfaces;
 using Splat;
 using System;
 using System.Collections;
@@ -20,15 +15,14 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Action = System.Action;
-using ObdaRix.Models;
+using SafetyReports.Models;
 using System.Net.Http;
 using Newtonsoft.Json;
-using ObdaRix.ViewModels;
+using SafetyReports.ViewModels;
 
 namespace SafetyInspection.Views
 {
@@ -675,7 +669,7 @@ namespace SafetyInspection.Views
 					string[] content = resUser.ResponseData.Split('~');
 					_Variables.Userid = content[1];
 
-					await _DialogService.DisplayAlert("Complete Profile", "Account already exists, please complete your profile.", ObdaRix.Resources.AppResources.BtnOkay);
+					await _DialogService.DisplayAlert("Complete Profile", "Account already exists, please complete your profile.", SafetyReports.Resources.AppResources.BtnOkay);
 
 					await Application.Current.MainPage.Navigation.PushAsync(new ProfilePage(calendlyUserData));
 				}

@@ -1,11 +1,7 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.CommunityToolkit.UI.Views;
-using Xamarin.CommunityToolkit.Core.Events;
-using Xamarin.CommunityToolkit.Extensions;
-using Syncfusion.SfPicker.XForms;
 using SafetyInspection.ViewModels;
-using SafetyInspection.Models.Bindables;
 
 namespace SafetyInspection.Views
 {

@@ -1,14 +1,13 @@
 using Splat;
+using Locator = Splat.Locator;
 using System;
 using SafetyInspection.ViewModels;
 using SafetyInspection.Helpers;
 using Xamarin.Forms;
-using SafetyReports.Helpers;
 using SafetyReports.Services;
 
 namespace SafetyInspection.Views
 {
-    [Xamarin.Forms.Xaml.XamlFilePath("Views/ReportPage.xaml")]
     public partial class ReportPage : ContentPage, IHasScrollView
     {
         private readonly IVariables _Variables;

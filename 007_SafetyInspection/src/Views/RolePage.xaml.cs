@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SafetyInspection.Helpers;
 using SafetyReports.Models;
-using SafetyReports.Persistency;
 
 namespace SafetyInspection.Views
 {

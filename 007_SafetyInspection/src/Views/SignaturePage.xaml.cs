@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using SafetyInspection.Constants;
 using SafetyInspection.Helpers;
 using SafetyInspection.Models;
 using SafetyInspection.ViewModels;

@@ -8,14 +8,12 @@ using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.CommunityToolkit.ObjectModel;
-using Sri.Xamarin.Common.Extensions;
 using Sri.Xamarin.Models.Enums;
 using SafetyTraining.Services;
 using SafetyTraining.Helpers;
 using SafetyTraining.LocalizationResources;
 using SafetyTraining.Models;
 using Xamarin.Forms.Xaml;
-using Sri.Xamarin.Helpers;
 using Sri.Xamarin.Controls;
 using Splat;
 

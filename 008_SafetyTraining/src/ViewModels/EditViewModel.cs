@@ -43,7 +43,7 @@ namespace SafetyTraining.ViewModels
 
         public PhotoViewModel Photo { get; }
 
-        public SettingsViewModel Settings { get; }
+        public Edit.SettingsViewModel Settings { get; }
 
         public EmailViewModel Email { get; }
 
@@ -111,7 +111,7 @@ namespace SafetyTraining.ViewModels
             Users.UsersSaved += Users_UsersSaved;
             Signatures = new SignaturesViewModel(PassedMeeting, Routing, Variables, _DialogService);
             Photo = new PhotoViewModel(PassedMeeting, Routing, Variables, _DialogService, _RestService);
-            Settings = new SettingsViewModel(PassedMeeting, Routing, Variables, _DialogService);
+            Settings = new Edit.SettingsViewModel(PassedMeeting, Routing, Variables, _DialogService);
             Email = new EmailViewModel(PassedMeeting, Routing, Variables, _DialogService, _RestService);
 
             IsEmailShown = true;

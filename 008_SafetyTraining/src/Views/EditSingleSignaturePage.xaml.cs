@@ -1,5 +1,3 @@
-using Xamarin.CommunityToolkit.Extensions;
-
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SafetyTraining.Models;

@@ -8,7 +8,6 @@ using PelbeLor.Models;
 using Sri.Xamarin.Models;
 using Sri.Xamarin.Models.Enums;
 using System.Linq;
-using ValueConverters = PelbeLor.ValueConverters;
 using System.Collections.Specialized;
 
 

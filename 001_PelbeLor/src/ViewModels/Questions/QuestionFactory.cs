@@ -1,5 +1,4 @@
 using PelbeLor.Models;
-using ValueConverters = PelbeLor.ValueConverters;
 
 namespace PelbeLor.ViewModels.Questions
 {

@@ -1,7 +1,6 @@
 using SafetyIncidents.Models;
 using SafetyIncidents.Services;
 using System.Collections.Generic;
-using Sri.Utilities;
 
 namespace SafetyIncidents.ViewModels.Sections
 {

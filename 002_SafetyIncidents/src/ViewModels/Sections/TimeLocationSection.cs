@@ -17,7 +17,6 @@ using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 using Location = Sri.Xamarin.Models.Location;
 using Splat;
-using Message = SafetyIncidents.Models.Message;
 
 namespace SafetyIncidents.ViewModels.Sections
 {
@@ -274,12 +273,12 @@ namespace SafetyIncidents.ViewModels.Sections
 
             var parameters = restService?.CreateServiceParameters() ?? new Dictionary<string, string>();
             parameters["incidentId"] = "0";
-            _IncidentTypesProvider = incidentTypesProvider ?? new WebServiceListItemProvider(RestService.GetIncidentTypesByAccountIdUrl, parameters, "v", "n");
-            _ActivitiesProvider = activitiesProvider ?? new WebServiceListItemProvider(RestService.GetWorkdayUrl, parameters, "v", "n");
-            _LocationGroupsProvider = locationGroupsProvider ?? new WebServiceListItemProvider(RestService.GetLocationGroupsUrl, parameters, "g", "gn");
-            _LocationsProvider = locationsProvider ?? new WebServiceListItemProvider(RestService.GetLocationsByGroupUrl, parameters, "f", "fn");
-            _CustomerGroupsProvider = customerGroupsProvider ?? new WebServiceListItemProvider(RestService.GetCustomerGroupsUrl, parameters, "c", "cn");
-            _CustomersProvider = customersProvider ?? new WebServiceListItemProvider(RestService.GetCustomersUrl, parameters, "c", "cn");
+            _IncidentTypesProvider = incidentTypesProvider ?? new WebServiceListItemProvider(Services.RestService.GetIncidentTypesByAccountIdUrl, parameters, "v", "n");
+            _ActivitiesProvider = activitiesProvider ?? new WebServiceListItemProvider(Services.RestService.GetWorkdayUrl, parameters, "v", "n");
+            _LocationGroupsProvider = locationGroupsProvider ?? new WebServiceListItemProvider(Services.RestService.GetLocationGroupsUrl, parameters, "g", "gn");
+            _LocationsProvider = locationsProvider ?? new WebServiceListItemProvider(Services.RestService.GetLocationsByGroupUrl, parameters, "f", "fn");
+            _CustomerGroupsProvider = customerGroupsProvider ?? new WebServiceListItemProvider(Services.RestService.GetCustomerGroupsUrl, parameters, "c", "cn");
+            _CustomersProvider = customersProvider ?? new WebServiceListItemProvider(Services.RestService.GetCustomersUrl, parameters, "c", "cn");
             
             _Variables = variables ?? Locator.Current.GetService<IVariables>();
             _DialogService = dialogService ?? Locator.Current.GetService<IDialogService>();

@@ -1,6 +1,6 @@
 using SafetyIncidents.Models;
 using SafetyIncidents.Services;
-using Quararel.Xamarin.Models;
+using Sri.Xamarin.Models;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;

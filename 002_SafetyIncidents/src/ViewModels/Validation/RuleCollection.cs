@@ -11,6 +11,8 @@ namespace SafetyIncidents.ViewModels.Validation
             Add(new DelegateRule<T>(propertyName, errorMessage, validator));
         }
 
+        public IEnumerable<string> Apply(T obj) => Apply(obj, null);
+
         /// <summary>
         /// Returns the messages of failing rules, in the order the rules were added; an empty
         /// result means valid.

@@ -57,5 +57,19 @@ namespace PelvoLor.Models
         {
             return _database.InsertAsync(_menuItem);
         }
+
+        public Task<List<T>> GetItemsAsync<T>() where T : new()
+        {
+            return _database.Table<T>().ToListAsync();
+        }
+
+        /// <summary>
+        /// The rows of one company, matched on the table's CompanyID column.
+        /// </summary>
+        public async Task<List<T>> GetItemsAsync<T>(object CompanyID) where T : new()
+        {
+            var map = await _database.GetMappingAsync<T>();
+            return await _database.QueryAsync<T>("SELECT * FROM [" + map.TableName + "] WHERE CompanyID = ?", CompanyID);
+        }
     }
 }

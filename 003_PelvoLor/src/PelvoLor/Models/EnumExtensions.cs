@@ -9,7 +9,7 @@ namespace PelvoLor.Models
             return (int)app;
         }
 
-        public static int GetLangInt(string lang)
+        public static int GetLangInt(this string lang)
         {
             // Throws if lang is not a member name of AppsLanguages; case must match exactly.
             return (int)(AppsLanguages)Enum.Parse(typeof(AppsLanguages), lang);

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using PelvoLor.Helpers;
 using PelvoLor.Models;
-using Sri.Xamarin.Helpers;
 using Sri.Xamarin.Models;
 using System.Collections.Generic;
 using System.IO;

@@ -212,7 +212,7 @@ namespace PelvoLor.Services
             }
         }
 
-        public async Task<bool> SaveGeoLocationAsync(string observationId, Location geoLocation)
+        public async Task<bool> SaveGeoLocationAsync(string observationId, Sri.Xamarin.Models.Location geoLocation)
         {
             var parameters = CreateServiceParameters();
             parameters["obsId"] = observationId;

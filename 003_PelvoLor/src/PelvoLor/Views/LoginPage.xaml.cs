@@ -4,7 +4,7 @@ using PelvoLor.Services;
 using PelvoLor.Services.Dialogs;
 using PelvoLor.Services.Routing;
 using Splat;
-using Quararel.Xamarin.Logging;
+using Sri.Xamarin.Logging;
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;

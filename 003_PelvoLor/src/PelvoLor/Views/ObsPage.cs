@@ -2,7 +2,6 @@ using System;
 using PelvoLor.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Syncfusion.SfPicker.XForms;
 using Sri.Xamarin.Controls;
 using PelvoLor.Helpers;
 using PelvoLor.ViewModels;

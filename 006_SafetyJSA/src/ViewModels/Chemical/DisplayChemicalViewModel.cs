@@ -1,4 +1,3 @@
-using Sri.Xamarin.Helpers;
 using SafetyJSA.Services;
 using SafetyJSA.Utilities;
 using SafetyJSA.Models;

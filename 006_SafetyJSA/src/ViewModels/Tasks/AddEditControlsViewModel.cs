@@ -9,7 +9,7 @@ using Splat;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 
-using Quararel.Xamarin.Services;
+using Sri.Xamarin.Services;
 
 using SafetyJSA.Models;
 using SafetyJSA.Services;

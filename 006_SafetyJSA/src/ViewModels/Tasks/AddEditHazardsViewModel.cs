@@ -10,8 +10,8 @@ using Splat;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 
-using Quararel.Xamarin.Models;
-using Quararel.Xamarin.Services;
+using Sri.Xamarin.Models;
+using Sri.Xamarin.Services;
 
 using SafetyJSA.Models;
 using SafetyJSA.Services;

@@ -8,8 +8,8 @@ using Splat;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 
-using Quararel.Xamarin.Models;
-using Quararel.Xamarin.Models.Enums;
+using Sri.Xamarin.Models;
+using Sri.Xamarin.Models.Enums;
 
 using SafetyJSA.Models;
 using SafetyJSA.Services;

@@ -2,7 +2,6 @@ using System;
 using Splat;
 using Sri.Xamarin.Controls;
 using Sri.Xamarin.Models.Enums;
-using SafetyTraining.Models.Interfaces;
 using SafetyTraining.Views.Edit;
 using Xamarin.Essentials;
 using Xamarin.Forms;

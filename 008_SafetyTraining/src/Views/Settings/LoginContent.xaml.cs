@@ -1,4 +1,3 @@
-using SafetyTraining.ViewModels.Settings;
 using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace SafetyIncidents.Controls
+{
+    /// <summary>
+    /// The web view that shows the accident diagram page on tablets.
+    /// </summary>
+    public class AccidentDiagramWebView : WebView
+    {
+    }
+}

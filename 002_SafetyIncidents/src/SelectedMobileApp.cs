@@ -1,0 +1,13 @@
+using SafetyIncidents.Models;
+
+namespace SafetyIncidents
+{
+    /// <summary>
+    /// Values of Variables.SelectedApp. The unified app is 2 (Apps.SRUnified), the one value for
+    /// which Utilities.ResourceManager translates server texts.
+    /// </summary>
+    public static class SelectedMobileApp
+    {
+        public const int PELNODEXMobileApp = (int)Apps.SRUnified;
+    }
+}

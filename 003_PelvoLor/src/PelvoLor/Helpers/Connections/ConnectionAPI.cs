@@ -1,0 +1,6 @@
+namespace PelvoLor.Helpers.Connections
+{
+    public class ConnectionAPI : IConnection
+    {
+    }
+}

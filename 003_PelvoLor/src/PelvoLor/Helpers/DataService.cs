@@ -1,0 +1,6 @@
+namespace PelvoLor.Helpers
+{
+    public class DataService : IDataService
+    {
+    }
+}

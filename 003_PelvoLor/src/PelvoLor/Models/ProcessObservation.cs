@@ -1,0 +1,9 @@
+namespace PelvoLor.Models
+{
+    /// <summary>
+    /// Payload of the setup API (AppSetupApi); it travels as JSON through ServiceManager.
+    /// </summary>
+    public class ProcessObservation
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace SafetyJSA.Models
+{
+    public enum Languages
+    {
+        en,
+        es
+    }
+}

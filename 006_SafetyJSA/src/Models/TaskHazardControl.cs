@@ -1,0 +1,33 @@
+using Newtonsoft.Json;
+using SQLite;
+
+namespace SafetyJSA.Models
+{
+    /// <summary>
+    /// A control as offered for a task's hazard; TaskHazardControlId is not 0 when it is attached.
+    /// </summary>
+    public class TaskHazardControl
+    {
+        [PrimaryKey, AutoIncrement, JsonIgnore]
+        public int RowId { get; set; }
+
+        public int TopicId { get; set; }
+
+        public int TaskId { get; set; }
+
+        public int HazardId { get; set; }
+
+        public int TaskHazardId { get; set; }
+
+        public int ControlId { get; set; }
+
+        public int TaskHazardControlId { get; set; }
+
+        public string Name { get; set; }
+
+        public string Notes { get; set; }
+
+        [Ignore]
+        public bool IsSelected { get; set; }
+    }
+}

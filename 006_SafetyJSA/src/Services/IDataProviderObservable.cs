@@ -1,0 +1,10 @@
+using System;
+
+namespace SafetyJSA.Services
+{
+    public interface IDataProviderObservable : IObservable<IDataProvider>
+    {
+        IDataProvider CurrentDataProvider { get; }
+        void SetNewProvider(IDataProvider dataProvider);
+    }
+}

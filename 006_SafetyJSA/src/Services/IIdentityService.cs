@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+
+namespace SafetyJSA.Services
+{
+    public interface IIdentityService
+    {
+        Task<bool> VerifyLogin();
+        Task<bool> VerifyAccessToken();
+    }
+}

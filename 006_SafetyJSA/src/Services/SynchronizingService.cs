@@ -1,0 +1,155 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using SafetyJSA.LocalizationResources;
+using SafetyJSA.Models;
+
+namespace SafetyJSA.Services
+{
+    /// <summary>
+    /// Copies one JSA, with its tasks, hazards, controls, PPE, training, chemicals, photos,
+    /// attendees and signatures, between the web service and the local database.
+    /// </summary>
+    public class SynchronizingService
+    {
+        private readonly IDataProvider _Database;
+        private readonly IDataProvider _Service;
+
+        /// <summary>
+        /// Raised for each step of a download or upload with a localized message.
+        /// </summary>
+        public event EventHandler<SynchronizingProgressEventArgs> Progress;
+
+        public SynchronizingService(IDataProvider database, IDataProvider service)
+        {
+            _Database = database;
+            _Service = service;
+        }
+
+        /// <summary>
+        /// Stores the service's copy of the JSA in the database under the same ids.
+        /// </summary>
+        public async Task DownloadJSA(int topicId)
+        {
+            var topic = await _Service.GetTopic(topicId);
+            if (topic == null)
+                return;
+
+            OnProgress($"{AppResources.LogDownloading} {topic.Name}...");
+            // A freshly downloaded JSA counts as unchanged locally.
+            topic.Modified = 0;
+            await _Database.Save(topic, 0);
+
+            var tasks = await _Service.GetTasks(topicId) ?? new List<TopicTask>();
+            foreach (var task in tasks.GroupBy(x => x.TaskId).Select(x => x.First()))
+            {
+                await _Database.Save(topicId, task);
+
+                var hazards = await _Service.GetTaskHazards(topicId, task.TaskId) ?? new List<TaskHazard>();
+                foreach (var hazard in hazards.Where(x => x.TaskHazardId != 0))
+                {
+                    hazard.TaskId = task.TaskId;
+                    await _Database.Save(topicId, hazard);
+
+                    var controls = await _Service.GetTaskHazardControls(topicId, task.TaskId, hazard.HazardId, hazard.TaskHazardId) ?? new List<TaskHazardControl>();
+                    foreach (var control in controls.Where(x => x.TaskHazardControlId != 0))
+                    {
+                        await _Database.Save(topicId, control);
+                    }
+                }
+            }
+
+            foreach (var ppe in (await _Service.GetPPE(topicId) ?? new List<TopicPPE>()).Where(x => x.TopicReqPPEId != 0))
+                await _Database.Save(topicId, ppe);
+
+            foreach (var training in (await _Service.GetTrainings(topicId) ?? new List<TopicTraining>()).Where(x => x.TopicReqTrainingId != 0))
+                await _Database.Save(topicId, training);
+
+            foreach (var chemical in (await _Service.GetChemicals(topicId) ?? new List<TopicChemical>()).Where(x => x.TopicChemicalId != 0))
+                await _Database.Save(topicId, chemical);
+
+            foreach (var photo in await _Service.GetPhotos(topicId) ?? new List<Photo>())
+                await _Database.Save(topicId, photo, await _Service.GetPhotoBytes(photo.File));
+
+            var users = await _Service.GetTopicUsers(topicId) ?? new List<JSAUser>();
+            await _Database.Save(users, topicId);
+            foreach (var user in users.Where(x => !string.IsNullOrWhiteSpace(x.SignatureFile)))
+                await _Database.SaveSignature(topicId, user.UserId, await _Service.GetPhotoBytes(user.SignatureFile));
+
+            OnProgress(AppResources.LogDownloadComplete);
+        }
+
+        /// <summary>
+        /// Sends the local copy of the JSA to the service and returns the id the service keeps it
+        /// under.
+        /// </summary>
+        public async Task<int> UploadJSA(int topicId)
+        {
+            var topic = await _Database.GetTopic(topicId);
+            if (topic == null)
+                return topicId;
+
+            OnProgress($"{AppResources.BusyMessageSyncingJSA} {topic.Name}...");
+            int serviceTopicId = await _Service.Save(topic, 0);
+            if (serviceTopicId == 0)
+                serviceTopicId = topicId;
+
+            foreach (var task in (await _Database.GetTasks(topicId) ?? new List<TopicTask>()).GroupBy(x => x.TaskId).Select(x => x.First()))
+            {
+                int localTaskId = task.TaskId;
+                int serviceTaskId = await _Service.Save(serviceTopicId, task);
+                foreach (var hazard in await _Database.GetTaskHazards(topicId, localTaskId) ?? new List<TaskHazard>())
+                {
+                    int localTaskHazardId = hazard.TaskHazardId;
+                    hazard.TaskId = serviceTaskId;
+                    int serviceTaskHazardId = await _Service.Save(serviceTopicId, hazard);
+                    foreach (var control in await _Database.GetTaskHazardControls(topicId, localTaskId, hazard.HazardId, localTaskHazardId) ?? new List<TaskHazardControl>())
+                    {
+                        control.TaskId = serviceTaskId;
+                        control.TaskHazardId = serviceTaskHazardId;
+                        await _Service.Save(serviceTopicId, control);
+                    }
+                }
+            }
+
+            foreach (var ppe in await _Database.GetPPE(topicId) ?? new List<TopicPPE>())
+                await _Service.Save(serviceTopicId, ppe);
+
+            foreach (var training in await _Database.GetTrainings(topicId) ?? new List<TopicTraining>())
+                await _Service.Save(serviceTopicId, training);
+
+            foreach (var chemical in await _Database.GetChemicals(topicId) ?? new List<TopicChemical>())
+                await _Service.Save(serviceTopicId, chemical);
+
+            foreach (var photo in await _Database.GetPhotos(topicId) ?? new List<Photo>())
+                await _Service.Save(serviceTopicId, photo.TaskId, photo.Description, await _Database.GetPhotoBytes(photo.File));
+
+            var users = await _Database.GetTopicUsers(topicId) ?? new List<JSAUser>();
+            await _Service.Save(users, serviceTopicId);
+            foreach (var user in users.Where(x => !string.IsNullOrWhiteSpace(x.SignatureFile)))
+                await _Service.SaveSignature(serviceTopicId, user.UserId, await _Database.GetPhotoBytes(user.SignatureFile));
+
+            OnProgress(AppResources.TitleSyncComplete);
+            return serviceTopicId;
+        }
+
+        private void OnProgress(string message)
+        {
+            Progress?.Invoke(this, new SynchronizingProgressEventArgs(message));
+        }
+    }
+
+    /// <summary>
+    /// Carries one progress message for the Progress event.
+    /// </summary>
+    public class SynchronizingProgressEventArgs : EventArgs
+    {
+        public String Message { get; }
+
+        public SynchronizingProgressEventArgs(String message)
+        {
+            Message = message;
+        }
+    }
+}

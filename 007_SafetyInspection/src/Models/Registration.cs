@@ -1,0 +1,6 @@
+namespace SafetyInspection.Models
+{
+    public class Registration
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace SafetyInspection.Models
+{
+    public class jobsig
+    {
+        public string siURL { get; set; }
+        public string siURLt { get; set; }
+    }
+}

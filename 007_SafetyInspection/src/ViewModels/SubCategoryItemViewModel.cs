@@ -1,0 +1,6 @@
+namespace SafetyInspection.ViewModels
+{
+    public class SubCategoryItemViewModel
+    {
+    }
+}

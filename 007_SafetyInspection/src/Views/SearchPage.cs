@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace SafetyInspection.Views
+{
+    public class SearchPage : ContentPage
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using Newtonsoft.Json;
+
+namespace SafetyTraining.Models
+{
+    /// <summary>
+    /// Token fields read from the OAuth token response.
+    /// </summary>
+    public class MicrosoftAuthResponse
+    {
+        [JsonProperty("access_token")]
+        public string AccessToken { get; set; }
+
+        [JsonProperty("refresh_token")]
+        public string RefreshToken { get; set; }
+
+        [JsonProperty("id_token")]
+        public string IdToken { get; set; }
+    }
+}
