@@ -83,7 +83,7 @@ namespace Server
         public static Dictionary<string, object> FindUser(Store db, string name)
             => string.IsNullOrWhiteSpace(name) ? null : db.Row("SELECT * FROM users WHERE lower(username) = lower(@p0) OR lower(email) = lower(@p0)", name.Trim());
 
-        static bool IsKnownDevice(Store db, Dictionary<string, object> user, string uuid)
+        public static bool IsKnownDevice(Store db, Dictionary<string, object> user, string uuid)
             => !string.IsNullOrWhiteSpace(uuid) && db.Scalar("SELECT id FROM devices WHERE user_id = @p0 AND uuid = @p1", user["id"], uuid) != null;
 
         /// <summary>
@@ -196,7 +196,7 @@ namespace Server
             return true;
         }
 
-        static string EmailOfToken(string token)
+        public static string EmailOfToken(string token)
         {
             try
             {

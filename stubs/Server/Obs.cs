@@ -132,18 +132,7 @@ CREATE TABLE IF NOT EXISTS obs_photos (id INTEGER PRIMARY KEY, observation_id IN
                     ? Store.Reply(true) : Store.Reply(false, 400));
         }
 
-        /// <summary>The account's Obs settings (every column as text), the defaults when it has none.</summary>
-        static Dictionary<string, string> Settings(Store db, long accountId)
-        {
-            var row = db.Row("SELECT * FROM obs_settings WHERE account_id = @p0", accountId);
-            var settings = new Dictionary<string, string>();
-            foreach (var column in db.Query("SELECT name, dflt_value FROM pragma_table_info('obs_settings')"))
-            {
-                var name = (string)column["name"];
-                settings[name] = row?[name] != null ? Store.Text(row[name]) : Store.Text(column["dflt_value"]).Trim('\'');
-            }
-            return settings;
-        }
+        static Dictionary<string, string> Settings(Store db, long accountId) => db.Settings("obs_settings", accountId);
 
         /// <summary>
         /// One list: head (the "All" row, or ""), then the account's items (and those of every

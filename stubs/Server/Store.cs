@@ -20,7 +20,7 @@ namespace Server
         public const string Schema = @"
 CREATE TABLE IF NOT EXISTS accounts (id INTEGER PRIMARY KEY, name TEXT, parent_id INTEGER DEFAULT 0, master TEXT DEFAULT 'N',
   use_company TEXT DEFAULT 'N', status TEXT DEFAULT 'active', expires TEXT, forms INTEGER DEFAULT 1, email TEXT,
-  obs INTEGER DEFAULT 1, incidents INTEGER DEFAULT 1);
+  obs INTEGER DEFAULT 1, incidents INTEGER DEFAULT 1, training INTEGER DEFAULT 1);
 CREATE TABLE IF NOT EXISTS users (id INTEGER PRIMARY KEY, account_id INTEGER, username TEXT, email TEXT, password TEXT,
   access_code TEXT, first_name TEXT, last_name TEXT, sso INTEGER DEFAULT 0, verified INTEGER DEFAULT 1);
 CREATE TABLE IF NOT EXISTS devices (id INTEGER PRIMARY KEY, user_id INTEGER, uuid TEXT, tablet TEXT, added TEXT);
@@ -195,6 +195,23 @@ CREATE TABLE IF NOT EXISTS customers (id INTEGER PRIMARY KEY, account_id INTEGER
         /// <summary>The account's customers in the group (0: every group), as c/cn.</summary>
         public List<Dictionary<string, object>> Customers(long accountId, long groupId) => Query(
             "SELECT CAST(id AS TEXT) AS c, name AS cn FROM customers WHERE account_id = @p0 AND (@p1 = 0 OR group_id = @p1) ORDER BY name", accountId, groupId);
+
+        /// <summary>
+        /// A module's settings of the account from its settings table (one row an account, keyed
+        /// account_id), every column as text; the columns' defaults when the account has no row.
+        /// </summary>
+        public Dictionary<string, string> Settings(string table, long accountId)
+        {
+            // The table name comes from the module's code, the account id goes as a parameter.
+            var row = Row($"SELECT * FROM {table} WHERE account_id = @p0", accountId);
+            var settings = new Dictionary<string, string>();
+            foreach (var column in Query("SELECT name, dflt_value FROM pragma_table_info(@p0)", table))
+            {
+                var name = (string)column["name"];
+                settings[name] = row?[name] != null ? Text(row[name]) : Text(column["dflt_value"]).Trim('\'');
+            }
+            return settings;
+        }
 
         /// <summary>Keeps an uploaded file in the files folder under a new name (prefix_guid.ext) and gives the name.</summary>
         public async Task<string> Keep(IFormFile file, string prefix, string extension)

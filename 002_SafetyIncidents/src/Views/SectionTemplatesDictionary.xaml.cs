@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Input;
 using Sri.Xamarin.Controls;
@@ -66,8 +68,12 @@ namespace SafetyIncidents.Views
         {
             if (xamlTemplates == null)
             {
-                xamlTemplates = new ResourceDictionary();
-                xamlTemplates.SetAndLoadSource(new Uri("Views/SectionTemplatesDictionary.xaml", UriKind.Relative), "src/Views/SectionTemplatesDictionary.xaml", typeof(SectionTemplatesDictionary).GetTypeInfo().Assembly, null);
+                // Loaded into a dictionary of this assembly, so the XAML's clr-namespace prefixes
+                // without assembly= resolve here.
+                var assembly = typeof(SectionTemplatesDictionary).GetTypeInfo().Assembly;
+                var resource = assembly.GetManifestResourceNames().First(name => name.EndsWith("Views.SectionTemplatesDictionary.xaml"));
+                using (var reader = new StreamReader(assembly.GetManifestResourceStream(resource)))
+                    xamlTemplates = new SectionTemplatesDictionary().LoadFromXaml(reader.ReadToEnd());
             }
             return ((DataTemplate)xamlTemplates[key]).CreateContent();
         }

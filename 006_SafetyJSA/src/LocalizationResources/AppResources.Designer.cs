@@ -475,6 +475,11 @@ namespace SafetyJSA.LocalizationResources {
                 return ResourceManager.GetString("LblControls", resourceCulture);
             }
         }
+                public static string LblCreateAccount {
+            get {
+                return ResourceManager.GetString("LblCreateAccount", resourceCulture);
+            }
+        }
                 public static string LblCreateNewJSA {
             get {
                 return ResourceManager.GetString("LblCreateNewJSA", resourceCulture);
@@ -625,6 +630,11 @@ namespace SafetyJSA.LocalizationResources {
                 return ResourceManager.GetString("LblLoginAssistanceSupport", resourceCulture);
             }
         }
+                public static string LblLogout {
+            get {
+                return ResourceManager.GetString("LblLogout", resourceCulture);
+            }
+        }
                 public static string LblManageUsers {
             get {
                 return ResourceManager.GetString("LblManageUsers", resourceCulture);
@@ -678,6 +688,11 @@ namespace SafetyJSA.LocalizationResources {
                 public static string LblRequiredPPE {
             get {
                 return ResourceManager.GetString("LblRequiredPPE", resourceCulture);
+            }
+        }
+                public static string LblResetPassword {
+            get {
+                return ResourceManager.GetString("LblResetPassword", resourceCulture);
             }
         }
                 public static string LblSearchUsersGroup {

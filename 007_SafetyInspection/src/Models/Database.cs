@@ -41,8 +41,14 @@ namespace SafetyInspection.Models
             });
         }
 
+        /// <summary>
+        /// Runs one statement with its parameters.
+        /// </summary>
+        public Task<int> Execute(string sql, params object[] args) => _database.ExecuteAsync(sql, args);
+
         #region Queries
         public Task<List<jobs>> QueryJobsTable(string sql, params object[] args) => _database.QueryAsync<jobs>(sql, args);
+        public Task<List<job>> QueryJobTable(string sql, params object[] args) => _database.QueryAsync<job>(sql, args);
         public Task<List<jobcat>> QueryJobCatTable(string sql, params object[] args) => _database.QueryAsync<jobcat>(sql, args);
         public Task<List<jobsubcat>> QueryJobSubCatTable(string sql, params object[] args) => _database.QueryAsync<jobsubcat>(sql, args);
         public Task<List<subCatDisplay>> QueryJobSubCatDisplayTable(string sql, params object[] args) => _database.QueryAsync<subCatDisplay>(sql, args);

@@ -5,7 +5,7 @@ using System.Net;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using PdfSharpCore.Drawing;
-using PdfSharpCore.Drawing.Layout;
+using System.Collections.Generic;
 using PdfSharpCore.Pdf;
 using Xamarin.Forms;
 
@@ -26,9 +26,15 @@ namespace Sri.Xamarin.Services
                     using (var graphics = XGraphics.FromPdfPage(page))
                     {
                         var font = new XFont("DejaVu Sans", 9, XFontStyle.Regular);
-                        var formatter = new XTextFormatter(graphics);
-                        formatter.DrawString(TextOf(options.Html), font, XBrushes.Black,
-                            new XRect(36, 36, page.Width - 72, page.Height - 72));
+                        double width = page.Width - 72, lineHeight = font.GetHeight(), y = 36;
+                        // One page only: lines that do not fit are left out.
+                        foreach (var line in Lines(graphics, font, TextOf(options.Html), width))
+                        {
+                            if (y + lineHeight > page.Height - 36)
+                                break;
+                            graphics.DrawString(line, font, XBrushes.Black, new XRect(36, y, width, lineHeight), XStringFormats.TopLeft);
+                            y += lineHeight;
+                        }
                     }
                     document.Save(options.PdfFilePath);
                     return HtmlToPdfResult.Success;
@@ -38,6 +44,31 @@ namespace Sri.Xamarin.Services
                     return HtmlToPdfResult.Failure;
                 }
             });
+        }
+
+        /// <summary>
+        /// The text's lines, each paragraph broken at spaces so that no line is wider than width.
+        /// </summary>
+        static IEnumerable<string> Lines(XGraphics graphics, XFont font, string text, double width)
+        {
+            foreach (var paragraph in text.Split('\n'))
+            {
+                var line = string.Empty;
+                foreach (var word in paragraph.Split(' '))
+                {
+                    var candidate = line.Length == 0 ? word : line + " " + word;
+                    if (line.Length > 0 && graphics.MeasureString(candidate, font).Width > width)
+                    {
+                        yield return line;
+                        line = word;
+                    }
+                    else
+                    {
+                        line = candidate;
+                    }
+                }
+                yield return line;
+            }
         }
 
         static string TextOf(string html)

@@ -1,7 +1,6 @@
 using System;
 using System.Resources;
 using Sri.Xamarin.Common;
-using VeldaBex.ShareLIB;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -45,6 +45,15 @@ namespace SafetyReports.Resources {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Account.
+        /// </summary>
+        public static string Account {
+            get {
+                return ResourceManager.GetString("Account", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Account deletion error msg.
         /// </summary>
         public static string AccountDeletionErrorMsg {
@@ -108,6 +117,15 @@ namespace SafetyReports.Resources {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Add instance.
+        /// </summary>
+        public static string AddInstance {
+            get {
+                return ResourceManager.GetString("AddInstance", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Add job perpetual error msg.
         /// </summary>
         public static string AddJobPerpetualErrorMsg {
@@ -158,6 +176,15 @@ namespace SafetyReports.Resources {
         public static string AppName {
             get {
                 return ResourceManager.GetString("AppName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Auto crop photos.
+        /// </summary>
+        public static string AutoCropPhotos {
+            get {
+                return ResourceManager.GetString("AutoCropPhotos", resourceCulture);
             }
         }
 
@@ -558,6 +585,15 @@ namespace SafetyReports.Resources {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Call sales.
+        /// </summary>
+        public static string CallSales {
+            get {
+                return ResourceManager.GetString("CallSales", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Cancel inspection msg.
         /// </summary>
         public static string CancelInspectionMsg {
@@ -608,6 +644,15 @@ namespace SafetyReports.Resources {
         public static string ClearInspectionWarningMsg {
             get {
                 return ResourceManager.GetString("ClearInspectionWarningMsg", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Clear unsynced inspections.
+        /// </summary>
+        public static string ClearUnsyncedInspections {
+            get {
+                return ResourceManager.GetString("ClearUnsyncedInspections", resourceCulture);
             }
         }
 
@@ -972,6 +1017,15 @@ namespace SafetyReports.Resources {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Download existing inspections.
+        /// </summary>
+        public static string DownloadExistingInspections {
+            get {
+                return ResourceManager.GetString("DownloadExistingInspections", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Download existing inspections msg.
         /// </summary>
         public static string DownloadExistingInspectionsMsg {
@@ -1022,6 +1076,15 @@ namespace SafetyReports.Resources {
         public static string EmailReportErrorMsg {
             get {
                 return ResourceManager.GetString("EmailReportErrorMsg", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Email sales.
+        /// </summary>
+        public static string EmailSales {
+            get {
+                return ResourceManager.GetString("EmailSales", resourceCulture);
             }
         }
 
@@ -1143,11 +1206,56 @@ namespace SafetyReports.Resources {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to High priority.
+        /// </summary>
+        public static string HighPriority {
+            get {
+                return ResourceManager.GetString("HighPriority", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Hlnk reset password.
         /// </summary>
         public static string HlnkResetPassword {
             get {
                 return ResourceManager.GetString("HlnkResetPassword", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Immediately corrected.
+        /// </summary>
+        public static string ImmediatelyCorrected {
+            get {
+                return ResourceManager.GetString("ImmediatelyCorrected", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Important.
+        /// </summary>
+        public static string Important {
+            get {
+                return ResourceManager.GetString("Important", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Include cover letter.
+        /// </summary>
+        public static string IncludeCoverLetter {
+            get {
+                return ResourceManager.GetString("IncludeCoverLetter", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Include recommendations.
+        /// </summary>
+        public static string IncludeRecommendations {
+            get {
+                return ResourceManager.GetString("IncludeRecommendations", resourceCulture);
             }
         }
 
@@ -1265,6 +1373,15 @@ namespace SafetyReports.Resources {
         public static string InspectionUpdatedSuccessMsg {
             get {
                 return ResourceManager.GetString("InspectionUpdatedSuccessMsg", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Inspections.
+        /// </summary>
+        public static string Inspections {
+            get {
+                return ResourceManager.GetString("Inspections", resourceCulture);
             }
         }
 
@@ -1409,6 +1526,15 @@ namespace SafetyReports.Resources {
         public static string JobsForRepeatErrorMsg {
             get {
                 return ResourceManager.GetString("JobsForRepeatErrorMsg", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Language.
+        /// </summary>
+        public static string Language {
+            get {
+                return ResourceManager.GetString("Language", resourceCulture);
             }
         }
 
@@ -2511,6 +2637,15 @@ namespace SafetyReports.Resources {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Login.
+        /// </summary>
+        public static string Login {
+            get {
+                return ResourceManager.GetString("Login", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Login failed alert msg.
         /// </summary>
         public static string LoginFailedAlertMsg {
@@ -2543,6 +2678,15 @@ namespace SafetyReports.Resources {
         public static string LoginSuccessAlertTitle {
             get {
                 return ResourceManager.GetString("LoginSuccessAlertTitle", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Logout.
+        /// </summary>
+        public static string Logout {
+            get {
+                return ResourceManager.GetString("Logout", resourceCulture);
             }
         }
 
@@ -2754,11 +2898,29 @@ namespace SafetyReports.Resources {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Osha standard.
+        /// </summary>
+        public static string OshaStandard {
+            get {
+                return ResourceManager.GetString("OshaStandard", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Pass fail assign photo msg.
         /// </summary>
         public static string PassFailAssignPhotoMsg {
             get {
                 return ResourceManager.GetString("PassFailAssignPhotoMsg", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Password.
+        /// </summary>
+        public static string Password {
+            get {
+                return ResourceManager.GetString("Password", resourceCulture);
             }
         }
 
@@ -2898,6 +3060,15 @@ namespace SafetyReports.Resources {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Privacy policy.
+        /// </summary>
+        public static string PrivacyPolicy {
+            get {
+                return ResourceManager.GetString("PrivacyPolicy", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Process SSO alert title.
         /// </summary>
         public static string ProcessSSOAlertTitle {
@@ -2957,6 +3128,15 @@ namespace SafetyReports.Resources {
         public static string RbtIncremental {
             get {
                 return ResourceManager.GetString("RbtIncremental", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Recommendation.
+        /// </summary>
+        public static string Recommendation {
+            get {
+                return ResourceManager.GetString("Recommendation", resourceCulture);
             }
         }
 
@@ -3060,6 +3240,15 @@ namespace SafetyReports.Resources {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Report settings.
+        /// </summary>
+        public static string ReportSettings {
+            get {
+                return ResourceManager.GetString("ReportSettings", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Report type validate msg.
         /// </summary>
         public static string ReportTypeValidateMsg {
@@ -3132,6 +3321,15 @@ namespace SafetyReports.Resources {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Save weather.
+        /// </summary>
+        public static string SaveWeather {
+            get {
+                return ResourceManager.GetString("SaveWeather", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Search text validate msg.
         /// </summary>
         public static string SearchTextValidateMsg {
@@ -3164,6 +3362,15 @@ namespace SafetyReports.Resources {
         public static string SignatureViewOffineValidateMsg {
             get {
                 return ResourceManager.GetString("SignatureViewOffineValidateMsg", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Single sign on.
+        /// </summary>
+        public static string SingleSignOn {
+            get {
+                return ResourceManager.GetString("SingleSignOn", resourceCulture);
             }
         }
 
@@ -3218,6 +3425,15 @@ namespace SafetyReports.Resources {
         public static string SubCatPhotosErrorMsg {
             get {
                 return ResourceManager.GetString("SubCatPhotosErrorMsg", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Sync.
+        /// </summary>
+        public static string Sync {
+            get {
+                return ResourceManager.GetString("Sync", resourceCulture);
             }
         }
 
@@ -3299,6 +3515,15 @@ namespace SafetyReports.Resources {
         public static string SynclogSuccessAlertTitle {
             get {
                 return ResourceManager.GetString("SynclogSuccessAlertTitle", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Terms of use.
+        /// </summary>
+        public static string TermsOfUse {
+            get {
+                return ResourceManager.GetString("TermsOfUse", resourceCulture);
             }
         }
 

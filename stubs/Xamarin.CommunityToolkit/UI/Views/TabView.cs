@@ -81,6 +81,9 @@ namespace Xamarin.CommunityToolkit.UI.Views
                 item.PropertyChanged += OnItemPropertyChanged;
 
                 var button = new Button { Text = item.Text, ImageSource = item.Icon, IsVisible = item.IsVisible, BackgroundColor = Color.Transparent };
+                // A tab shown by its icon alone is named after the icon's file, e.g. "workers.png".
+                if (string.IsNullOrEmpty(item.Text) && item.Icon is FileImageSource icon)
+                    button.AutomationId = icon.File;
                 if (item.TabWidth > 0)
                     button.WidthRequest = item.TabWidth;
                 else
