@@ -14,7 +14,7 @@ namespace Server
 {
     public class Store
     {
-        /// <summary>Tables every module shares: accounts (forms, obs, incidents: the modules the account
+        /// <summary>Tables every module shares: accounts (forms, obs, incidents, training: the modules the account
         /// may use), users and their devices and sessions, mails sent, the menus (one set per module),
         /// safety documents (per product) and the customer lists.</summary>
         public const string Schema = @"

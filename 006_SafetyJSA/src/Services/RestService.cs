@@ -179,7 +179,7 @@ namespace SafetyJSA.Services
             Call<int>("SavePhoto", Parameters("topicId", topicId, "taskId", taskId, "description", description, "photo", Convert.ToBase64String(photo ?? new byte[0])));
         public Task<bool> Save(int topicId, Photo photo, byte[] bytes) =>
             Call<bool>("UpdatePhoto", Parameters("topicId", topicId, "photo", Json(photo), "bytes", Convert.ToBase64String(bytes ?? new byte[0])));
-        public Task<bool> Delete(int topicId, Photo photo) => Call<bool>("DeletePhoto", Parameters("topicId", topicId, "photo", Json(photo)));
+        public Task<bool> Delete(int topicId, Photo photo) => Call<bool>("DeleteTopicPhoto", Parameters("topicId", topicId, "photo", Json(photo)));
 
         public Task<List<JSAUser>> GetTopicUsers(int topicId) => Call<List<JSAUser>>("GetTopicUsers", Parameters("topicId", topicId));
         public Task<bool> Save(List<JSAUser> users, int topicId) => Call<bool>("SaveTopicUsers", Parameters("topicId", topicId, "users", Json(users)));

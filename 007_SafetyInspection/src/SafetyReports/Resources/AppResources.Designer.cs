@@ -54,6 +54,15 @@ namespace SafetyReports.Resources {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Account created msg.
+        /// </summary>
+        public static string AccountCreatedMsg {
+            get {
+                return ResourceManager.GetString("AccountCreatedMsg", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Account deletion error msg.
         /// </summary>
         public static string AccountDeletionErrorMsg {
@@ -3816,11 +3825,29 @@ namespace SafetyReports.Resources {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to What next msg.
+        /// </summary>
+        public static string WhatNextMsg {
+            get {
+                return ResourceManager.GetString("WhatNextMsg", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Yes no assign photo msg.
         /// </summary>
         public static string YesNoAssignPhotoMsg {
             get {
                 return ResourceManager.GetString("YesNoAssignPhotoMsg", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Resx.
+        /// </summary>
+        public static string resx {
+            get {
+                return ResourceManager.GetString("resx", resourceCulture);
             }
         }
     }
