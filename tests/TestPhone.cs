@@ -22,6 +22,8 @@ namespace BrilaRio.Tests
             if (withServer)
                 Server = global::Server.Program.Start(Path.Combine(root, "server"));
             Screen = Phone.Start(appTypeName);
+            if (Phone.Crash != null)
+                throw new Exception("the app crashed at its start", Phone.Crash);
         }
 
         /// <summary>Runs host commands in turn and returns the last screen.</summary>

@@ -409,6 +409,8 @@ namespace PhoneHost
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
             Ui.Stop();
+            // The app's process ends here: the routes it registered in Forms' statics go with it.
+            typeof(Routing).GetMethod("Clear", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
         }
     }
 }

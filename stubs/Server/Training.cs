@@ -217,6 +217,36 @@ CREATE TABLE IF NOT EXISTS training_attendance (id INTEGER PRIMARY KEY, event_id
                 "LEFT JOIN training_event_groups eg ON eg.group_id = g.id AND eg.event_id = @p1 WHERE g.account_id = @p0 ORDER BY g.auto_join DESC, g.id",
                 Account(f), Store.Id(f("trainingEventId")))));
 
+            // ---- sources, categories, talks ----
+
+            // The sources every account has and the account's own.
+            Post("GetIndustries", (r, f) => Store.Reply(db.Query(
+                "SELECT id AS IndustryId, name AS Name FROM training_industries WHERE account_id IN (0, @p0) ORDER BY ord, name", Account(f))));
+
+            Post("GetCategories", (r, f) => Store.Reply(db.Query(
+                "SELECT c.id AS c, c.name AS n FROM training_categories c JOIN training_industries i ON i.id = c.industry_id " +
+                "WHERE c.industry_id = @p1 AND i.account_id IN (0, @p0) ORDER BY c.name", Account(f), Store.Id(f("industryId")))));
+
+            // The talks of the category (categoryId 0: of the source; both 0: of every source) whose
+            // title or text holds every search term; the Spanish file when there is one.
+            Post("GetToolBoxTalks", (r, f) =>
+            {
+                var talks = db.Query("SELECT t.* FROM toolbox_talks t JOIN training_categories c ON c.id = t.category_id JOIN training_industries i ON i.id = c.industry_id " +
+                                     "WHERE i.account_id IN (0, @p0) AND (@p1 = 0 OR i.id = @p1) AND (@p2 = 0 OR c.id = @p2) ORDER BY t.title",
+                                     Account(f), Store.Id(f("industryId")), Store.Id(f("categoryId")));
+                var terms = f("searchTerms").Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                string Docs(string name) => "https://" + r.Host + "/TrainingDocs/" + name;
+                return Store.Reply(talks.Where(t => terms.All(term => (Store.Text(t["title"]) + " " + t["body"] + " " + t["title_es"]).Contains(term, StringComparison.OrdinalIgnoreCase)))
+                    .Select(t => new Dictionary<string, object>
+                    {
+                        ["ToolBoxTalkId"] = t["id"],
+                        ["Title"] = Store.Text(t["title"]),
+                        ["FileName"] = Docs("talk-" + t["id"] + ".pdf"),
+                        ["FileNameSpanish"] = Store.Text(t["title_es"]) != "" ? Docs("talk-" + t["id"] + "-es.pdf") : "",
+                        ["SecondLanguage"] = Store.Text(t["title_es"]) != "" ? "ES" : ""
+                    }).ToList());
+            });
+
             // ---- meetings ----
 
             // The account's meetings, newest first; onlyScheduledAndInProgress "1": status O and S only.

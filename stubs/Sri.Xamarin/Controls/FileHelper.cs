@@ -1,6 +1,5 @@
-// Stand-in for the maker's shared Xamarin library (Sri.Xamarin): the phone's documents folder, here
-// the user's documents folder on this machine.
-using System;
+// Stand-in for the maker's shared Xamarin library (Sri.Xamarin): the phone's documents folder, which is
+// the app's own files folder (FileSystem.AppDataDirectory).
 using Xamarin.Forms;
 
 [assembly: Dependency(typeof(Sri.Xamarin.Controls.FileHelper))]
@@ -9,6 +8,6 @@ namespace Sri.Xamarin.Controls
 {
     public class FileHelper : IFileHelper
     {
-        public string DocumentFilePath => Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+        public string DocumentFilePath => global::Xamarin.Essentials.FileSystem.AppDataDirectory;
     }
 }
