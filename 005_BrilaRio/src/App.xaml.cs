@@ -5,7 +5,7 @@ using Xamarin.Forms.Xaml;
 using BrilaRio.Services;
 using Xamarin.Essentials;
 using Splat;
-using Quararel.Xamarin.Logging;
+using Sri.Xamarin.Logging;
 using SafetyInspection.Models;
 using BrilaRio.Helpers;
 using System.Globalization;
@@ -66,7 +66,7 @@ namespace BrilaRio {
 			// Services are registered before the shell is built, so pages created by AppShell can
 			// resolve them.
 			InitializeDi();
-			Quararel.Xamarin.Platform.Init();
+			Sri.Xamarin.Platform.Init();
 			InitializeComponent();
 			DependencyService.Register<MockDataStore>();
 			// Merged styles must be in place before MainPage is built, or its pages would not pick

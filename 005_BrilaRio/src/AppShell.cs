@@ -1,8 +1,6 @@
 using Splat;
 using BrilaRio.Services;
 using BrilaRio.Services.EHS;
-using BrilaRio.Services.Response.Menu;
-using BrilaRio.Services.SQLite;
 using BrilaRio.Views;
 using System;
 using System.Threading.Tasks;
@@ -27,7 +25,7 @@ namespace BrilaRio
         /// </summary>
         private void GetDefaultMenu()
         {
-            ShellContent n1 = new ShellContent();
+            Page n1 = null;
             // Clearing first makes the tabs replace every item, including the loading item
             // declared in XAML.
             MainShell.Items.Clear();
@@ -68,16 +66,15 @@ namespace BrilaRio
                     Style = GenFunctions.GetStyleFromLocalResource(Resources, style),
                     IsEnabled = isEnabled
                 };
-                // Only the page's Content is reused inside a new ShellContent, so the page objects
-                // created above serve just as content builders.
-                n.Items.Add(new ShellContent { Content = n1.Content });
+                // The page itself is the section's content, so its Appearing handlers run.
+                n.Items.Add(new ShellContent { Content = n1 });
                 MainShell.Items.Add(n);
             }
         }
         public AppShell(System.Windows.Input.ICommand exitCommand, IAppNavigation appNavigation, bool isLanguageChange = false)
         {
             InitializeComponent();
-            _appNavigation = appNavigation;
+            _appNavigation = appNavigation ?? Locator.Current.GetService<IAppNavigation>();
             // Menu building needs _appNavigation, so it must be assigned before this call.
             GetDefaultMenu();
             _ExitCommand = exitCommand;

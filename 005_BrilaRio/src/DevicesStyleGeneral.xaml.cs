@@ -7,6 +7,12 @@ namespace BrilaRio
 	public partial class DevicesStyleGeneral : ResourceDictionary
     {
         /// <summary>
+        /// Built once on first class access, so every user shares one dictionary and its merged
+        /// styles.
+        /// </summary>
+        public static DevicesStyleGeneral SharedInstance { get; } = new DevicesStyleGeneral();
+
+        /// <summary>
         /// Parameterless so XAML merging and markup loading can construct it.
         /// </summary>
         public DevicesStyleGeneral()

@@ -186,7 +186,7 @@ namespace SafetyJSA
 
         private void SetupLoginShellItem()
         {
-            var loginItem = new FlyoutItem();
+            var loginItem = new FlyoutItem { Title = AppResources.BtnLogin, Route = "login" };
             loginItem.Items.Add(
                 new ShellContent(){
                     Route = "login",
@@ -194,8 +194,8 @@ namespace SafetyJSA
                 }
             );
 
-            // The login item has no route of its own, so this compares the routes of shell items.
-            // It is appended after all other items when no match is found.
+            // This compares the routes of shell items. The login item is appended after all other
+            // items when no match is found.
             var isExists = false;
             var itemIdx = MainShell.Items.Count();
             foreach (var item in MainShell.Items)
@@ -220,6 +220,7 @@ namespace SafetyJSA
         public async Task ReLoadMenuFromDB()
         {
             List<MenuItem> menuitems = await _MenuItemDatabase.GetAllMenuItems();
+            _IsOnline = _Variables.OnlineStatus == "online";
 
             // An empty cache leaves the current shell items untouched, so the default menu stays
             // in place rather than being cleared.

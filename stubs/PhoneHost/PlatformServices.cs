@@ -67,7 +67,7 @@ namespace PhoneHost
             return await response.Content.ReadAsStreamAsync(cancellationToken);
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("No isolated storage on this host.");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new IsolatedStorage();
 
         public void OpenUriAction(Uri uri) => Xamarin.Essentials.HostScreen.Show("phone opens " + uri);
 

@@ -51,7 +51,7 @@ using SIncidentsAppShell = SafetyIncidents.AppShell;
 using SIncidentsDevicesStyleGeneral = SafetyIncidents.DevicesStyleGeneral;
 using SIncidentsIdentityService = SafetyIncidents.Services.IIdentityService;
 using SIncidentsIdentityServiceImplementation = SafetyIncidents.Services.IdentityService;
-using SIncidentsIMenuItemDatabase = SafetyIncidents.Services.IMenuItemDatabase;
+using SIncidentsIMenuItemDatabase = SafetyIncidents.Models.Database;
 using SIncidentsISectionFactory = SafetyIncidents.ViewModels.Sections.ISectionFactory;
 using SIncidentsRestService = SafetyIncidents.Services.IRestService;
 using SIncidentsRestServiceImplementation = SafetyIncidents.Services.RestService;
@@ -121,23 +121,32 @@ namespace BrilaRio.Services
     {
         private readonly ICommand _ExitCommand;
         private readonly ICommand _UnauthorizedCommand;
+        private Action _LogoutCurrentModule;
 
         public AppNavigation()
         {
             // The exit command is created once and shared by every module shell this instance
             // starts.
             _ExitCommand = new Command(PerformAppExit);
+            // A 401 from the running module's server ends its session and shows its login page.
+            _UnauthorizedCommand = new Command<string>(async message =>
+            {
+                _LogoutCurrentModule?.Invoke();
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Unauthorized", message, "OK");
+                await Xamarin.Forms.Shell.Current.GoToAsync("///login");
+            });
         }
 
         public async Task StartSRForms()
         {
+            _LogoutCurrentModule = () => Locator.Current.GetService<FormsVariables>().Logout();
             // Splat resolves the most recent registration for a type. Registering again each time
             // a module starts therefore replaces the services of any module started earlier. Every
             // factory runs only on first resolution, not here.
             Locator.CurrentMutable.RegisterLazySingleton<FormsVariables>(
                 () => new FormsVariablesImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<FormsRestService>(
-                () => new FormsRestServiceImplementation(variables: null, unauthorized: _UnauthorizedCommand));
+                () => new FormsRestServiceImplementation(variables: null, unauthorizedCommand: _UnauthorizedCommand));
             Locator.CurrentMutable.RegisterLazySingleton<FormsRoutingService>(
                 () => new FormsRoutingServiceImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<FormsIdentityService>(
@@ -184,12 +193,13 @@ namespace BrilaRio.Services
 
         public async Task StartSRObs()
         {
+            _LogoutCurrentModule = () => Locator.Current.GetService<ObsVariables>().Logout();
             Locator.CurrentMutable.RegisterLazySingleton<ObsVariables>(
                 () => new ObsVariablesImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<ObsFileManager>(
                 () => new ObsFileManagerImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<ObsRestService>(
-                () => new ObsRestServiceImplementation(variables: null, unauthorized: _UnauthorizedCommand));
+                () => new ObsRestServiceImplementation(variables: null, unauthorizedCommand: _UnauthorizedCommand));
             Locator.CurrentMutable.RegisterLazySingleton<ObsRoutingService>(
                 () => new PelvoLor.Services.Routing.ShellRoutingService());
             Locator.CurrentMutable.RegisterLazySingleton<IObsIdentityService>(
@@ -213,6 +223,7 @@ namespace BrilaRio.Services
 
         public async Task StartSRScan()
         {
+            _LogoutCurrentModule = () => Locator.Current.GetService<ScanVariables>().Logout();
             Locator.CurrentMutable.RegisterLazySingleton<ScanVariables>(
                 () => new ScanVariablesImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<ScanRestService>(
@@ -242,10 +253,11 @@ namespace BrilaRio.Services
 
         public async Task StartSRIncidents()
         {
+            _LogoutCurrentModule = () => Locator.Current.GetService<SIncidentsVariables>().Logout();
             Locator.CurrentMutable.RegisterLazySingleton<SIncidentsVariables>(
                 () => new SIncidentsVariablesImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<SIncidentsRestService>(
-                () => new SIncidentsRestServiceImplementation(variables: null, unauthorized: _UnauthorizedCommand));
+                () => new SIncidentsRestServiceImplementation(variables: null, unauthorizedCommand: _UnauthorizedCommand));
             Locator.CurrentMutable.RegisterLazySingleton<SIncidentsRoutingService>(
                 () => new SIncidentsRoutingServiceImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<SIncidentsIdentityService>(
@@ -290,6 +302,7 @@ namespace BrilaRio.Services
 
         public async Task StartSRInspections()
         {
+            _LogoutCurrentModule = () => Locator.Current.GetService<SInspectionVariables>().Logout();
             Locator.CurrentMutable.RegisterLazySingleton<SInspectionVariables>(
                 () => new SInspectionVariablesImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<SInspectionRestService>(
@@ -317,6 +330,7 @@ namespace BrilaRio.Services
 
         public async Task StartSRTraining()
         {
+            _LogoutCurrentModule = () => Locator.Current.GetService<STrainingVariables>().Logout();
             Locator.CurrentMutable.RegisterLazySingleton<STrainingVariables>(
                 () => new STrainingVariablesImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<STrainingRestService>(
@@ -328,7 +342,7 @@ namespace BrilaRio.Services
             Locator.CurrentMutable.RegisterLazySingleton<Sri.Xamarin.Services.IDialogService>(
                 () => new Sri.Xamarin.Services.DialogService());
             Locator.CurrentMutable.RegisterLazySingleton<SafetyTraining.Services.IFileManager>(
-                () => new BrilaRio.Services.Training.FileManager());
+                () => new SafetyTraining.Services.FileManager());
             Locator.CurrentMutable.RegisterLazySingleton<Sri.Xamarin.Models.IAdvertisementProvider>(() =>
             {
                 var restService = Locator.Current.GetService<SafetyTraining.Services.IRestService>();
@@ -367,6 +381,7 @@ namespace BrilaRio.Services
 
         public async Task StartSRJSA()
         {
+            _LogoutCurrentModule = () => Locator.Current.GetService<JSAIVariables>().Logout();
             Locator.CurrentMutable.RegisterLazySingleton<JSAIVariables>(
                 () => new JSAVariablesImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<JSAIRestService>(

@@ -71,7 +71,7 @@ namespace SafetyJSA.Services
 
         public Task<byte[]> GetBytes(string url) => GetByteArrayAsync(url);
 
-        public string GetPhotoUrl(string file) => _Host + "photos/" + file;
+        public string GetPhotoUrl(string file) => _Host + "Uploads/" + file;
 
         public Task<List<MenuItem>> GetMenuAsync() => Call<List<MenuItem>>("GetMenu", Parameters());
 

@@ -369,6 +369,7 @@ namespace SafetyJSA.ViewModels
             }
 
             SetVariablesAfterLogin(user);
+            WorkOnline = true;
 
             // Uses the values just loaded by SetVariablesAfterLogin, so it must stay after that
             // call.
@@ -508,6 +509,7 @@ namespace SafetyJSA.ViewModels
         {
             SetVariablesAfterLogout();
             _SentryLogger.RemoveUserInfo();
+            App.SetupDataProvider();
 
             LoggedInAsName = string.Empty;
             IsLogoutShown = false;

@@ -10,7 +10,7 @@ namespace SafetyTraining.Models
     [Table("trainingEventUsers")]
     public class EventUser
     {
-        [PrimaryKey]
+        [PrimaryKey, AutoIncrement]
         public int Id { get; set; }
 
         [Column("te")]

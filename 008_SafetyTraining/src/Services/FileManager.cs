@@ -200,9 +200,9 @@ namespace SafetyTraining.Services
             }
             else
             {
-                // Android path is built by hand from the package name and ends in a slash, unlike
-                // the iOS branch.
-                documentsFolder = "/data/data/" + AppInfo.PackageName + "/training/";
+                // Android: the app's private data folder; the path ends in a slash, unlike the iOS
+                // branch.
+                documentsFolder = Path.Combine(FileSystem.AppDataDirectory, "training") + "/";
                 if (!Directory.Exists(documentsFolder))
                 {
                     Directory.CreateDirectory(documentsFolder);

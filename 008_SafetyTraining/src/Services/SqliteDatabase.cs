@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using SafetyTraining.Models;
@@ -127,7 +128,8 @@ namespace SafetyTraining.Services
         {
             // Stored file names are turned into full paths on every load, so callers always get
             // absolute paths. The includeUnsent flag has no effect here.
-            var loadedMeetings = await _Connection.Table<TrainingEvent>().OrderByDescending(x => x.MeetingDate).ToListAsync();
+            var loadedMeetings = (await _Connection.Table<TrainingEvent>().ToListAsync())
+                .OrderByDescending(x => DateTime.TryParseExact(x.MeetingDate, "MM-dd-yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date) ? date : DateTime.MinValue).ToList();
             loadedMeetings.ForEach(x =>
             {
                 x.FileName = _FileManager.ConvertToFullPath(x.FileName);
@@ -182,10 +184,7 @@ namespace SafetyTraining.Services
             foreach (var user in attendance)
             {
                 user.TrainingEventId = trainingEventId;
-                // The row id is the sum of the event id and the user id, so event 10 with user 3
-                // and event 3 with user 10 both get id 13 and replace each other.
-                user.Id = user.TrainingEventId + user.TrainingUserId;
-                await _Connection.InsertOrReplaceAsync(user);
+                await _Connection.InsertAsync(user);
             }
             return true;
         }

@@ -243,12 +243,7 @@ namespace SafetyTraining.ViewModels
                 SelectedUser.FirstName = SelectedUserFirstName;
                 SelectedUser.LastName = SelectedUserLastName;
 
-                // Group membership is written only for new users; when an existing user is edited
-                // the checkbox changes are not copied into SelectedUser.
-                if (SelectedUser.TrainingUserId == "0")
-                {
-                    SelectedUser.UserGroups = CreateSelectedUserGroupsList();
-                }
+                SelectedUser.UserGroups = CreateSelectedUserGroupsList();
 
                 if (!await TryToSaveUserInRestService())
                 {

@@ -1,5 +1,5 @@
 // Stand-in for the maker's shared Xamarin library (Sri.Xamarin): a list of checkboxes with a header; a tap
-// on an item's row toggles its IsChecked and adds it to or removes it from SelectedItems.
+// on an item's row toggles its IsChecked and adds it to or removes it from SelectedItems (when bound).
 using System.Collections;
 using System.Collections.Specialized;
 using Xamarin.Forms;
@@ -64,6 +64,9 @@ namespace Sri.Xamarin.Controls
             BuildRows();
         }
 
+        // An item's own IsChecked also shows it checked (lists bound without SelectedItems).
+        private static bool IsChecked(object item) => item.GetType().GetProperty("IsChecked")?.GetValue(item) is true;
+
         private void OnItemsChanged(object sender, NotifyCollectionChangedEventArgs e) => BuildRows();
 
         private void BuildRows()
@@ -75,9 +78,9 @@ namespace Sri.Xamarin.Controls
             {
                 var current = item;
                 ChoiceRow row = null;
-                row = new ChoiceRow(ItemLabel.Of(item), SelectedItems?.Contains(item) == true, () =>
+                row = new ChoiceRow(ItemLabel.Of(item), SelectedItems?.Contains(item) == true || IsChecked(item), () =>
                 {
-                    var isChecked = SelectedItems?.Contains(current) != true;
+                    var isChecked = !row.IsChosen;
                     current.GetType().GetProperty("IsChecked")?.SetValue(current, isChecked);
                     if (isChecked)
                         SelectedItems?.Add(current);
@@ -85,6 +88,9 @@ namespace Sri.Xamarin.Controls
                         SelectedItems?.Remove(current);
                     row.IsChosen = isChecked;
                 });
+                // An IsChecked set in code shows too.
+                if (item is System.ComponentModel.INotifyPropertyChanged notifying)
+                    notifying.PropertyChanged += (s, e) => { if (e.PropertyName == "IsChecked") row.IsChosen = IsChecked(current); };
                 _Rows.Children.Add(row);
             }
         }

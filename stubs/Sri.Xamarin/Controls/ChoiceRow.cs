@@ -8,6 +8,7 @@ namespace Sri.Xamarin.Controls
     internal class ChoiceRow : Label
     {
         private readonly string _Text;
+        private bool _IsChosen;
 
         public ChoiceRow(string text, bool isChosen, Action onTapped)
         {
@@ -18,7 +19,12 @@ namespace Sri.Xamarin.Controls
 
         public bool IsChosen
         {
-            set => Text = (value ? "(x) " : "( ) ") + _Text;
+            get => _IsChosen;
+            set
+            {
+                _IsChosen = value;
+                Text = (value ? "(x) " : "( ) ") + _Text;
+            }
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the maker's shared Xamarin library (Sri.Xamarin): a text input with a header; an Entry,
-// or an Editor when IsMultiline.
+// or an Editor when IsMultiline. Text binds two-way by default, as an Entry's does.
 using Xamarin.Forms;
 
 namespace Sri.Xamarin.Controls
@@ -7,7 +7,7 @@ namespace Sri.Xamarin.Controls
     public class TextBox : PrimaryControlBase
     {
         public static readonly BindableProperty TextProperty = BindableProperty.Create(
-            nameof(Text), typeof(string), typeof(TextBox), null);
+            nameof(Text), typeof(string), typeof(TextBox), null, BindingMode.TwoWay);
 
         public static readonly BindableProperty MaxLengthProperty = BindableProperty.Create(
             nameof(MaxLength), typeof(int), typeof(TextBox), int.MaxValue);

@@ -310,6 +310,9 @@ namespace SafetyIncidents.ViewModels.Sections
             if (propertyName == nameof(SelectedLocationGroup))
                 await LoadLocations();
 
+            if (propertyName == nameof(SelectedCustomerGroup))
+                await LoadCustomers();
+
             // The incident type drives which fields are shown, so the visibility flags are
             // recomputed on every type change. The location and customer flags come out the same
             // each time because they depend only on account settings.

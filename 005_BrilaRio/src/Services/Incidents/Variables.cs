@@ -3,7 +3,6 @@ using SafetyIncidents.Models;
 using System;
 using SafetyIncidents.Services;
 using Xamarin.Essentials;
-using Xamarin.CommunityToolkit.Extensions;
 using System.IO;
 using System.Threading.Tasks;
 
@@ -69,13 +68,13 @@ namespace BrilaRio.Services.Incidents
 
         /// <summary>
         /// Returns true when no language has been stored yet, or when the stored value equals
-        /// AppsLanguages.English.ToString().
+        /// AppsLanguages.en.ToString().
         /// </summary>
         public bool IsEnglish()
         {
             if (Preferences.Get(Constants.languageKeyName, null) == null
                 || DeviceInfo.Platform != DevicePlatform.Unknown && Preferences.Get(Constants.languageKeyName, null) != null
-                && Preferences.Get(Constants.languageKeyName, null) == SafetyIncidents.Models.AppsLanguages.English.ToString())
+                && Preferences.Get(Constants.languageKeyName, null) == SafetyIncidents.Models.AppsLanguages.en.ToString())
             {
                 return true;
             }

@@ -128,10 +128,10 @@ namespace BrilaRio.Services.Inspections
                                 "Cancel"))
                             {
                                 JobStat = "offline";
-                                // These casts assume the main page is an AppShell whose current
-                                // page is a BottomTabsPage. If either cast fails, the catch below
-                                // turns it into a true result.
-                                AppShell appShell = ((BrilaRio.AppShell)Xamarin.Forms.Application.Current.MainPage);
+                                // These casts assume the main page is the module's shell whose
+                                // current page is a BottomTabsPage. If either cast fails, the catch
+                                // below turns it into a true result.
+                                Xamarin.Forms.Shell appShell = ((Xamarin.Forms.Shell)Xamarin.Forms.Application.Current.MainPage);
                                 SafetyInspection.Views.BottomTabsPage bottomTabsPage = ((SafetyInspection.Views.BottomTabsPage)appShell.CurrentPage);
                                 bottomTabsPage.SwitchToTab5();
                             }
@@ -567,7 +567,7 @@ namespace BrilaRio.Services.Inspections
             if (Auth == 1)
             {
                 string sql = "SELECT * FROM jobs WHERE u = 'Y'";
-                var res = await App.InpectionDatabase.QueryJobsTable(sql);
+                var res = await SafetyInspection.App.Database.QueryJobsTable(sql);
 
                 // The badge is hidden when the count is zero or the app is offline, even if
                 // unsynced jobs exist.
@@ -613,7 +613,7 @@ namespace BrilaRio.Services.Inspections
                             // its sync view. The casts assume the same shell layout as HasNetwork,
                             // but here nothing catches a failure.
                             SafetyInspection.Views.LoginPage.ShowSync = true;
-                            BrilaRio.AppShell appShell = ((BrilaRio.AppShell)Xamarin.Forms.Application.Current.MainPage);
+                            Xamarin.Forms.Shell appShell = ((Xamarin.Forms.Shell)Xamarin.Forms.Application.Current.MainPage);
                             SafetyInspection.Views.BottomTabsPage bottomTabsPage = ((SafetyInspection.Views.BottomTabsPage)appShell.CurrentPage);
                             bottomTabsPage.SwitchToTab5();
                         })

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using SafetyTraining.Models;
@@ -172,7 +173,7 @@ namespace SafetyTraining.ViewModels.Edit
             NewDescription = _Meeting.Description;
             // An unparsable or null MeetingDate leaves date at DateTime.MinValue, which then shows
             // as the picker value.
-            DateTime.TryParse(_Meeting.MeetingDate, out DateTime date);
+            DateTime.TryParseExact(_Meeting.MeetingDate, "MM-dd-yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date);
             NewDate = date;
             NewLocation = _Meeting.Location;
             NewProject = _Meeting.Project;

@@ -1,0 +1,7 @@
+namespace SafetyScan.Models.Enums
+{
+    public enum AppsLanguages
+    {
+        en_US
+    }
+}

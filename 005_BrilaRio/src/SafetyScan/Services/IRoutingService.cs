@@ -1,0 +1,6 @@
+namespace SafetyScan.Services
+{
+    public interface IRoutingService
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace SafetyScan.Services.Identity
+{
+    public interface IIdentityService
+    {
+    }
+}

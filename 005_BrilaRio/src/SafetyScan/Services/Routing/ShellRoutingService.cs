@@ -1,0 +1,6 @@
+namespace SafetyScan.Services.Routing
+{
+    public class ShellRoutingService : IRoutingService
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace SafetyScan.ViewModels.Questions
+{
+    public interface IQuestionFactory
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace BrilaRio.Services.Dialogs
+{
+    public class DialogService : Sri.Xamarin.Services.DialogService, IDialogService
+    {
+    }
+}
