@@ -74,6 +74,7 @@ namespace BrilaRio
         public AppShell(System.Windows.Input.ICommand exitCommand, IAppNavigation appNavigation, bool isLanguageChange = false)
         {
             InitializeComponent();
+            Routing.RegisterRoute(nameof(AboutPage), typeof(AboutPage));
             _appNavigation = appNavigation ?? Locator.Current.GetService<IAppNavigation>();
             // Menu building needs _appNavigation, so it must be assigned before this call.
             GetDefaultMenu();

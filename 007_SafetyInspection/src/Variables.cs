@@ -660,8 +660,8 @@ namespace SafetyInspection
 
         /// <summary>
         /// Returns a path ending in '/', and creates the folder if it is missing. On iOS this is
-        /// Documents under the user profile. On other platforms it is a fixed app_appdata folder
-        /// under the package's data directory.
+        /// Documents under the user profile. On other platforms it is the app_appdata folder
+        /// in the app's private data folder.
         /// </summary>
         public string GetFolderPath()
         {
@@ -681,7 +681,7 @@ namespace SafetyInspection
             }
             else
             {
-                libFolder = "/data/data/" + Xamarin.Essentials.AppInfo.PackageName + "/app_appdata/";
+                libFolder = System.IO.Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "app_appdata") + "/";
 
                 if (!System.IO.Directory.Exists(libFolder))
                 {
@@ -709,7 +709,7 @@ namespace SafetyInspection
             }
             else
             {
-                inspdbFullPath = "/data/data/" + Xamarin.Essentials.AppInfo.PackageName + "/databases/";
+                inspdbFullPath = System.IO.Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "databases") + "/";
             }
 
             return inspdbFullPath;

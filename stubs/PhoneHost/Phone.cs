@@ -19,12 +19,13 @@ namespace PhoneHost
 {
     public sealed class Phone : IDisposable
     {
-        public const string Commands = "show, tap X, type X text (text\\n: then Return), select X n, back, go route, alert answer, wait ms, quit";
+        public const string Commands = "show, tap X, type X text (text\\n: then Return), select X n, pull X, back, go route, alert answer, wait ms, quit";
 
         readonly ScreenText _screen = new ScreenText();
         readonly List<Dialog> _dialogs = new List<Dialog>();
         readonly List<string> _shown = new List<string>();
         List<Page> _appeared = new List<Page>();
+        readonly System.Runtime.CompilerServices.ConditionalWeakTable<WebView, UrlWebViewSource> _loaded = new System.Runtime.CompilerServices.ConditionalWeakTable<WebView, UrlWebViewSource>();
 
         public UiThread Ui { get; }
         public Application App { get; private set; }
@@ -38,6 +39,9 @@ namespace PhoneHost
 
         public Phone()
         {
+            // A phone always has a language: where this machine has none (the invariant culture), en-US.
+            if (CultureInfo.CurrentUICulture.Name == "")
+                CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.GetCultureInfo("en-US");
             Ui = new UiThread();
             Ui.Crashed = OnCrash;
             Ui.Idle = () => { if (App != null) Sync(); };
@@ -160,6 +164,7 @@ namespace PhoneHost
                 case "tap":
                 case "type":
                 case "select":
+                case "pull":
                 case "alert":
                     var start = Environment.TickCount64;
                     (string Error, bool Retry) result;
@@ -222,6 +227,13 @@ namespace PhoneHost
                 if (!appeared.Contains(page))
                     page.SendAppearing();
             }
+            // A shown WebView's renderer loads its URL source, raising Navigating first (as Android's LoadUrl does).
+            foreach (var web in chain.Count == 0 ? new WebView[0] : Descendants(chain[chain.Count - 1]).OfType<WebView>().ToArray())
+                if (web.Source is UrlWebViewSource url && (!_loaded.TryGetValue(web, out var loaded) || loaded != url))
+                {
+                    _loaded.AddOrUpdate(web, url);
+                    ((IWebViewController)web).SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, url, url.Url));
+                }
             return chain;
         }
 
@@ -269,7 +281,7 @@ namespace PhoneHost
             if (dialog != null)
                 return ("an alert is open; answer it first (alert ...)", true);
             string target = rest, arg = null;
-            if (verb != "tap")
+            if (verb != "tap" && verb != "pull")
             {
                 var quoted = rest.StartsWith("\"") ? rest.IndexOf('"', 1) : -1;
                 var end = quoted > 0 ? quoted + 1 : rest.IndexOf(' ') < 0 ? rest.Length : rest.IndexOf(' ');
@@ -281,7 +293,7 @@ namespace PhoneHost
                 return ("nothing on screen is " + target, true);
             if (line.Disabled)
                 return (target + " is disabled", true);
-            return (verb == "tap" ? Tap(line) : verb == "type" ? TypeText(line, arg) : Select(line, arg.Trim()), false);
+            return (verb == "tap" ? Tap(line) : verb == "pull" ? Pull(line) : verb == "type" ? TypeText(line, arg) : Select(line, arg.Trim()), false);
         }
 
         static ScreenLine Find(List<ScreenLine> lines, string target)
@@ -342,6 +354,25 @@ namespace PhoneHost
             foreach (var tap in taps ?? new List<TapGestureRecognizer>())
                 tap.SendTapped((View)element);
             return taps?.Count > 0;
+        }
+
+        /// <summary>A pull down on a list: its pull-to-refresh (ListView) or the RefreshView around it starts refreshing.</summary>
+        static string Pull(ScreenLine line)
+        {
+            for (var e = line.Element; e != null && !(e is Page); e = e.Parent)
+            {
+                if (e is ListView list && list.IsPullToRefreshEnabled && list.IsEnabled)
+                {
+                    ((IListViewController)list).SendRefreshing();
+                    return null;
+                }
+                if (e is RefreshView refresh && refresh.IsEnabled)
+                {
+                    refresh.SetValueFromRenderer(RefreshView.IsRefreshingProperty, true);
+                    return null;
+                }
+            }
+            return "nothing refreshes on a pull on " + line.Kind;
         }
 
         static string TypeText(ScreenLine line, string text)

@@ -17,13 +17,14 @@ namespace Server
         /// <summary>The paths of the requests served, in order (what a client called).</summary>
         public readonly System.Collections.Concurrent.ConcurrentQueue<string> Requests = new System.Collections.Concurrent.ConcurrentQueue<string>();
 
-        /// <summary>Tables every module shares: accounts (forms, obs, incidents, training, jsa: the modules the account
+        /// <summary>Tables every module shares: accounts (forms, obs, incidents, training, jsa, inspections: the modules the account
         /// may use), users and their devices and sessions, mails sent, the menus (one set per module),
         /// safety documents (per product) and the customer lists.</summary>
         public const string Schema = @"
 CREATE TABLE IF NOT EXISTS accounts (id INTEGER PRIMARY KEY, name TEXT, parent_id INTEGER DEFAULT 0, master TEXT DEFAULT 'N',
   use_company TEXT DEFAULT 'N', status TEXT DEFAULT 'active', expires TEXT, forms INTEGER DEFAULT 1, email TEXT,
-  obs INTEGER DEFAULT 1, incidents INTEGER DEFAULT 1, training INTEGER DEFAULT 1, jsa INTEGER DEFAULT 1);
+  obs INTEGER DEFAULT 1, incidents INTEGER DEFAULT 1, training INTEGER DEFAULT 1, jsa INTEGER DEFAULT 1,
+  inspections INTEGER DEFAULT 1);
 CREATE TABLE IF NOT EXISTS users (id INTEGER PRIMARY KEY, account_id INTEGER, username TEXT, email TEXT, password TEXT,
   access_code TEXT, first_name TEXT, last_name TEXT, sso INTEGER DEFAULT 0, verified INTEGER DEFAULT 1);
 CREATE TABLE IF NOT EXISTS devices (id INTEGER PRIMARY KEY, user_id INTEGER, uuid TEXT, tablet TEXT, added TEXT);

@@ -19,13 +19,12 @@ namespace SafetyIncidents.Models
             _database.CreateTableAsync<MenuItem>().Wait();
         }
 
-        public Task<int> DropMenuAsync()
+        public async Task<int> DropMenuAsync()
         {
-            // The drop is started but not awaited; the pause and the blocking create that follow
-            // are meant to leave an empty table, and the returned task is the drop's row count.
-            var result = _database.DropTableAsync<MenuItem>();
-            System.Threading.Tasks.Task.Delay(250).Wait();
-            _database.CreateTableAsync<MenuItem>().Wait();
+            // The drop finishes before the table is made again, which leaves an empty table; the
+            // result is the drop's row count.
+            var result = await _database.DropTableAsync<MenuItem>();
+            await _database.CreateTableAsync<MenuItem>();
             return result;
         }
         public Task<List<MenuItem>> GetMenuAsync()

@@ -305,7 +305,7 @@ namespace SafetyIncidents.ViewModels
 
         private async void Cancel()
         {
-            await _NavigationService.GoBackModal();
+            await _NavigationService.NavigateTo("///login");
         }
 
         /// <summary>
@@ -327,7 +327,7 @@ namespace SafetyIncidents.ViewModels
             if (response != null && response.ResponseCode == "200")
             {
                 await _DialogService.DisplayAlert(AppResources.AlertTitleNotification, AppResources.AlertMessageAccountCreated, AppResources.DialogOkay);
-                await _NavigationService.GoBackModal();
+                await _NavigationService.NavigateTo("///login");
             }
             else if (response != null && response.ResponseCode == "400")
             {

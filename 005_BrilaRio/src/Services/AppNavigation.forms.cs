@@ -176,6 +176,7 @@ namespace BrilaRio.Services
             // happens on the calling thread. Only the merge and the page swap are marshalled to
             // the main thread.
             FormsApp.Current.Resources.Clear();
+            FormsApp.Current.Resources.MergedDictionaries.Clear();
             ClearRoute();
 
             await Xamarin.Forms.Device.InvokeOnMainThreadAsync(() =>
@@ -210,6 +211,7 @@ namespace BrilaRio.Services
                 () => new SentryLogger());
 
             FormsApp.Current.Resources.Clear();
+            FormsApp.Current.Resources.MergedDictionaries.Clear();
             ClearRoute();
 
             await Xamarin.Forms.Device.InvokeOnMainThreadAsync(() =>
@@ -240,6 +242,7 @@ namespace BrilaRio.Services
                 () => new SentryLogger());
 
             FormsApp.Current.Resources.Clear();
+            FormsApp.Current.Resources.MergedDictionaries.Clear();
             ClearRoute();
 
             await Xamarin.Forms.Device.InvokeOnMainThreadAsync(() =>
@@ -270,6 +273,7 @@ namespace BrilaRio.Services
                 () => new SentryLogger());
 
             FormsApp.Current.Resources.Clear();
+            FormsApp.Current.Resources.MergedDictionaries.Clear();
             ClearRoute();
 
             await Xamarin.Forms.Device.InvokeOnMainThreadAsync(() =>
@@ -317,6 +321,7 @@ namespace BrilaRio.Services
                 () => new SentryLogger());
 
             FormsApp.Current.Resources.Clear();
+            FormsApp.Current.Resources.MergedDictionaries.Clear();
             ClearRoute();
 
             await Xamarin.Forms.Device.InvokeOnMainThreadAsync(() =>
@@ -363,6 +368,7 @@ namespace BrilaRio.Services
                 () => new SentryLogger());
 
             FormsApp.Current.Resources.Clear();
+            FormsApp.Current.Resources.MergedDictionaries.Clear();
             ClearRoute();
 
             await Xamarin.Forms.Device.InvokeOnMainThreadAsync(() =>
@@ -426,6 +432,7 @@ namespace BrilaRio.Services
             SetupDataProviderJSA();
 
             FormsApp.Current.Resources.Clear();
+            FormsApp.Current.Resources.MergedDictionaries.Clear();
             ClearRoute();
 
             await Xamarin.Forms.Device.InvokeOnMainThreadAsync(() =>

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using Newtonsoft.Json;
 using SQLite;
 
@@ -6,8 +7,12 @@ namespace SafetyJSA.Models
     /// <summary>
     /// A hazard as offered for a task; TaskHazardId is not 0 when it is attached to the task.
     /// </summary>
-    public class TaskHazard
+    public class TaskHazard : INotifyPropertyChanged
     {
+        bool _IsSelected;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
         [PrimaryKey, AutoIncrement, JsonIgnore]
         public int RowId { get; set; }
 
@@ -25,7 +30,14 @@ namespace SafetyJSA.Models
 
         public string Notes { get; set; }
 
+        /// <summary>
+        /// Raises PropertyChanged, so the notes and risk level shown for a selected row follow it.
+        /// </summary>
         [Ignore]
-        public bool IsSelected { get; set; }
+        public bool IsSelected
+        {
+            get { return _IsSelected; }
+            set { _IsSelected = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsSelected))); }
+        }
     }
 }

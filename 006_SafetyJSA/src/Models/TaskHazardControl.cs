@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using Newtonsoft.Json;
 using SQLite;
 
@@ -6,8 +7,12 @@ namespace SafetyJSA.Models
     /// <summary>
     /// A control as offered for a task's hazard; TaskHazardControlId is not 0 when it is attached.
     /// </summary>
-    public class TaskHazardControl
+    public class TaskHazardControl : INotifyPropertyChanged
     {
+        bool _IsSelected;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
         [PrimaryKey, AutoIncrement, JsonIgnore]
         public int RowId { get; set; }
 
@@ -27,7 +32,14 @@ namespace SafetyJSA.Models
 
         public string Notes { get; set; }
 
+        /// <summary>
+        /// Raises PropertyChanged, so the notes shown for a selected row follow it.
+        /// </summary>
         [Ignore]
-        public bool IsSelected { get; set; }
+        public bool IsSelected
+        {
+            get { return _IsSelected; }
+            set { _IsSelected = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsSelected))); }
+        }
     }
 }

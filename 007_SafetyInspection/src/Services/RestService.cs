@@ -122,12 +122,24 @@ namespace SafetyInspection.Services
         }
 
         /// <summary>
-        /// The module runs the older sign-in flow (LoginPage); the newer account creation flow
-        /// (LandingPage) is not switched on.
+        /// Whether the server has the newer account creation flow (LandingPage) switched on; the
+        /// older sign-in flow (LoginPage) otherwise, also when the server can't be asked. Callers
+        /// wait on .Result on the UI thread, so the request runs off that thread's context.
         /// </summary>
         public Task<bool> IsNewInspectionsAccountCreationFlow()
         {
-            return Task.FromResult(false);
+            return Task.Run(async () =>
+            {
+                try
+                {
+                    var json = await PostWebServiceAsync(Url("IsNewInspectionsAccountCreationFlow"), new Dictionary<string, string> { ["syskey"] = "YOUR_SYSKEY" });
+                    return json != null && json.Contains("true");
+                }
+                catch (HttpRequestException)
+                {
+                    return false;
+                }
+            });
         }
 
         public Task<WebServiceResponse> CreateUserAccount(Dictionary<string, string> parameters)

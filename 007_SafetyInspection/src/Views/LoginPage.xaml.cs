@@ -356,13 +356,11 @@ namespace SafetyInspection.Views
                     // below run while it is still on screen.
                     _DialogService.DisplayAlert(SafetyReports.Resources.AppResources.NotificationAlertTitle, SafetyReports.Resources.AppResources.LogoutSuccessMsg, SafetyReports.Resources.AppResources.BtnOkay);
 
-                    // Single throws if Languages holds no item whose Value matches the current
-                    // culture's two-letter code, or holds more than one. For example, with the
-                    // culture set to French, exactly one entry with Value "fr" must exist, or the
-                    // logout tap fails at this line.
+                    // The language list is filled only for WatchEHS; when it holds no entry for
+                    // the current culture's two-letter code, no language is selected.
                     if (_Variables.SelectedApp == 0)
                     {
-                        SelectedLanguage = Languages.Single(p => p.Value == LocalizationResourceManager.Current.CurrentCulture.
+                        SelectedLanguage = Languages.SingleOrDefault(p => p.Value == LocalizationResourceManager.Current.CurrentCulture.
                         TwoLetterISOLanguageName);
                     }
 
@@ -1322,11 +1320,7 @@ namespace SafetyInspection.Views
                 // dynamic loading menus
                 await ((AppShell)Xamarin.Forms.Shell.Current).GetMenuHttp();
             }
-            // On success the menus load twice, once inside the success branch and again here,
-            // because this call runs on every path that reaches this point.
             IsBusy = false;
-            // dynamic loading menus
-            await ((AppShell)Xamarin.Forms.Shell.Current).GetMenuHttp();
         }
 
         /// <summary>
@@ -1410,10 +1404,8 @@ namespace SafetyInspection.Views
                 CreateAccountLabel.IsVisible = false;
                 OnlineOfflineStack.IsVisible = true;
                 _CrashReporting.AddUserInfo(_Variables.Userid, _Variables.UsersEmail, _Variables.UsersName);
-                // In this method the message and title arguments are passed in the opposite order
-                // to ProcessUserAfterLogin.
-                await _DialogService.DisplayAlert(AppResources.LoginSuccessAlertMsg, AppResources.LoginSuccessAlertTitle, AppResources.BtnOkay);
-                bool answer = await DisplayAlert(AppResources.DownloadDefaultAlertMsg, AppResources.DownloadDefaultAlertTitle, AppResources.BtnDownload, AppResources.BtnCancel);
+                await _DialogService.DisplayAlert(AppResources.LoginSuccessAlertTitle, AppResources.LoginSuccessAlertMsg, AppResources.BtnOkay);
+                bool answer = await DisplayAlert(AppResources.DownloadDefaultAlertTitle, AppResources.DownloadDefaultAlertMsg, AppResources.BtnDownload, AppResources.BtnCancel);
                 if (answer) {
                     AccountBtn.BackgroundColor = Color.FromHex("#fff");
                     LoginStackLayout.IsVisible = false;
@@ -2826,7 +2818,7 @@ namespace SafetyInspection.Views
             jObj["userid"] = _Variables.Userid;
             jObj["accountID"] = _Variables.AccountID.ToString();
 
-            responsiblePartiesCustomerIncludesDataWebService = await _RestService.PostWebServiceAsync(_Variables.GetSyncDomain() + "/loginserv.asmx/getresppartycompanyexcludes", jObj);         
+            responsiblePartiesCustomerIncludesDataWebService = await _RestService.PostWebServiceAsync(_Variables.GetSyncDomain() + "/loginserv.asmx/getresppartycompanyincludes", jObj);         
             
             List<responsiblePartiesCustomerIncludes> responsiblePartiesCustomerIncludesObj = null;
             string responseContent2 = FormatResponseContent(responsiblePartiesCustomerIncludesDataWebService);

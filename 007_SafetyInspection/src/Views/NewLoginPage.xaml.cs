@@ -613,7 +613,6 @@ namespace SafetyInspection.Views
 			}
 
 			IsBusy = false;
-			await (Shell.Current as AppShell).GetMenuHttp();
 		}
 
 		bool TryParseJSON(string json)
@@ -1403,7 +1402,7 @@ namespace SafetyInspection.Views
 			values["userid"] = _Variables.Userid;
 			values["accountID"] = _Variables.AccountID.ToString();
 
-			string resPartyIncludesResponse = await _RestService.PostWebServiceAsync($"{_Variables.GetSyncDomain()}/loginserv.asmx/getresppartycompanyexcludes", values);
+			string resPartyIncludesResponse = await _RestService.PostWebServiceAsync($"{_Variables.GetSyncDomain()}/loginserv.asmx/getresppartycompanyincludes", values);
 
 			List<responsiblePartiesCustomerIncludes> responsiblePartiesCustomerIncludeObj = null;
 			string responseContent = FormatResponseContent(resPartyIncludesResponse);

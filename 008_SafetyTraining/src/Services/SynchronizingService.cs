@@ -106,7 +106,7 @@ namespace SafetyTraining.Services
                 }
             }
 
-            // This may be null when the database read fails, and the Where below would then throw.
+            // Empty when the database read fails, so the steps below still run.
             var allUsers = await TryToGetAttendanceFromDatabase(trainingEventId);
 
             OnProgress(AppResources.LogUploadingAttendanceRecor);
@@ -261,7 +261,7 @@ namespace SafetyTraining.Services
             }
             catch
             {
-                return null;
+                return new System.Collections.Generic.List<EventUser>();
             }
         }
 

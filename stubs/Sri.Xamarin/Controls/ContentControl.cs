@@ -25,7 +25,12 @@ namespace Sri.Xamarin.Controls
         private void BuildContent()
         {
             var template = BindingContext == null ? null : ContentTemplateSelector?.SelectTemplate(BindingContext, this);
-            Content = template?.CreateContent() as View;
+            var view = template?.CreateContent() as View;
+            // Its own context, not the inherited one: the view it replaces keeps the old context
+            // instead of being handed the new one (or none), which its two-way bindings would write back.
+            if (view != null)
+                view.BindingContext = BindingContext;
+            Content = view;
         }
     }
 }

@@ -786,10 +786,10 @@ namespace PelvoLor.ViewModels
             SelectedObsType = ObsTypes != null && ObsTypes.Count > 0
                 ? ObsTypes[0]
                 : null; 
-            // A fresh collection replaces the old one instead of clearing it. The
-            // CollectionChanged handler and throttle set up in the constructor stay attached to
-            // the earlier instance.
+            // A fresh collection replaces the old one instead of clearing it; the removal handler
+            // is attached to it as in the constructor.
             Photos = new ObservableCollection<byte[]>();
+            Photos.CollectionChanged += Collection_ItemAdded;
             SelectedSeverity = null;
             SelectedCategory = null;
             SelectedCause = null;

@@ -1,0 +1,559 @@
+// Stand-in for the app's back end: the endpoints of the Inspections module (007, SafetyInspection) on
+// loginserv.asmx (the client's base is https://login.inspectionhub.example). Sign-in, new accounts,
+// their profile and checklists, master accounts, the account's mode and its gates; the reference
+// data (checklist types, categories and subcategories, customers, job types, account settings,
+// severity ratings, contributing factors, responsible parties, job bank, sync table and archives)
+// is seeded; inspections, their categories, items, comments, responsible parties, photos,
+// signatures and sync errors are stored as they are sent. The safety documents (product 1) come
+// from SafetyDocs.asmx/GetActiveSafetyDocs in Forms.cs.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Text.Json;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+
+namespace Server
+{
+    public static class Inspections
+    {
+        /// <summary>
+        /// insp_app_settings: the service's switches (new_account_flow Y: the app opens the newer
+        /// account creation flow). insp_accounts: the account's mode (B free, F full; no row: B), photo gallery flag and
+        /// history address. insp_selected: the account a user of a master account works in.
+        /// insp_profiles: what new accounts send (profile, checklists, registration steps).
+        /// insp_cat_types (report type r, account 0: every account), insp_categories and
+        /// insp_subcategories (archived rows are left out of the lists and given by the archive
+        /// calls, sync_id the version that changed them), insp_job_types, insp_settings (one row an
+        /// account), insp_severity / insp_factors / insp_parties, insp_party_customers (kind E
+        /// excluded, I included), insp_bank_groups / insp_bank_jobs / insp_bank_xref, insp_sync
+        /// (the versions of the account's lists), insp_archived_customers. insp_jobs and what
+        /// hangs off them are sent by the app.
+        /// </summary>
+        public const string Schema = @"
+CREATE TABLE IF NOT EXISTS insp_app_settings (name TEXT PRIMARY KEY, value TEXT);
+CREATE TABLE IF NOT EXISTS insp_accounts (account_id INTEGER PRIMARY KEY, mode TEXT DEFAULT 'B', apple_pay TEXT DEFAULT '0',
+  photo_gallery TEXT DEFAULT 'N');
+CREATE TABLE IF NOT EXISTS insp_selected (user_id INTEGER PRIMARY KEY, account_id INTEGER);
+CREATE TABLE IF NOT EXISTS insp_profiles (user_id INTEGER PRIMARY KEY, company TEXT DEFAULT '', work_phone TEXT DEFAULT '',
+  title TEXT DEFAULT '', servlist TEXT DEFAULT '', checklists TEXT DEFAULT '', mode TEXT DEFAULT '', platform TEXT DEFAULT '', complete INTEGER DEFAULT 0);
+CREATE TABLE IF NOT EXISTS insp_service_groups (id INTEGER PRIMARY KEY, name TEXT);
+CREATE TABLE IF NOT EXISTS insp_cat_types (id INTEGER PRIMARY KEY, account_id INTEGER DEFAULT 0, name TEXT, report_type TEXT);
+CREATE TABLE IF NOT EXISTS insp_categories (id INTEGER PRIMARY KEY, account_id INTEGER DEFAULT 0, report_type TEXT, name TEXT,
+  status TEXT DEFAULT 'A', archived INTEGER DEFAULT 0, sync_id INTEGER DEFAULT 1);
+CREATE TABLE IF NOT EXISTS insp_subcategories (id INTEGER PRIMARY KEY, category_id INTEGER, name TEXT, status TEXT DEFAULT 'A',
+  standard TEXT DEFAULT '', archived INTEGER DEFAULT 0, sync_id INTEGER DEFAULT 1);
+CREATE TABLE IF NOT EXISTS insp_job_types (id INTEGER PRIMARY KEY, account_id INTEGER DEFAULT 0, name TEXT, report_type TEXT);
+CREATE TABLE IF NOT EXISTS insp_settings (account_id INTEGER PRIMARY KEY, f1 TEXT DEFAULT 'Division', f2 TEXT DEFAULT 'Site Contact',
+  f3 TEXT DEFAULT 'General Contractor', misc_one_name TEXT DEFAULT '', misc_one_value TEXT DEFAULT '', misc_two_name TEXT DEFAULT '',
+  misc_two_value TEXT DEFAULT '', use_job_bank TEXT DEFAULT 'N', cgf TEXT DEFAULT 'N', require_division TEXT DEFAULT 'N',
+  require_location TEXT DEFAULT 'Y', require_site_contact TEXT DEFAULT 'N', require_position_title TEXT DEFAULT 'N',
+  require_gen_contractor TEXT DEFAULT 'N', require_description TEXT DEFAULT 'N', require_employees TEXT DEFAULT 'N',
+  require_contractors TEXT DEFAULT 'N', require_closing_comments TEXT DEFAULT 'N', sub_contractor_include TEXT DEFAULT 'N',
+  default_scheduled TEXT DEFAULT 'N');
+CREATE TABLE IF NOT EXISTS insp_severity (id INTEGER PRIMARY KEY, account_id INTEGER DEFAULT 0, short_name TEXT, name TEXT);
+CREATE TABLE IF NOT EXISTS insp_factors (id INTEGER PRIMARY KEY, account_id INTEGER DEFAULT 0, short_name TEXT, name TEXT);
+CREATE TABLE IF NOT EXISTS insp_parties (id INTEGER PRIMARY KEY, account_id INTEGER, name TEXT);
+CREATE TABLE IF NOT EXISTS insp_party_customers (party_id INTEGER, customer_id INTEGER, kind TEXT, PRIMARY KEY (party_id, customer_id, kind));
+CREATE TABLE IF NOT EXISTS insp_bank_groups (id INTEGER PRIMARY KEY, account_id INTEGER, name TEXT);
+CREATE TABLE IF NOT EXISTS insp_bank_jobs (id INTEGER PRIMARY KEY, account_id INTEGER, name TEXT, customer_id INTEGER, due TEXT,
+  description TEXT DEFAULT '', division TEXT DEFAULT '', location TEXT DEFAULT '', job_type TEXT DEFAULT '', report_type TEXT DEFAULT '');
+CREATE TABLE IF NOT EXISTS insp_bank_xref (job_id INTEGER, group_id INTEGER, PRIMARY KEY (job_id, group_id));
+CREATE TABLE IF NOT EXISTS insp_sync (id INTEGER PRIMARY KEY, account_id INTEGER, sync_table TEXT, key_value TEXT, sync_id INTEGER);
+CREATE TABLE IF NOT EXISTS insp_archived_customers (customer_id INTEGER, account_id INTEGER, sync_id INTEGER);
+CREATE TABLE IF NOT EXISTS insp_jobs (id INTEGER PRIMARY KEY, account_id INTEGER, user_id INTEGER, name TEXT, description TEXT DEFAULT '',
+  location TEXT DEFAULT '', job_type TEXT DEFAULT '', jc TEXT DEFAULT '', customer_id INTEGER DEFAULT 0, s TEXT DEFAULT '', p TEXT DEFAULT '',
+  g TEXT DEFAULT '', division TEXT DEFAULT '', manhours TEXT DEFAULT '0', report_type TEXT DEFAULT '', i TEXT DEFAULT '0', orig_job TEXT DEFAULT '0',
+  due TEXT DEFAULT '', bank_job TEXT DEFAULT '0', include_ccs TEXT DEFAULT '0', pgp TEXT DEFAULT '', perpetual TEXT DEFAULT 'N',
+  cc TEXT DEFAULT '', dm TEXT DEFAULT '', pm TEXT DEFAULT '', cm TEXT DEFAULT '', ne TEXT DEFAULT '', nc TEXT DEFAULT '', m1 TEXT DEFAULT '',
+  m2 TEXT DEFAULT '', deleted INTEGER DEFAULT 0, changed TEXT);
+CREATE TABLE IF NOT EXISTS insp_job_parties (job_id INTEGER, party_id INTEGER, PRIMARY KEY (job_id, party_id));
+CREATE TABLE IF NOT EXISTS insp_job_cats (job_id INTEGER, category_id INTEGER, comments TEXT DEFAULT '', ord INTEGER DEFAULT 0,
+  PRIMARY KEY (job_id, category_id));
+CREATE TABLE IF NOT EXISTS insp_job_items (job_id INTEGER, subcategory_id INTEGER, ii INTEGER DEFAULT 0, category_id INTEGER,
+  answer TEXT DEFAULT '', yb TEXT DEFAULT '', nb TEXT DEFAULT '', pc TEXT DEFAULT '0', fc TEXT DEFAULT '0', ic TEXT DEFAULT '', iv TEXT DEFAULT '',
+  ip TEXT DEFAULT '0', scl TEXT DEFAULT '', udf_one TEXT DEFAULT '', udf_two TEXT DEFAULT '', im TEXT DEFAULT '0', platform TEXT DEFAULT '',
+  PRIMARY KEY (job_id, subcategory_id, ii));
+CREATE TABLE IF NOT EXISTS insp_pictures (id INTEGER PRIMARY KEY, job_id INTEGER, user_id INTEGER, description TEXT DEFAULT '',
+  file TEXT, subcategory_id INTEGER DEFAULT 0, ii INTEGER DEFAULT 0);
+CREATE TABLE IF NOT EXISTS insp_signatures (job_id INTEGER, signum TEXT, file TEXT, PRIMARY KEY (job_id, signum));
+CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INTEGER, job_id TEXT, message TEXT, sent TEXT);
+";
+
+        const string Service = "/loginserv.asmx/";
+
+        public static void Map(WebApplication app, Store db)
+        {
+            void Post(string op, Func<HttpRequest, Func<string, string>, IResult> handle)
+                => app.MapPost(Service + op, async (HttpRequest request) => handle(request, await Store.Form(request)));
+            void PostAsync(string op, Func<HttpRequest, IFormCollection, System.Threading.Tasks.Task<IResult>> handle)
+                => app.MapPost(Service + op, async (HttpRequest request) => await handle(request, await request.ReadFormAsync()));
+
+            // The signed-in user (userid, on a device of that user, uuid), or null.
+            Dictionary<string, object> User(Func<string, string> f)
+            {
+                var user = db.Row("SELECT * FROM users WHERE id = @p0", Store.Id(f("userid") != "" ? f("userid") : f("userId")));
+                return user != null && Logins.IsKnownDevice(db, user, f("uuid")) ? user : null;
+            }
+            // The account the user works in: the one chosen among the master account's, else their own.
+            long Account(Dictionary<string, object> user) => db.Scalar("SELECT account_id FROM insp_selected WHERE user_id = @p0", user["id"]) is long chosen
+                ? chosen : (long)user["account_id"];
+            // A list for the signed-in user's account; "Invalid UUID" when not signed in.
+            void List(string op, Func<long, Func<string, string>, object> rows) => Post(op, (r, f) =>
+            {
+                var user = User(f);
+                return user == null ? Store.Reply("Invalid UUID") : Store.Reply(rows(Account(user), f));
+            });
+
+            // ---- sign-in and accounts ----
+
+            // The user as InspUser, or the status in UUID: "Invalid UUID" (wrong password), "Account
+            // On Hold", "Expired", "Expired Account" (the account may not use inspections); no such
+            // user: an empty list. Each sign-in records a new device.
+            IResult SignIn(Func<string, string> f, bool newFlow)
+            {
+                var user = Logins.FindUser(db, f("username"));
+                if (user == null) return Store.Reply(new object[0]);
+                if (newFlow && db.Scalar("SELECT complete FROM insp_profiles WHERE user_id = @p0", user["id"]) is long complete && complete == 0)
+                    return Store.Reply(Response(400, "Incomplete Registration", "Please complete your profile.", user["email"] + "~" + user["id"]));
+                if (Store.Text(user["password"]) == "" || Store.Text(user["password"]) != f("password"))
+                    return Store.Reply(new[] { new Dictionary<string, object> { ["UUID"] = "Invalid UUID" } });
+                var state = Logins.AccountState(db, user, "inspections");
+                if (state != null)
+                    return Store.Reply(new[] { new Dictionary<string, object> { ["UUID"] = state } });
+                var uuid = Guid.NewGuid().ToString();
+                db.Exec("INSERT INTO devices (user_id, uuid, tablet, added) VALUES (@p0,@p1,@p2,@p3)", user["id"], uuid, f("syskey"), DateTime.UtcNow.ToString("o"));
+                return Store.Reply(new[] { InspUser(user, uuid) });
+            }
+            Dictionary<string, object> InspUser(Dictionary<string, object> user, string uuid)
+            {
+                var account = Account(user);
+                var mode = Mode(db, account);
+                return new Dictionary<string, object>
+                {
+                    ["UUID"] = uuid, ["UserId"] = Store.Text(user["id"]), ["Type"] = "f", ["AccountId"] = Store.Text(account),
+                    ["IsFree"] = mode != "F", ["Name"] = (Store.Text(user["first_name"]) + " " + Store.Text(user["last_name"])).Trim(),
+                    ["Mode"] = mode, ["SSL"] = "Y", ["SSLS"] = "Y",
+                    ["ApplePay"] = Store.Text(db.Scalar("SELECT apple_pay FROM insp_accounts WHERE account_id = @p0", account) ?? "0"),
+                    ["SessionToken"] = db.NewSession((long)user["id"])
+                };
+            }
+            Post("getuseruuid", (r, f) => SignIn(f, false));
+            Post("LoginInspectionUser", (r, f) => SignIn(f, true));
+
+            // The company name of the user's account.
+            Post("GetLoginInspectionUserDetail", (r, f) =>
+            {
+                var user = Logins.FindUser(db, f("username"));
+                return Store.Reply(user == null ? "" : Store.Text(db.Scalar("SELECT name FROM accounts WHERE id = @p0", user["account_id"])));
+            });
+
+            Post("VerifyUUID", (r, f) =>
+            {
+                var user = Logins.FindUser(db, f("username"));
+                return Store.Reply(user != null && Logins.IsKnownDevice(db, user, f("uuid")) ? "Valid" : "Invalid");
+            });
+
+            Post("ResetPassword", (r, f) =>
+            {
+                var user = Logins.FindUser(db, f("username"));
+                if (user == null) return Store.Reply("Invalid");
+                db.Mail("reset", Store.Text(user["email"]), "Password reset", "Reset the password of " + user["username"] + ": https://" + r.Host + "/ResetPassword?user=" + user["id"]);
+                return Store.Reply("Success");
+            });
+
+            // "Success" (credentials mailed), "Success-Verification" (address not verified yet) or "error".
+            Post("LoginHelp", (r, f) =>
+            {
+                var user = db.Row("SELECT * FROM users WHERE lower(email) = lower(@p0) AND email <> ''", f("email").Trim());
+                if (user == null) return Store.Reply("error");
+                if (Store.Text(user["verified"]) != "1")
+                {
+                    db.Mail("verification", Store.Text(user["email"]), "Verify your address", "Verify: https://" + r.Host + "/Verify?user=" + user["id"]);
+                    return Store.Reply("Success-Verification");
+                }
+                db.Mail("credentials", Store.Text(user["email"]), "Your sign-in", "User name: " + user["username"]);
+                return Store.Reply("Success");
+            });
+
+            // token: the payload of the sign-in service's ID token; its e-mail claim names the user.
+            Post("processloginToken", (r, f) =>
+            {
+                var email = Logins.EmailOfToken(f("token"));
+                var user = email == null ? null : db.Row("SELECT * FROM users WHERE lower(email) = lower(@p0)", email);
+                if (user == null) return Store.Reply(new object[0]);
+                var state = Logins.AccountState(db, user, "inspections");
+                if (state != null) return Store.Reply(new[] { new Dictionary<string, object> { ["UUID"] = state } });
+                var uuid = Guid.NewGuid().ToString();
+                db.Exec("INSERT INTO devices (user_id, uuid, tablet, added) VALUES (@p0,@p1,@p2,@p3)", user["id"], uuid, "sso", DateTime.UtcNow.ToString("o"));
+                return Store.Reply(new[] { InspUser(user, uuid) });
+            });
+
+            // The deletion is requested by mail.
+            Post("DeleteAccount", (r, f) => Store.Reply(Logins.RequestDeletion(db, r, Store.Id(f("userid"))) ? "Success" : "Error"));
+
+            // A new free account (the next id from 100000 up) with its user; its profile is
+            // incomplete until RegisterInspectionUserProfile. ResponseData: the user id.
+            Post("CreateUserAccount", (r, f) =>
+            {
+                var email = f("email").Trim();
+                if (!System.Text.RegularExpressions.Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$"))
+                    return Store.Reply(Response(400, "Invalid e-mail", "The e-mail address is not valid.", ""));
+                if (f("pwd").Length < 6)
+                    return Store.Reply(Response(400, "Invalid password", "The password must have at least 6 characters.", ""));
+                var existing = Logins.FindUser(db, email);
+                if (existing != null)
+                    return db.Scalar("SELECT complete FROM insp_profiles WHERE user_id = @p0", existing["id"]) is long complete && complete == 0
+                        ? Store.Reply(Response(400, "Incomplete Registration", "Please complete your profile.", email + "~" + existing["id"]))
+                        : Store.Reply(Response(400, "Account exists", "An account with this e-mail address already exists. Use Login Assistance to recover it.", ""));
+                var accountId = db.Insert("INSERT INTO accounts (id, name, email) VALUES ((SELECT COALESCE(MAX(id) + 1, 100000) FROM accounts WHERE id >= 100000), @p0, @p1)",
+                                          f("companyName") != "" ? f("companyName") : email, email);
+                var userId = db.Insert("INSERT INTO users (account_id, username, email, password, access_code) VALUES (@p0,@p1,@p1,@p2,@p3)",
+                                       accountId, email, f("pwd"), Random.Shared.Next(100000, 1000000).ToString());
+                db.Exec("INSERT INTO insp_profiles (user_id, company, mode, platform) VALUES (@p0,@p1,@p2,@p3)", userId, f("companyName"), f("mode"), f("platform"));
+                db.Mail("registration", email, "Your new account", "User name: " + email);
+                return Store.Reply(Response(200, "Account created", "Your account has been created.", Store.Text(userId)));
+            });
+
+            Post("RegisterInspectionUserProfile", (r, f) =>
+            {
+                var userId = Store.Id(f("userid"));
+                if (db.Row("SELECT id FROM users WHERE id = @p0", userId) == null)
+                    return Store.Reply(Response(400, "Unknown user", "No such user.", ""));
+                if (f("firstName").Trim() == "" || f("lastName").Trim() == "")
+                    return Store.Reply(Response(400, "Missing information", "Please enter your first and last name.", ""));
+                db.Exec("UPDATE users SET first_name = @p1, last_name = @p2 WHERE id = @p0", userId, f("firstName").Trim(), f("lastName").Trim());
+                db.Exec("INSERT OR IGNORE INTO insp_profiles (user_id) VALUES (@p0)", userId);
+                db.Exec("UPDATE insp_profiles SET work_phone = @p1, complete = 1 WHERE user_id = @p0", userId, f("workPhone"));
+                return Store.Reply(Response(200, "Profile saved", "Your profile has been saved.", Store.Text(userId)));
+            });
+
+            Post("getservicegroups", (r, f) => Store.Reply(db.Query("SELECT CAST(id AS TEXT) AS i, name AS n FROM insp_service_groups ORDER BY id")));
+
+            Post("UpdateSafetyCheckList", (r, f) =>
+            {
+                var userId = Store.Id(f("userid"));
+                var lists = f("checkList").Split(',', StringSplitOptions.RemoveEmptyEntries);
+                if (db.Row("SELECT id FROM users WHERE id = @p0", userId) == null || lists.Length == 0 || lists.Length > 2)
+                    return Store.Reply(Response(400, "Safety checklists", "Choose one or two checklists.", ""));
+                db.Exec("INSERT OR IGNORE INTO insp_profiles (user_id) VALUES (@p0)", userId);
+                db.Exec("UPDATE insp_profiles SET checklists = @p1 WHERE user_id = @p0", userId, string.Join(",", lists));
+                return Store.Reply(Response(200, "Checklists saved", "Your checklists have been saved.", ""));
+            });
+
+            // The older sign-up: step one makes the free account and user (ResponseData: the user
+            // id), step two adds the title and the chosen lists; the sign-in details are mailed.
+            Post("RegisterStepOne", (r, f) =>
+            {
+                var email = f("email").Trim();
+                if (f("firstName").Trim() == "" || f("lastName").Trim() == "")
+                    return Store.Reply(Coded("400", "Missing information", "Please enter your first and last name.", null));
+                if (!System.Text.RegularExpressions.Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$"))
+                    return Store.Reply(Coded("400", "Invalid e-mail", "The e-mail address is not valid.", null));
+                if (Logins.FindUser(db, email) != null)
+                    return Store.Reply(Coded("400", "Account exists", "An account with this e-mail address already exists. Use Login Assistance to recover it.", null));
+                var accountId = db.Insert("INSERT INTO accounts (id, name, email) VALUES ((SELECT COALESCE(MAX(id) + 1, 100000) FROM accounts WHERE id >= 100000), @p0, @p1)",
+                                          f("firstName").Trim() + " " + f("lastName").Trim(), email);
+                var password = Guid.NewGuid().ToString("N").Substring(0, 10);
+                var userId = db.Insert("INSERT INTO users (account_id, username, email, password, access_code, first_name, last_name) VALUES (@p0,@p1,@p1,@p2,@p3,@p4,@p5)",
+                                       accountId, email, password, Random.Shared.Next(100000, 1000000).ToString(), f("firstName").Trim(), f("lastName").Trim());
+                db.Exec("INSERT INTO insp_profiles (user_id, title, servlist, complete) VALUES (@p0,@p1,@p2,1)", userId, f("title"), f("servlist"));
+                db.Mail("registration", email, "Your new account", "User name: " + email + "\nPassword: " + password);
+                return Store.Reply(Coded("200", "Account created", "Your account has been created.", Store.Text(userId)));
+            });
+
+            Post("RegisterStepTwo", (r, f) =>
+            {
+                var userId = Store.Id(f("userid"));
+                if (db.Row("SELECT id FROM users WHERE id = @p0", userId) == null)
+                    return Store.Reply(Coded("400", "Registration", "Please start the registration again.", null));
+                db.Exec("INSERT OR IGNORE INTO insp_profiles (user_id) VALUES (@p0)", userId);
+                db.Exec("UPDATE insp_profiles SET title = @p1, checklists = @p2, company = @p3, work_phone = @p4 WHERE user_id = @p0",
+                        userId, f("title"), f("servlist"), f("companyname"), f("workPhone"));
+                db.Exec("UPDATE accounts SET name = @p1 WHERE id = (SELECT account_id FROM users WHERE id = @p0) AND @p1 <> ''", userId, f("companyname"));
+                return Store.Reply(Coded("200", "Registered", "Your registration is complete.", new Dictionary<string, object>()));
+            });
+
+            // The accounts of the user's master account (a: id, n: name, act: Y for the one worked in).
+            List<Dictionary<string, object>> MasterAccounts(Dictionary<string, object> user)
+            {
+                var own = db.Row("SELECT * FROM accounts WHERE id = @p0", user["account_id"]);
+                var master = Store.Text(own["master"]) == "Y" ? (long)own["id"] : (long)own["parent_id"];
+                if (master == 0) return new List<Dictionary<string, object>>();
+                return db.Query("SELECT CAST(id AS TEXT) AS a, name AS n, CASE WHEN id = @p1 THEN 'Y' ELSE 'N' END AS act FROM accounts WHERE id = @p0 OR parent_id = @p0 ORDER BY id",
+                                master, Account(user));
+            }
+            Post("GetMasterUserAccounts", (r, f) =>
+            {
+                var user = User(f);
+                return Store.Reply(user == null ? new List<Dictionary<string, object>>() : MasterAccounts(user));
+            });
+            Post("UpdateMasterUserAccount", (r, f) =>
+            {
+                var user = User(f);
+                if (user == null || !MasterAccounts(user).Any(a => (string)a["a"] == f("accountid"))) return Store.Reply("Invalid");
+                db.Exec("INSERT OR REPLACE INTO insp_selected (user_id, account_id) VALUES (@p0,@p1)", user["id"], Store.Id(f("accountid")));
+                return Store.Reply("Success");
+            });
+
+            // "Valid" for a full account; a free one gets "Limited" for the full mode's settings.
+            Post("CheckAppModeSetting", (r, f) =>
+            {
+                var user = User(f);
+                return Raw(user != null && Mode(db, Account(user)) == "F" ? "Valid" : "Limited");
+            });
+
+            Post("GetPhotoControlFlag", (r, f) =>
+            {
+                var user = User(f);
+                return Raw(user != null && Store.Text(db.Scalar("SELECT photo_gallery FROM insp_accounts WHERE account_id = @p0", Account(user))) == "Y" ? "Valid" : "Invalid");
+            });
+
+            Post("IsNewInspectionsAccountCreationFlow", (r, f) =>
+                Store.Reply(Store.Text(db.Scalar("SELECT value FROM insp_app_settings WHERE name = 'new_account_flow'")) == "Y"));
+
+            Post("getmenu", (r, f) => Store.Reply(db.Menu("inspections")));
+
+            Post("SubmitSyncError", (r, f) =>
+            {
+                db.Insert("INSERT INTO insp_sync_errors (user_id, job_id, message, sent) VALUES (@p0,@p1,@p2,@p3)",
+                          Store.Id(f("userid")), f("jobid"), System.Net.WebUtility.HtmlDecode(f("errorMessage")), DateTime.UtcNow.ToString("o"));
+                return Store.Reply("OK");
+            });
+
+            // ---- reference data ----
+
+            List("getcategorytypes", (a, f) => db.Query("SELECT name AS n, report_type AS r FROM insp_cat_types WHERE account_id IN (0, @p0) ORDER BY id", a));
+
+            List("getCatsAndSubs", (a, f) => db.Query(
+                "SELECT id AS c, report_type AS r, name AS cn, status AS cs FROM insp_categories WHERE account_id IN (0, @p0) AND report_type = @p1 AND archived = 0 ORDER BY id",
+                a, f("reporttype")).Select(c => { c["subCats"] = SubCategories(db, (long)c["c"], 0); return c; }).ToList());
+
+            // catid 0: the categories of the report type changed since syncId, else the
+            // subcategories of the category changed since then.
+            List("getinspectionlistsInc", (a, f) => Store.Id(f("catid")) == 0
+                ? db.Query("SELECT id AS c, report_type AS r, name AS cn, status AS cs FROM insp_categories WHERE account_id IN (0, @p0) AND report_type = @p1 AND archived = 0 AND sync_id > @p2 ORDER BY id",
+                           a, f("reporttype"), Store.Id(f("syncId")))
+                : SubCategories(db, Store.Id(f("catid")), Store.Id(f("syncId"))));
+
+            List("getCategoryArchive", (a, f) => db.Query(
+                "SELECT id AS CatId FROM insp_categories WHERE account_id IN (0, @p0) AND report_type = @p1 AND archived = 1 AND sync_id > @p2", a, f("reportType"), Store.Id(f("syncId"))));
+            List("getSubCategoryArchive", (a, f) => db.Query(
+                "SELECT s.id AS SubCatId FROM insp_subcategories s JOIN insp_categories c ON c.id = s.category_id WHERE c.account_id IN (0, @p0) AND c.report_type = @p1 AND s.archived = 1 AND s.sync_id > @p2",
+                a, f("reportType"), Store.Id(f("syncId"))));
+
+            const string Customers = "SELECT id AS i, name AS n, 0 AS u FROM customers WHERE account_id = @p0 AND id NOT IN (SELECT customer_id FROM insp_archived_customers WHERE account_id = @p0) ORDER BY name";
+            List("getcustomers", (a, f) => db.Query(Customers, a));
+            // The customers again when the list changed since syncId.
+            List("getcustomersInc", (a, f) => Store.Id(f("syncId")) < SyncId(db, a, "Customer") ? db.Query(Customers, a) : new List<Dictionary<string, object>>());
+            List("getCustomerArchive", (a, f) => db.Query("SELECT customer_id AS CustomerId FROM insp_archived_customers WHERE account_id = @p0 AND sync_id > @p1", a, Store.Id(f("syncId"))));
+
+            List("getJobTypesByUser", (a, f) => db.Query("SELECT id, name AS jt, report_type AS rt FROM insp_job_types WHERE account_id IN (0, @p0) ORDER BY id", a));
+
+            List("getAccountSettings", (a, f) =>
+            {
+                var s = db.Settings("insp_settings", a);
+                return new[] { new Dictionary<string, object>
+                {
+                    ["f1"] = s["f1"], ["f2"] = s["f2"], ["f3"] = s["f3"], ["miscOneName"] = s["misc_one_name"], ["miscOneValue"] = s["misc_one_value"],
+                    ["miscTwoName"] = s["misc_two_name"], ["miscTwoValue"] = s["misc_two_value"], ["useJobBank"] = s["use_job_bank"], ["cgf"] = s["cgf"],
+                    ["RequireDivision"] = s["require_division"], ["RequireLocation"] = s["require_location"], ["RequireSiteContact"] = s["require_site_contact"],
+                    ["RequirePositionTitle"] = s["require_position_title"], ["RequireGenContractor"] = s["require_gen_contractor"],
+                    ["RequireDescription"] = s["require_description"], ["RequireEmployees"] = s["require_employees"], ["RequireContractors"] = s["require_contractors"],
+                    ["RequireClosingComments"] = s["require_closing_comments"], ["SubContractorInclude"] = s["sub_contractor_include"],
+                    ["DefaultToScheduledInProgress"] = s["default_scheduled"]
+                } };
+            });
+
+            List("selectSeverityRatings", (a, f) => db.Query("SELECT CAST(id AS TEXT) AS i, short_name AS dn, name AS n FROM insp_severity WHERE account_id IN (0, @p0) ORDER BY id", a));
+            List("selectContributingFactors", (a, f) => db.Query("SELECT CAST(id AS TEXT) AS i, short_name AS dn, name AS n FROM insp_factors WHERE account_id IN (0, @p0) ORDER BY id", a));
+            List("getrespparty", (a, f) => db.Query("SELECT CAST(id AS TEXT) AS i, name AS n FROM insp_parties WHERE account_id = @p0 ORDER BY name", a));
+            const string PartyCustomers = "SELECT CAST(x.party_id AS TEXT) AS i, CAST(x.customer_id AS TEXT) AS c FROM insp_party_customers x JOIN insp_parties p ON p.id = x.party_id WHERE p.account_id = @p0 AND x.kind = @p1";
+            List("getresppartycompanyexcludes", (a, f) => db.Query(PartyCustomers, a, "E"));
+            List("getresppartycompanyincludes", (a, f) => db.Query(PartyCustomers, a, "I"));
+
+            List("getjobbankgroups", (a, f) => db.Query("SELECT id AS jbg, name AS gn FROM insp_bank_groups WHERE account_id = @p0 ORDER BY name", a));
+            List("getjobbankjobs", (a, f) => db.Query(
+                "SELECT b.*, COALESCE(c.name, '') AS customer FROM insp_bank_jobs b LEFT JOIN customers c ON c.id = b.customer_id WHERE b.account_id = @p0 " +
+                "AND (@p1 = 0 OR b.id = @p1) AND (@p2 = 0 OR b.id IN (SELECT job_id FROM insp_bank_xref WHERE group_id = @p2)) ORDER BY b.id",
+                a, Store.Id(f("jobid")), Store.Id(f("jobbankgroupid"))).Select(b => new Dictionary<string, object>
+                {
+                    ["j"] = b["id"], ["n"] = b["name"], ["c"] = b["customer"], ["cu"] = Store.Text(b["customer_id"]), ["d"] = b["due"], ["desc"] = b["description"],
+                    ["dv"] = b["division"], ["l"] = b["location"], ["t"] = b["job_type"], ["jc"] = "", ["s"] = "", ["p"] = "", ["g"] = "", ["mj"] = "0",
+                    ["rt"] = b["report_type"], ["m"] = 0, ["pe"] = "N", ["scl"] = "", ["sinp"] = "", ["siURL"] = "", ["sid"] = "", ["pgp"] = "",
+                    ["cc"] = "", ["dm"] = "", ["pm"] = "", ["cm"] = "", ["ne"] = "", ["nc"] = "", ["m1"] = "", ["m2"] = ""
+                }).ToList());
+            List("getjobsjobbankgroupxref", (a, f) => db.Query(
+                "SELECT x.job_id AS j, x.group_id AS g FROM insp_bank_xref x JOIN insp_bank_jobs b ON b.id = x.job_id WHERE b.account_id = @p0", a));
+
+            List("getSyncTable", (a, f) => db.Query("SELECT sync_table AS SyncTable, sync_id AS SyncId, account_id AS AccountId, key_value AS KeyValue FROM insp_sync WHERE account_id = @p0 ORDER BY id", a));
+
+            // ---- inspections ----
+
+            List("getjobs", (a, f) => db.Query(
+                "SELECT j.*, COALESCE(c.name, '') AS customer FROM insp_jobs j LEFT JOIN customers c ON c.id = j.customer_id WHERE j.account_id = @p0 AND j.deleted = 0 ORDER BY j.id DESC", a)
+                .Select(j => WsJob(db, j)).ToList());
+
+            List("getjobcategoryAndSubCategories", (a, f) => db.Query(
+                "SELECT x.job_id AS mj, x.category_id AS c, c.name AS n, c.report_type AS r, x.comments AS m, x.ord AS t FROM insp_job_cats x JOIN insp_categories c ON c.id = x.category_id " +
+                "JOIN insp_jobs j ON j.id = x.job_id WHERE x.job_id = @p0 AND j.account_id = @p1 ORDER BY x.ord, x.category_id", Store.Id(f("jobid")), a).Select(c => new Dictionary<string, object>
+                {
+                    ["mj"] = c["mj"], ["jc"] = c["c"], ["n"] = c["n"], ["r"] = c["r"], ["j"] = c["mj"], ["c"] = c["c"], ["m"] = c["m"], ["i"] = "Y", ["t"] = c["t"],
+                    ["subCats"] = db.Query("SELECT i.*, s.name FROM insp_job_items i JOIN insp_subcategories s ON s.id = i.subcategory_id WHERE i.job_id = @p0 AND i.category_id = @p1 ORDER BY i.subcategory_id, i.ii",
+                                           c["mj"], c["c"]).Select(i => new Dictionary<string, object>
+                    {
+                        ["mj"] = Store.Text(i["job_id"]), ["s"] = Store.Text(i["subcategory_id"]), ["c"] = Store.Text(i["category_id"]), ["n"] = i["name"],
+                        ["i"] = i["answer"], ["pi"] = i["answer"], ["j"] = Store.Text(i["job_id"]), ["jc"] = Store.Text(i["category_id"]), ["yb"] = i["yb"], ["nb"] = i["nb"],
+                        ["p"] = i["pc"], ["f"] = i["fc"], ["op"] = i["pc"], ["of"] = i["fc"], ["m"] = "0", ["t"] = "0", ["u"] = "N", ["hp"] = "",
+                        ["ic"] = i["ic"], ["iv"] = i["iv"], ["ip"] = i["ip"], ["scl"] = i["scl"], ["udfOne"] = i["udf_one"], ["udfTwo"] = i["udf_two"],
+                        ["ii"] = Store.Text(i["ii"]), ["im"] = i["im"]
+                    }).ToList()
+                }).ToList());
+
+            List("getpictures", (a, f) => db.Query(
+                "SELECT p.id AS r, p.job_id AS j, CAST(p.user_id AS TEXT) AS u, p.description AS d, '/Uploads/' || p.file AS p, '' AS n, 'N' AS f, p.subcategory_id AS s, 0 AS del, p.ii " +
+                "FROM insp_pictures p JOIN insp_jobs j ON j.id = p.job_id WHERE p.job_id = @p0 AND j.account_id = @p1 ORDER BY p.id", Store.Id(f("jobid")), a));
+
+            // A new inspection (jobid 0 or below), or the changes of one of the account's; the reply
+            // is its id. addjobPerpetual always makes a new one (a repeat of a perpetual inspection).
+            IResult SaveJob(Func<string, string> f, bool alwaysNew)
+            {
+                var user = User(f);
+                if (user == null) return Store.Reply("Invalid UUID");
+                var a = Account(user);
+                var j = Store.Fields(f("jsonObj"));
+                if (j("n").Trim() == "") return Store.Reply("Error~Inspection name required");
+                var id = alwaysNew ? 0 : Store.Id(f("jobid"));
+                var values = new object[] { j("n"), j("d"), j("l"), j("jt"), j("c"), Store.Id(j("cu")), j("s"), j("p"), j("g"), j("dv"), j("m"), j("r"), j("i"), j("o"),
+                                            j("dd"), j("jbjid"), j("ic"), j("pgp"), alwaysNew ? "Y" : "N", DateTime.UtcNow.ToString("o"), a, user["id"], id };
+                if (id > 0)
+                {
+                    if (db.Exec("UPDATE insp_jobs SET name=@p0, description=@p1, location=@p2, job_type=@p3, jc=@p4, customer_id=@p5, s=@p6, p=@p7, g=@p8, division=@p9, " +
+                                "manhours=@p10, report_type=@p11, i=@p12, due=@p14, pgp=@p17, changed=@p19 WHERE id=@p22 AND account_id=@p20 AND deleted = 0", values) == 0)
+                        return Store.Reply("Error~Inspection not found");
+                    return Store.Reply(id);
+                }
+                return Store.Reply(db.Insert("INSERT INTO insp_jobs (name, description, location, job_type, jc, customer_id, s, p, g, division, manhours, report_type, i, orig_job, " +
+                    "due, bank_job, include_ccs, pgp, perpetual, changed, account_id, user_id) VALUES (@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8,@p9,@p10,@p11,@p12,@p13,@p14,@p15,@p16,@p17,@p18,@p19,@p20,@p21)", values));
+            }
+            Post("updatejob", (r, f) => SaveJob(f, false));
+            Post("addjobPerpetual", (r, f) => SaveJob(f, true));
+
+            // The account's inspection named by jobid, or null.
+            Dictionary<string, object> Job(Dictionary<string, object> user, string jobId)
+                => user == null ? null : db.Row("SELECT * FROM insp_jobs WHERE id = @p0 AND account_id = @p1 AND deleted = 0", Store.Id(jobId), Account(user));
+
+            Post("updatejobcomments", (r, f) =>
+            {
+                var job = Job(User(f), f("jobid"));
+                if (job == null) return Store.Reply("Invalid");
+                var c = Store.Fields(f("jsonObj"));
+                db.Exec("UPDATE insp_jobs SET cc=@p1, dm=@p2, pm=@p3, cm=@p4, ne=@p5, nc=@p6, m1=@p7, m2=@p8 WHERE id=@p0",
+                        job["id"], c("c"), c("dm"), c("pm"), c("cm"), c("ne"), c("nc"), c("m"), c("mm"));
+                return Store.Reply("OK");
+            });
+
+            // rpList: the ids of the inspection's responsible parties, comma-separated.
+            Post("updaterespparty", (r, f) =>
+            {
+                var user = User(f);
+                var job = Job(user, f("jobid"));
+                if (job == null) return Store.Reply("Invalid");
+                db.Exec("DELETE FROM insp_job_parties WHERE job_id = @p0", job["id"]);
+                foreach (var party in f("rpList").Split(',', StringSplitOptions.RemoveEmptyEntries))
+                    db.Exec("INSERT OR IGNORE INTO insp_job_parties (job_id, party_id) SELECT @p0, id FROM insp_parties WHERE id = @p1 AND account_id = @p2", job["id"], Store.Id(party), Account(user));
+                return Store.Reply("OK");
+            });
+
+            // The answers of one category of the inspection (jsonObj: its items), with the category's comments.
+            Post("updatesubcatsJobType", (r, f) =>
+            {
+                var job = Job(User(f), f("jobid"));
+                if (job == null) return Store.Reply("Invalid");
+                var catId = Store.Id(f("catid"));
+                using var items = JsonDocument.Parse(f("jsonObj") == "" ? "[]" : f("jsonObj"));
+                string comments = f("comments");
+                foreach (var item in items.RootElement.EnumerateArray())
+                {
+                    string V(string key) => item.TryGetProperty(key, out var v) && v.ValueKind != JsonValueKind.Null ? v.ToString() : "";
+                    if (comments == "") comments = V("cm");
+                    db.Exec("INSERT OR REPLACE INTO insp_job_items (job_id, subcategory_id, ii, category_id, answer, yb, nb, pc, fc, ic, iv, ip, scl, udf_one, udf_two, im, platform) " +
+                            "VALUES (@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8,@p9,@p10,@p11,@p12,@p13,@p14,@p15,@p16)",
+                            job["id"], Store.Id(V("s")), Store.Id(V("ii")), catId, V("pi"), V("yb"), V("nb"), V("pc"), V("fc"), V("ic"), V("iv"), V("ip"), V("scl"),
+                            V("udfOne"), V("udfTwo"), V("im"), V("pf"));
+                }
+                db.Exec("INSERT INTO insp_job_cats (job_id, category_id, comments, ord) VALUES (@p0,@p1,@p2,(SELECT COUNT(*) FROM insp_job_cats WHERE job_id = @p0)) " +
+                        "ON CONFLICT (job_id, category_id) DO UPDATE SET comments = @p2", job["id"], catId, comments);
+                return Store.Reply("OK");
+            });
+
+            // A photo (multipart, File) of the inspection: a new one (picrecid 0) or a new file for one.
+            PostAsync("updatePhoto", async (r, form) =>
+            {
+                string F(string key) => (string)form[key] ?? "";
+                var job = Job(User(F), F("jobid"));
+                var file = form.Files.GetFile("File");
+                if (job == null || file == null || file.Length == 0) return Store.Reply("Invalid");
+                var name = await db.Keep(file, "insp_photo", ".jpg");
+                if (Store.Id(F("picrecid")) > 0 && db.Exec("UPDATE insp_pictures SET file = @p1, description = @p2 WHERE id = @p0 AND job_id = @p3",
+                                                            Store.Id(F("picrecid")), name, F("desc"), job["id"]) > 0)
+                    return Store.Reply("OK");
+                db.Insert("INSERT INTO insp_pictures (job_id, user_id, description, file, subcategory_id, ii) VALUES (@p0,@p1,@p2,@p3,@p4,@p5)",
+                          job["id"], Store.Id(F("userid")), F("desc"), name, Store.Id(F("subcatid")), Store.Id(F("ii")));
+                return Store.Reply("OK");
+            });
+
+            // A signature (multipart, File) of the inspection; signum 11 the first, 22 the second.
+            PostAsync("updateSig", async (r, form) =>
+            {
+                string F(string key) => (string)form[key] ?? "";
+                var job = Job(User(F), F("jobid"));
+                var file = form.Files.GetFile("File");
+                if (job == null || file == null || file.Length == 0) return Store.Reply("Invalid");
+                db.Exec("INSERT OR REPLACE INTO insp_signatures (job_id, signum, file) VALUES (@p0,@p1,@p2)", job["id"], F("signum"), await db.Keep(file, "insp_sig", ".png"));
+                return Store.Reply("OK");
+            });
+        }
+
+        /// <summary>The account's mode: F (full) only where a row says so; B (free) otherwise.</summary>
+        public static string Mode(Store db, long accountId) => Store.Text(db.Scalar("SELECT mode FROM insp_accounts WHERE account_id = @p0", accountId)) == "F" ? "F" : "B";
+
+        static long SyncId(Store db, long accountId, string table) => db.Scalar("SELECT MAX(sync_id) FROM insp_sync WHERE account_id = @p0 AND sync_table = @p1", accountId, table) is long id ? id : 0;
+
+        static List<Dictionary<string, object>> SubCategories(Store db, long categoryId, long syncId) => db.Query(
+            "SELECT s.id AS s, s.category_id AS c, c.report_type AS r, s.name AS sn, s.status AS ss, s.standard AS nr FROM insp_subcategories s JOIN insp_categories c ON c.id = s.category_id " +
+            "WHERE s.category_id = @p0 AND s.archived = 0 AND s.sync_id > @p1 ORDER BY s.id", categoryId, syncId);
+
+        /// <summary>An inspection as the clients' wsJobs reads it (every value text; d the due date MM-dd-yyyy).</summary>
+        static Dictionary<string, object> WsJob(Store db, Dictionary<string, object> j) => new Dictionary<string, object>
+        {
+            ["j"] = Store.Text(j["id"]), ["n"] = j["name"], ["c"] = j["customer"], ["cu"] = Store.Text(j["customer_id"]), ["d"] = j["due"], ["dd"] = j["due"],
+            ["desc"] = j["description"], ["l"] = j["location"], ["t"] = j["job_type"], ["jc"] = j["jc"], ["s"] = j["s"], ["p"] = j["p"], ["g"] = j["g"],
+            ["dv"] = j["division"], ["e"] = "", ["f"] = "", ["rt"] = j["report_type"], ["m"] = j["i"], ["mo"] = "", ["mj"] = j["manhours"],
+            ["cc"] = j["cc"], ["dm"] = j["dm"], ["pm"] = j["pm"], ["cm"] = j["cm"], ["ne"] = j["ne"], ["nc"] = j["nc"], ["m1"] = j["m1"], ["m2"] = j["m2"],
+            ["pe"] = j["perpetual"], ["ss"] = "", ["lat"] = "", ["lon"] = "", ["sa"] = "",
+            ["scl"] = string.Join("^", db.Query("SELECT p.id, p.name FROM insp_job_parties x JOIN insp_parties p ON p.id = x.party_id WHERE x.job_id = @p0 ORDER BY p.name", j["id"])
+                                         .Select(p => p["id"] + "~" + p["name"])),
+            ["sinp"] = Signature(db, j["id"], "11"), ["siURL"] = "", ["sid"] = "", ["pgp"] = j["pgp"], ["wx"] = "", ["joborigid"] = Store.Text(j["orig_job"])
+        };
+
+        static string Signature(Store db, object jobId, string signum) => db.Scalar("SELECT file FROM insp_signatures WHERE job_id = @p0 AND signum = @p1", jobId, signum) is string file ? "/Uploads/" + file : "";
+
+        /// <summary>The clients' WebServiceResponse (ResponseCode an HTTP status number).</summary>
+        static Dictionary<string, object> Response(int code, string header, string message, string data) => new Dictionary<string, object>
+        {
+            ["ResponseCode"] = code, ["MessageHeader"] = header, ["ResponseMessage"] = message, ["ResponseData"] = data
+        };
+
+        /// <summary>The clients' HttpResponse&lt;T&gt; (ResponseCode "200" / "400" as text).</summary>
+        static Dictionary<string, object> Coded(string code, string header, string message, object data) => new Dictionary<string, object>
+        {
+            ["ResponseCode"] = code, ["MessageHeader"] = header, ["ResponseMessage"] = message, ["ResponseData"] = data
+        };
+
+        /// <summary>A bare word in the envelope, for the clients that compare the text itself (e.g. Valid).</summary>
+        static IResult Raw(string text) => Results.Text("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<string xmlns=\"http://tempuri.org/\">" + text + "</string>",
+                                                         "text/xml; charset=utf-8", Encoding.UTF8);
+    }
+}
