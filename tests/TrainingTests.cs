@@ -336,9 +336,7 @@ namespace BrilaRio.Tests
 
             phone.Do("tap Toolbox Talks", "tap Guardrails and Floor Openings");
             phone.Until("> EditPage");
-            phone.Do("tap Tab Item Details", "type \"Txt Location Description\" Yard 4", "tap BtnUpdateMeeting");
-            phone.Until("Title Meeting Saved");
-            phone.Do("alert Btn OK", "tap Tab Item Attendees", "tap ( ) Garcia, Miguel", "tap Btn Save Attendance");
+            phone.Do("tap Tab Item Attendees", "tap ( ) Garcia, Miguel", "tap Btn Save Attendance");
             phone.Until("Title Attendance Saved");
             phone.Do("alert Btn OK", "tap Tab Item Signature", "tap Garcia", "tap Accept", "tap SaveButton");
             phone.Until("Title Signature Saved");
@@ -346,6 +344,8 @@ namespace BrilaRio.Tests
             phone.Until("phone asks");
             phone.Do("alert " + PhotoFile(), "tap UploadButton");
             phone.Until("Title Photo Uploaded");
+            phone.Do("alert Btn OK", "tap Tab Item Details", "type \"Txt Location Description\" Yard 4", "tap BtnUpdateMeeting");
+            phone.Until("Title Meeting Saved");
             Assert.Null(Scalar(phone, "SELECT location FROM training_events WHERE id = 5004 AND location <> ''"));
 
             phone.Do("alert Btn OK", "tap Settings", "tap Tab Download", "tap BtnSaveMeetingsOffline");

@@ -330,10 +330,11 @@ CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INT
                 "SELECT id AS c, report_type AS r, name AS cn, status AS cs FROM insp_categories WHERE account_id IN (0, @p0) AND report_type = @p1 AND archived = 0 ORDER BY id",
                 a, f("reporttype")).Select(c => { c["subCats"] = SubCategories(db, (long)c["c"], 0); return c; }).ToList());
 
-            // catid 0: the categories of the report type changed since syncId, else the
-            // subcategories of the category changed since then.
+            // catid 0: the categories of the report type changed since syncId (themselves or a
+            // subcategory of theirs), else the subcategories of the category changed since then.
             List("getinspectionlistsInc", (a, f) => Store.Id(f("catid")) == 0
-                ? db.Query("SELECT id AS c, report_type AS r, name AS cn, status AS cs FROM insp_categories WHERE account_id IN (0, @p0) AND report_type = @p1 AND archived = 0 AND sync_id > @p2 ORDER BY id",
+                ? db.Query("SELECT id AS c, report_type AS r, name AS cn, status AS cs FROM insp_categories WHERE account_id IN (0, @p0) AND report_type = @p1 AND archived = 0 " +
+                           "AND (sync_id > @p2 OR id IN (SELECT category_id FROM insp_subcategories WHERE sync_id > @p2)) ORDER BY id",
                            a, f("reporttype"), Store.Id(f("syncId")))
                 : SubCategories(db, Store.Id(f("catid")), Store.Id(f("syncId"))));
 

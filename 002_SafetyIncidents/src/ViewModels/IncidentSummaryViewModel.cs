@@ -348,9 +348,10 @@ namespace SafetyIncidents.ViewModels
 
             string result = await TryToSubmitIncidentToService(false);
 
-            // Only the exact reply "OK" counts as submitted. Navigation to main happens before the
-            // toast so the toast shows over the home page.
-            if (result == "OK")
+            // The service's "OK~<report URL>" reaches here as the URL, as in Preview; anything else
+            // is the error. Navigation to main happens before the toast so the toast shows over the
+            // home page.
+            if (result.StartsWith("http"))
             {
                 await Routing.NavigateTo("///main");
                 await _DialogService.DisplayToast(AppResources.TxtToastMessageIncidentSubmitted, 5);

@@ -132,7 +132,12 @@ namespace Sri.Xamarin.Controls
             var error = new Label { TextColor = Color.Red };
             error.SetBinding(Label.TextProperty, new Binding(nameof(ErrorMessage), source: this));
             error.SetBinding(IsVisibleProperty, new Binding(nameof(ShowErrorMessages), source: this));
+            // The description of the photo being added or the selected one (ShowDescriptionInEditor).
+            var description = new Editor { Placeholder = "Photo description" };
+            description.SetBinding(Editor.TextProperty, new Binding(nameof(DescriptionFromEditor), BindingMode.TwoWay, source: this));
+            description.SetBinding(IsVisibleProperty, new Binding(nameof(ShowDescriptionInEditor), source: this));
             SetBody(_Photos);
+            SetBody(description);
             SetBody(add);
             SetBody(error);
         }

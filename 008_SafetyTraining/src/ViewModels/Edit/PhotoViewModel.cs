@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 
@@ -93,6 +94,8 @@ namespace SafetyTraining.ViewModels.Edit
             }
 
             IsSaved = true;
+            // The shared meeting takes the stored photo, so a later details save keeps it.
+            _Meeting.PictureFile = (await DataProvider.GetTrainingEvents(true)).FirstOrDefault(x => x.TrainingEventId == _Meeting.TrainingEventId)?.PictureFile ?? _Meeting.PictureFile;
             await _DialogService.DisplayAlert(AppResources.TitlePhotoUploaded, AppResources.PhotoUploadedMsg, AppResources.BtnOK);
         }
 
