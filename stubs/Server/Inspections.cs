@@ -110,15 +110,17 @@ CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INT
 
             // The user as InspUser, or the status in UUID: "Invalid UUID" (wrong password), "Account
             // On Hold", "Expired", "Expired Account" (the account may not use inspections); no such
-            // user: an empty list. Each sign-in records a new device.
+            // user: an empty list. The newer login (newFlow) answers a user whose profile is not
+            // complete with "Incomplete Registration" (data: e-mail~user id). Each sign-in records
+            // a new device.
             IResult SignIn(Func<string, string> f, bool newFlow)
             {
                 var user = Logins.FindUser(db, f("username"));
                 if (user == null) return Store.Reply(new object[0]);
-                if (newFlow && db.Scalar("SELECT complete FROM insp_profiles WHERE user_id = @p0", user["id"]) is long complete && complete == 0)
-                    return Store.Reply(Response(400, "Incomplete Registration", "Please complete your profile.", user["email"] + "~" + user["id"]));
                 if (Store.Text(user["password"]) == "" || Store.Text(user["password"]) != f("password"))
                     return Store.Reply(new[] { new Dictionary<string, object> { ["UUID"] = "Invalid UUID" } });
+                if (newFlow && db.Scalar("SELECT complete FROM insp_profiles WHERE user_id = @p0", user["id"]) is long complete && complete == 0)
+                    return Store.Reply(Response(400, "Incomplete Registration", "Please complete your profile.", user["email"] + "~" + user["id"]));
                 var state = Logins.AccountState(db, user, "inspections");
                 if (state != null)
                     return Store.Reply(new[] { new Dictionary<string, object> { ["UUID"] = state } });
