@@ -23,6 +23,7 @@ namespace Server
         /// account creation flow). insp_accounts: the account's mode (B free, F full; no row: B), photo gallery flag and
         /// history address. insp_selected: the account a user of a master account works in.
         /// insp_profiles: what new accounts send (profile, checklists, registration steps).
+        /// insp_user_settings: a user's defaults for a new inspection (input mode, report type).
         /// insp_cat_types (report type r, account 0: every account), insp_categories and
         /// insp_subcategories (archived rows are left out of the lists and given by the archive
         /// calls, sync_id the version that changed them), insp_job_types, insp_settings (one row an
@@ -68,6 +69,8 @@ CREATE TABLE IF NOT EXISTS insp_jobs (id INTEGER PRIMARY KEY, account_id INTEGER
   due TEXT DEFAULT '', bank_job TEXT DEFAULT '0', include_ccs TEXT DEFAULT '0', pgp TEXT DEFAULT '', perpetual TEXT DEFAULT 'N',
   cc TEXT DEFAULT '', dm TEXT DEFAULT '', pm TEXT DEFAULT '', cm TEXT DEFAULT '', ne TEXT DEFAULT '', nc TEXT DEFAULT '', m1 TEXT DEFAULT '',
   m2 TEXT DEFAULT '', deleted INTEGER DEFAULT 0, changed TEXT);
+CREATE TABLE IF NOT EXISTS insp_user_settings (user_id INTEGER PRIMARY KEY, input_mode TEXT DEFAULT '0', report_type TEXT DEFAULT '');
+CREATE TABLE IF NOT EXISTS insp_reports (id INTEGER PRIMARY KEY, user_id INTEGER, job_id INTEGER, kind TEXT, to_list TEXT DEFAULT '', sent TEXT);
 CREATE TABLE IF NOT EXISTS insp_job_parties (job_id INTEGER, party_id INTEGER, PRIMARY KEY (job_id, party_id));
 CREATE TABLE IF NOT EXISTS insp_job_cats (job_id INTEGER, category_id INTEGER, comments TEXT DEFAULT '', ord INTEGER DEFAULT 0,
   PRIMARY KEY (job_id, category_id));
@@ -469,6 +472,118 @@ CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INT
                 return Store.Reply("OK");
             });
 
+            // The user's defaults for a new inspection: input mode (dm) and report type (dr).
+            List("getusersettings", (a, f) => new[] { new Dictionary<string, object>
+            {
+                ["dm"] = Store.Text(db.Scalar("SELECT input_mode FROM insp_user_settings WHERE user_id = @p0", Store.Id(f("userid"))) ?? "0"),
+                ["dr"] = Store.Text(db.Scalar("SELECT report_type FROM insp_user_settings WHERE user_id = @p0", Store.Id(f("userid"))) ?? "")
+            } });
+
+            // The inspections a new one may repeat (as getjobs).
+            List("getjobsforrepeat", (a, f) => db.Query(
+                "SELECT j.*, COALESCE(c.name, '') AS customer FROM insp_jobs j LEFT JOIN customers c ON c.id = j.customer_id WHERE j.account_id = @p0 AND j.deleted = 0 ORDER BY j.id DESC", a)
+                .Select(j => WsJob(db, j)).ToList());
+
+            // One inspection to fill a form from: d its description, dd its due date, c its site contact, mo its input mode.
+            List("getjob", (a, f) => db.Query(
+                "SELECT j.*, COALESCE(c.name, '') AS customer FROM insp_jobs j LEFT JOIN customers c ON c.id = j.customer_id WHERE j.id = @p0 AND j.account_id = @p1 AND j.deleted = 0",
+                Store.Id(f("jobid")), a).Select(j =>
+                {
+                    var ws = WsJob(db, j);
+                    ws["d"] = j["description"]; ws["c"] = j["jc"]; ws["mo"] = Store.Text(j["i"]);
+                    return ws;
+                }).ToList());
+
+            Post("deletejob", (r, f) =>
+            {
+                var job = Job(User(f), f("jobid"));
+                if (job == null) return Store.Reply("Invalid");
+                db.Exec("UPDATE insp_jobs SET deleted = 1, changed = @p1 WHERE id = @p0", job["id"], DateTime.UtcNow.ToString("o"));
+                return Store.Reply("OK");
+            });
+
+            // No plan-room or project-management integration is linked to any account here: no admins.
+            List("getPlanGridAdmins", (a, f) => new object[0]);
+
+            // The categories of the inspection's checklist (its report type) with their comments;
+            // i: N nothing answered, P partly, G every item answered; t: the category's item count.
+            List("jobcat", (a, f) =>
+            {
+                var job = db.Row("SELECT * FROM insp_jobs WHERE id = @p0 AND account_id = @p1 AND deleted = 0", Store.Id(f("jobid")), a);
+                if (job == null) return new object[0];
+                return db.Query("SELECT c.id, c.name, c.report_type, COALESCE(x.comments, '') AS m, " +
+                                "(SELECT COUNT(*) FROM insp_subcategories s WHERE s.category_id = c.id AND s.archived = 0) AS total, " +
+                                "(SELECT COUNT(*) FROM insp_job_items i WHERE i.job_id = @p0 AND i.category_id = c.id AND i.ii = 0 AND i.answer NOT IN ('', 'N')) AS answered " +
+                                "FROM insp_categories c LEFT JOIN insp_job_cats x ON x.job_id = @p0 AND x.category_id = c.id " +
+                                "WHERE c.account_id IN (0, @p1) AND c.report_type = @p2 AND c.archived = 0 ORDER BY c.id", job["id"], a, job["report_type"])
+                    .Select(c => new Dictionary<string, object>
+                    {
+                        ["mj"] = job["id"], ["jc"] = c["id"], ["n"] = c["name"], ["r"] = c["report_type"], ["j"] = job["id"], ["c"] = c["id"], ["m"] = c["m"],
+                        ["i"] = (long)c["answered"] == 0 ? "N" : (long)c["answered"] < (long)c["total"] ? "P" : "G", ["t"] = c["total"]
+                    }).ToArray();
+            });
+
+            // The items of one category of the inspection: each subcategory (instance 0) and the
+            // instances added to it, with what was answered (i N: not yet).
+            List("jobsubcat", (a, f) =>
+            {
+                var job = db.Row("SELECT * FROM insp_jobs WHERE id = @p0 AND account_id = @p1 AND deleted = 0", Store.Id(f("jobid")), a);
+                if (job == null) return new object[0];
+                return db.Query("SELECT s.id AS s, s.category_id AS c, s.name AS n, COALESCE(i.ii, 0) AS ii, i.answer, i.yb, i.nb, i.pc, i.fc, i.ic, i.iv, i.ip, i.scl, i.udf_one, i.udf_two, i.im, " +
+                                "(SELECT COUNT(*) FROM insp_pictures p WHERE p.job_id = @p0 AND p.subcategory_id = s.id AND p.ii = COALESCE(i.ii, 0)) AS photos " +
+                                "FROM insp_subcategories s LEFT JOIN insp_job_items i ON i.job_id = @p0 AND i.subcategory_id = s.id " +
+                                "WHERE s.category_id = @p1 AND s.archived = 0 ORDER BY s.id, COALESCE(i.ii, 0)", job["id"], Store.Id(f("catid")))
+                    .Select(i => new Dictionary<string, object>
+                    {
+                        ["mj"] = Store.Text(job["id"]), ["j"] = Store.Text(job["id"]), ["s"] = Store.Text(i["s"]), ["c"] = Store.Text(i["c"]), ["jc"] = Store.Text(i["c"]),
+                        ["n"] = i["n"], ["i"] = Store.Text(i["answer"]) == "" ? "N" : i["answer"], ["pi"] = "", ["yb"] = Store.Text(i["yb"]) == "" ? "off" : i["yb"],
+                        ["nb"] = Store.Text(i["nb"]) == "" ? "off" : i["nb"], ["p"] = Store.Text(i["pc"]) == "" ? "0" : i["pc"], ["f"] = Store.Text(i["fc"]) == "" ? "0" : i["fc"],
+                        ["op"] = Store.Text(i["photos"]), ["of"] = "0", ["m"] = Store.Text(job["i"]), ["ic"] = Store.Text(i["ic"]), ["iv"] = Store.Text(i["iv"]),
+                        ["ip"] = Store.Text(i["ip"]) == "" ? "0" : i["ip"], ["scl"] = Store.Text(i["scl"]), ["udfOne"] = Store.Text(i["udf_one"]),
+                        ["udfTwo"] = Store.Text(i["udf_two"]), ["ii"] = Store.Text(i["ii"]), ["im"] = Store.Text(i["im"]) == "" ? "0" : i["im"]
+                    }).ToArray();
+            });
+
+            // The inspection's score as the app computes it offline: passes over answered items
+            // (input mode 1: the counts), less 5 an item rated 4, plus 10 an item rated 5; none when nothing is answered.
+            List("getjobsummary", (a, f) =>
+            {
+                var job = db.Row("SELECT * FROM insp_jobs WHERE id = @p0 AND account_id = @p1 AND deleted = 0", Store.Id(f("jobid")), a);
+                if (job == null) return new object[0];
+                double pass = 0, fail = 0, stop = 0, bonus = 0;
+                foreach (var i in db.Query("SELECT * FROM insp_job_items WHERE job_id = @p0", job["id"]))
+                {
+                    if (Store.Text(job["i"]) == "1") { pass += Store.Number(Store.Text(i["pc"])); fail += Store.Number(Store.Text(i["fc"])); }
+                    else if (Store.Text(i["answer"]) == "P") pass++;
+                    else if (Store.Text(i["answer"]) == "F") fail++;
+                    if (Store.Text(i["ip"]) == "4") stop++;
+                    else if (Store.Text(i["ip"]) == "5") bonus++;
+                }
+                if (pass + fail == 0) return new object[0];
+                var score = Math.Max(0, pass / (pass + fail) * 100 - stop * 5 + bonus * 10);
+                return new[] { new Dictionary<string, object> { ["s"] = score.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) } };
+            });
+
+            // The free mode's quotas (full accounts: none): ObservationStats "Observations: n of 10 used" (the
+            // inspection's answered items), PhotoStats "Photos: n of 5 used" (the inspection's photos),
+            // ReportStats "previews~submissions" this month.
+            Post("CheckAppModeStats", (r, f) =>
+            {
+                var user = User(f);
+                if (user == null) return Raw("Invalid UUID");
+                if (Mode(db, Account(user)) == "F") return Raw(f("setting") == "ReportStats" ? "~" : "");
+                var jobId = Store.Id(f("jobid"));
+                switch (f("setting"))
+                {
+                    case "ObservationStats":
+                        return Raw($"Observations: {db.Scalar("SELECT COUNT(*) FROM insp_job_items WHERE job_id = @p0 AND answer NOT IN ('', 'N')", jobId)} of 10 used");
+                    case "PhotoStats":
+                        return Raw($"Photos: {db.Scalar("SELECT COUNT(*) FROM insp_pictures WHERE job_id = @p0", jobId)} of 5 used");
+                    default:
+                        return Raw($"Previews: {Monthly(db, user["id"], "preview")} of {FreeReports} used~Submissions: {Monthly(db, user["id"], "submit")} of {FreeReports} used");
+                }
+            });
+
             // The answers of one category of the inspection (jsonObj: its items), with the category's comments.
             Post("updatesubcatsJobType", (r, f) =>
             {
@@ -483,7 +598,7 @@ CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INT
                     if (comments == "") comments = V("cm");
                     db.Exec("INSERT OR REPLACE INTO insp_job_items (job_id, subcategory_id, ii, category_id, answer, yb, nb, pc, fc, ic, iv, ip, scl, udf_one, udf_two, im, platform) " +
                             "VALUES (@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8,@p9,@p10,@p11,@p12,@p13,@p14,@p15,@p16)",
-                            job["id"], Store.Id(V("s")), Store.Id(V("ii")), catId, V("pi"), V("yb"), V("nb"), V("pc"), V("fc"), V("ic"), V("iv"), V("ip"), V("scl"),
+                            job["id"], Store.Id(V("s")), Store.Id(V("ii")), catId, item.TryGetProperty("i", out _) ? V("i") : V("pi"), V("yb"), V("nb"), V("pc"), V("fc"), V("ic"), V("iv"), V("ip"), V("scl"),
                             V("udfOne"), V("udfTwo"), V("im"), V("pf"));
                 }
                 db.Exec("INSERT INTO insp_job_cats (job_id, category_id, comments, ord) VALUES (@p0,@p1,@p2,(SELECT COUNT(*) FROM insp_job_cats WHERE job_id = @p0)) " +
@@ -518,6 +633,13 @@ CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INT
                 return Store.Reply("OK");
             });
         }
+
+        /// <summary>Previews and submissions a free account may make a month.</summary>
+        public const int FreeReports = 3;
+
+        /// <summary>The user's reports of the kind (preview, submit) this month.</summary>
+        static object Monthly(Store db, object userId, string kind) => db.Scalar(
+            "SELECT COUNT(*) FROM insp_reports WHERE user_id = @p0 AND kind = @p1 AND substr(sent, 1, 7) = @p2", userId, kind, DateTime.UtcNow.ToString("yyyy-MM"));
 
         /// <summary>The account's mode: F (full) only where a row says so; B (free) otherwise.</summary>
         public static string Mode(Store db, long accountId) => Store.Text(db.Scalar("SELECT mode FROM insp_accounts WHERE account_id = @p0", accountId)) == "F" ? "F" : "B";

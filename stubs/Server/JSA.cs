@@ -433,23 +433,152 @@ CREATE TABLE IF NOT EXISTS jsa_topic_users (topic_id INTEGER, jsa_user_id INTEGE
             // The JSA's attendees.
             Post("GetTopicUsers", (r, f) => Store.Reply(Topic(f) == null ? new List<Dictionary<string, object>>() : db.Query(
                 "SELECT tu.topic_id AS TopicId, CAST(u.id AS TEXT) AS UserId, CAST(u.account_id AS TEXT) AS AccountId, u.first_name AS FirstName, u.last_name AS LastName, " +
-                "u.email AS Email, tu.signature_file AS SignatureFile, 'Y' AS Selected FROM jsa_topic_users tu JOIN jsa_users u ON u.id = tu.jsa_user_id " +
+                "u.email AS Email, tu.signature_file AS SignatureFile, '1' AS Selected FROM jsa_topic_users tu JOIN jsa_users u ON u.id = tu.jsa_user_id " +
                 "WHERE tu.topic_id = @p0 ORDER BY u.last_name, u.first_name", Store.Id(f("topicId")))));
 
             // The account's active employees in any of the groups (none given: all) whose name or
-            // e-mail holds the search term; Selected "Y" for the JSA's attendees; UserGroups their group ids.
+            // e-mail holds the search term; Selected "1" for the JSA's attendees ("0" else); UserGroups their group ids.
             Post("GetUsersBySearch", (r, f) =>
             {
                 var groups = f("userGroupIds").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(Store.Id).Where(x => x != 0).ToList();
                 return Store.Reply(db.Query(
                     "SELECT @p1 AS TopicId, CAST(u.id AS TEXT) AS UserId, CAST(u.account_id AS TEXT) AS AccountId, u.first_name AS FirstName, u.last_name AS LastName, u.email AS Email, " +
                     "(SELECT group_concat(group_id) FROM jsa_user_group_members WHERE jsa_user_id = u.id) AS UserGroups, " +
-                    "CASE WHEN tu.jsa_user_id IS NULL THEN 'N' ELSE 'Y' END AS Selected, COALESCE(tu.signature_file, '') AS SignatureFile " +
+                    "CASE WHEN tu.jsa_user_id IS NULL THEN '0' ELSE '1' END AS Selected, COALESCE(tu.signature_file, '') AS SignatureFile " +
                     "FROM jsa_users u LEFT JOIN jsa_topic_users tu ON tu.jsa_user_id = u.id AND tu.topic_id = @p1 WHERE u.account_id = @p0 AND u.active = 1 " +
                     "AND (@p2 = '' OR u.first_name || ' ' || u.last_name LIKE '%' || @p2 || '%' OR u.email LIKE '%' || @p2 || '%') " +
                     "AND (@p3 = '' OR EXISTS (SELECT 1 FROM jsa_user_group_members m, json_each(@p3) g WHERE m.jsa_user_id = u.id AND m.group_id = g.value)) " +
                     "ORDER BY u.last_name, u.first_name", Account(f), Store.Id(f("topicId")), f("search").Trim(), groups.Count == 0 ? "" : JsonSerializer.Serialize(groups)));
             });
+
+            // users: the JSAUsers shown; Selected "1" makes one an attendee, "0" takes them (and their signature) off.
+            Post("SaveTopicUsers", (r, f) =>
+            {
+                if (Topic(f) == null) return Store.Reply(false);
+                foreach (var u in JsonSerializer.Deserialize<List<JsonElement>>(f("users")))
+                {
+                    var id = Store.Id(u.GetProperty("UserId").GetString());
+                    if (db.Scalar("SELECT id FROM jsa_users WHERE id = @p0 AND account_id = @p1", id, Account(f)) == null) continue;
+                    if (u.GetProperty("Selected").GetString() == "0")
+                        db.Exec("DELETE FROM jsa_topic_users WHERE topic_id = @p0 AND jsa_user_id = @p1", Store.Id(f("topicId")), id);
+                    else
+                        db.Exec("INSERT OR IGNORE INTO jsa_topic_users (topic_id, jsa_user_id) VALUES (@p0,@p1)", Store.Id(f("topicId")), id);
+                }
+                return Store.Reply(true);
+            });
+
+            // signature: the attendee's signature (PNG, base64), kept under /Uploads/.
+            Post("SaveSignature", (r, f) =>
+            {
+                var bytes = Bytes(f("signature"));
+                if (Topic(f) == null || bytes == null) return Store.Reply(false);
+                var file = "sig_" + Guid.NewGuid().ToString("N") + ".png";
+                if (db.Exec("UPDATE jsa_topic_users SET signature_file = @p2 WHERE topic_id = @p0 AND jsa_user_id = @p1", Store.Id(f("topicId")), Store.Id(f("signatureUserId")), file) == 0)
+                    return Store.Reply(false);
+                File.WriteAllBytes(Path.Combine(db.FilesDir, file), bytes);
+                return Store.Reply(true);
+            });
+            Post("DeleteSignature", (r, f) => Store.Reply(Topic(f) != null && db.Exec(
+                "UPDATE jsa_topic_users SET signature_file = '' WHERE topic_id = @p0 AND jsa_user_id = @p1 AND signature_file <> ''", Store.Id(f("topicId")), Store.Id(f("signatureUserId"))) == 1));
+
+            // The JSA's own photo (the camera tab's): picture_file under /Uploads/.
+            Post("UploadPhoto", (r, f) =>
+            {
+                var bytes = Bytes(f("photo"));
+                if (Topic(f) == null || bytes == null) return Store.Reply(false);
+                var file = "jsa_topic_" + Guid.NewGuid().ToString("N") + ".jpg";
+                File.WriteAllBytes(Path.Combine(db.FilesDir, file), bytes);
+                return Store.Reply(db.Exec("UPDATE jsa_topics SET picture_file = @p1 WHERE id = @p0", Store.Id(f("topicId")), file) == 1);
+            });
+            Post("DeletePhoto", (r, f) => Store.Reply(Topic(f) != null && db.Exec("UPDATE jsa_topics SET picture_file = '' WHERE id = @p0 AND picture_file <> ''", Store.Id(f("topicId"))) == 1));
+
+            // ---- the report ----
+
+            // The address of the JSA's report (rendered now), or "" when there is no such JSA.
+            Post("GetPreviewUrl", (r, f) => Store.Reply(Topic(f) == null ? "" : Report(db, r, Topic(f))));
+
+            // to: one address, cc: a comma-separated list; format "0" PDF, "1" Word.
+            Post("Email", (r, f) =>
+            {
+                var topic = Topic(f);
+                var to = new[] { f("to").Trim() }.Concat(f("cc").Split(',').Select(x => x.Trim())).Where(x => x != "").ToList();
+                if (topic == null || f("to").Trim() == "") return Store.Reply(false);
+                db.Mail("jsa report", string.Join(",", to), "JSA: " + topic["name"], Report(db, r, topic), f("format") == "1" ? "Word" : "PDF");
+                return Store.Reply(true);
+            });
+
+            // The JSA goes pending (status P, unapproved) and the account's office is asked to approve it.
+            Post("RequestApproval", (r, f) =>
+            {
+                var topic = Topic(f);
+                if (topic == null) return Store.Reply(false);
+                db.Exec("UPDATE jsa_topics SET approved = 'N', status = 'P' WHERE id = @p0", topic["id"]);
+                db.Mail("approval request", Store.Text(db.Scalar("SELECT email FROM accounts WHERE id = @p0", Account(f))), "Approval requested: " + topic["name"], Report(db, r, topic));
+                return Store.Reply(true);
+            });
+
+            // ---- the lists the phone downloads for offline use ----
+
+            Post("GetHazards", (r, f) => Store.Reply(db.Query("SELECT id AS HazardId, name AS Name FROM jsa_hazards WHERE account_id IN (0, @p0) ORDER BY name", Account(f))));
+            Post("GetControls", (r, f) => Store.Reply(db.Query("SELECT id AS ControlId, name AS Name FROM jsa_controls WHERE account_id IN (0, @p0) ORDER BY name", Account(f))));
+            Post("GetPPE", (r, f) => Store.Reply(db.Query("SELECT id AS PPEId, description AS Description FROM jsa_ppe WHERE account_id IN (0, @p0) ORDER BY id", Account(f))));
+            Post("GetTrainings", (r, f) => Store.Reply(db.Query("SELECT id AS TrainingId, description AS Description FROM jsa_trainings WHERE account_id IN (0, @p0) ORDER BY id", Account(f))));
+
+            // ---- manage users ----
+
+            // user: a JSAUser; UserId "0" adds an employee to the account (in the groups of
+            // UserGroups, a CSV), else the employee's names and e-mail are updated.
+            Post("SaveUser", (r, f) =>
+            {
+                var u = Store.Fields(f("user"));
+                if (u("FirstName").Trim() == "" || u("LastName").Trim() == "") return Store.Reply(false);
+                var id = Store.Id(u("UserId"));
+                if (id != 0)
+                    return Store.Reply(db.Exec("UPDATE jsa_users SET first_name = @p2, last_name = @p3, email = @p4 WHERE id = @p0 AND account_id = @p1 AND active = 1",
+                                               id, Account(f), u("FirstName").Trim(), u("LastName").Trim(), u("Email").Trim()) == 1);
+                id = db.Insert("INSERT INTO jsa_users (account_id, first_name, last_name, email) VALUES (@p0,@p1,@p2,@p3)", Account(f), u("FirstName").Trim(), u("LastName").Trim(), u("Email").Trim());
+                foreach (var group in u("UserGroups").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(Store.Id))
+                    db.Exec("INSERT OR IGNORE INTO jsa_user_group_members (jsa_user_id, group_id) SELECT @p0, id FROM jsa_user_groups WHERE id = @p1 AND account_id = @p2", id, group, Account(f));
+                return Store.Reply(true);
+            });
+            Post("DeleteUser", (r, f) => Store.Reply(db.Exec("UPDATE jsa_users SET active = 0 WHERE id = @p0 AND account_id = @p1 AND active = 1",
+                                                             Store.Id(Store.Fields(f("user"))("UserId")), Account(f)) == 1));
+
+            // A new free account (Logins.Register) from the registration form; the reply is flat
+            // (ResponseCode "200" or "400", MessageHeader, ResponseMessage).
+            Post("Register", (r, f) =>
+            {
+                if (!string.Equals(f("Email").Trim(), f("ConfirmEmail").Trim(), StringComparison.OrdinalIgnoreCase))
+                    return Store.Reply(new Dictionary<string, object> { ["ResponseCode"] = "400", ["MessageHeader"] = "E-mail addresses differ",
+                                                                        ["ResponseMessage"] = "The e-mail address and its confirmation must be the same." });
+                var answer = Logins.Register(db, JsonSerializer.Serialize(new Dictionary<string, string>
+                {
+                    ["fn"] = f("FirstName"), ["ln"] = f("LastName"), ["e"] = f("Email"), ["co"] = f("Company"), ["ao"] = f("Address1"),
+                    ["at"] = f("Address2"), ["c"] = f("City"), ["s"] = f("State"), ["z"] = f("Zip"), ["cp"] = f("CellPhone")
+                }));
+                answer.Remove("ResponseData");
+                return Store.Reply(answer);
+            });
+
+            app.MapGet("/JSAReports/{name}", (string name) => Program.SendFile(Path.Combine(db.ReportsDir, "jsa_" + Path.GetFileName(name))));
+        }
+
+        /// <summary>Writes the JSA's report (name, header, tasks with their hazards and controls, attendees) and gives its address.</summary>
+        static string Report(Store db, HttpRequest request, Dictionary<string, object> topic)
+        {
+            var html = new System.Text.StringBuilder("<html><body><h1>" + System.Net.WebUtility.HtmlEncode(Store.Text(topic["name"])) + "</h1>");
+            html.Append("<p>" + System.Net.WebUtility.HtmlEncode(Store.Text(topic["number"]) + " " + Store.Text(topic["location"])) + "</p>");
+            foreach (var task in db.Query("SELECT * FROM jsa_tasks WHERE topic_id = @p0 ORDER BY number", topic["id"]))
+            {
+                html.Append("<h2>" + task["number"] + ". " + System.Net.WebUtility.HtmlEncode(Store.Text(task["name"])) + "</h2>");
+                foreach (var row in db.Query("SELECT h.name AS hazard, (SELECT group_concat(c.name, '; ') FROM jsa_task_hazard_controls thc JOIN jsa_controls c ON c.id = thc.control_id WHERE thc.task_hazard_id = th.id) AS controls " +
+                                             "FROM jsa_task_hazards th JOIN jsa_hazards h ON h.id = th.hazard_id WHERE th.task_id = @p0 ORDER BY th.id", task["id"]))
+                    html.Append("<p>" + System.Net.WebUtility.HtmlEncode(Store.Text(row["hazard"]) + ": " + Store.Text(row["controls"])) + "</p>");
+            }
+            foreach (var user in db.Query("SELECT u.first_name || ' ' || u.last_name AS name FROM jsa_topic_users tu JOIN jsa_users u ON u.id = tu.jsa_user_id WHERE tu.topic_id = @p0", topic["id"]))
+                html.Append("<p>" + System.Net.WebUtility.HtmlEncode(Store.Text(user["name"])) + "</p>");
+            File.WriteAllText(Path.Combine(db.ReportsDir, "jsa_" + topic["id"] + ".html"), html.Append("</body></html>").ToString());
+            return "https://" + request.Host + "/JSAReports/" + topic["id"] + ".html";
         }
 
         static Dictionary<string, object> Status(string text) => new Dictionary<string, object> { ["UserId"] = text };

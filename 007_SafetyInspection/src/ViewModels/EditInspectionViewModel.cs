@@ -1852,7 +1852,7 @@ namespace SafetyInspection.ViewModels
 					u = _Variables.Userid,
 					r = reportType,
 					i = _Variables.CurrentJobMode.ToString(),
-					dd = (Date + Time).ToString(),
+					dd = Date.ToString("MM-dd-yyyy"),
 					pgp = PlanGridProject
 				};
 

@@ -176,6 +176,8 @@ namespace SafetyInspection.ViewModels
             _Variables.PerpetualJob = selected.perpetual;
             _Variables.DueDate = selected.dueDate;
             _Variables.CurrentJobScore = selected.score;
+            _Variables.CurrentSubContractors = selected.scl ?? "";
+            _Variables.CurrentPlanName = selected.planName ?? "";
             _Variables.SelectedCatId = "";
 
             SelectedJob = null;

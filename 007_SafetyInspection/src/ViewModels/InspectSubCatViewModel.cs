@@ -60,6 +60,15 @@ namespace SafetyInspection.ViewModels
         public Command NoAllCommand { get; }
         public Command UpdatCommand { get; }
         public Command CancelInspectionCommand { get; }
+
+        // The page's row views bind these on the page's context and pass their row.
+        public Command<SubCategoryItemViewModel> YesCommand { get; } = new Command<SubCategoryItemViewModel>(row => row.YesCommand.Execute(null));
+        public Command<SubCategoryItemViewModel> NoCommand { get; } = new Command<SubCategoryItemViewModel>(row => row.NoCommand.Execute(null));
+        public Command<SubCategoryItemViewModel> SafePlusCommand { get; } = new Command<SubCategoryItemViewModel>(row => row.SafePlusCommand.Execute(null));
+        public Command<SubCategoryItemViewModel> SafeMinusCommand { get; } = new Command<SubCategoryItemViewModel>(row => row.SafeMinusCommand.Execute(null));
+        public Command<SubCategoryItemViewModel> UnSafePlusCommand { get; } = new Command<SubCategoryItemViewModel>(row => row.UnSafePlusCommand.Execute(null));
+        public Command<SubCategoryItemViewModel> UnSafeMinusCommand { get; } = new Command<SubCategoryItemViewModel>(row => row.UnSafeMinusCommand.Execute(null));
+        public Command<SubCategoryItemViewModel> DetailsCommand { get; } = new Command<SubCategoryItemViewModel>(row => row.DetailsCommand.Execute(null));
         public bool IsChanged { get; set; }
 
         public string Name { get => _Name; set => SetProperty(ref _Name, value); }

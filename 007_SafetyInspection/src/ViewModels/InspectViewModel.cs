@@ -460,7 +460,7 @@ namespace SafetyInspection.ViewModels
 
         private async Task EditInspection()
         {
-            await Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new EditInspectionPage());
+            await Xamarin.Forms.Application.Current.MainPage.Navigation.PushModalAsync(new EditInspectionPage());
         }
 
         private void SubmitInspection()
@@ -478,17 +478,17 @@ namespace SafetyInspection.ViewModels
 
         private async Task Geo()
         {
-            await Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new GeoLocationPage());
+            await Xamarin.Forms.Application.Current.MainPage.Navigation.PushModalAsync(new GeoLocationPage());
         }
 
         private async Task Wx()
         {
-            await Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new WeatherPage());
+            await Xamarin.Forms.Application.Current.MainPage.Navigation.PushModalAsync(new WeatherPage());
         }
 
         private async Task Sig()
         {
-            await Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new SignaturePage());
+            await Xamarin.Forms.Application.Current.MainPage.Navigation.PushModalAsync(new SignaturePage());
         }
 
         /// <summary>

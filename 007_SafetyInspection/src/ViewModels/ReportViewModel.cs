@@ -1190,7 +1190,7 @@ namespace SafetyInspection.ViewModels
                             }
                             else
                             {
-                                await Application.Current.MainPage.Navigation.PushAsync(new EditInspectionPage());
+                                await Application.Current.MainPage.Navigation.PushModalAsync(new EditInspectionPage());
                             }
                         }
                         else
@@ -1457,7 +1457,7 @@ namespace SafetyInspection.ViewModels
 
                 // The server returns a list of invalid fields separated by  ;
                 await _DialogService.DisplayAlert(AppResources.InspectionAlertTitle, AppResources.ReportViewRequiedFieldMsg + "\n\n" + Results.Replace("Error~", "").Replace(";", "\n").PadLeft(100), AppResources.BtnOkay);
-                await Application.Current.MainPage.Navigation.PushAsync(new EditInspectionPage());
+                await Application.Current.MainPage.Navigation.PushModalAsync(new EditInspectionPage());
                 #endregion Required Fields verification in case mobile front end validations haven't been updated; simply displays the Alert message received.
             }
             else
