@@ -76,6 +76,7 @@ namespace BrilaRio.Tests
         public void Job02_MenuFromServerOpensSafetyDocs()
         {
             using var phone = LogIn();
+            Assert.Equal(new[] { "pelbelor", "docs", "settings" }, PelbeLor.App.Database.GetMenuAsync().Result.OrderBy(m => m.Order).Select(m => m.Action));
             phone.Do("tap Safety Documents");
             phone.Until("> SafetyDocsPage");
             phone.Until("Northwind Site Rules");

@@ -8,7 +8,8 @@ namespace BrilaRio.Tests
     /// <summary>
     /// The JSA module (SafetyJSA.App) against the server stand-in: signing in, the menu, the JSA
     /// list, creating and editing a JSA and its tasks, hazards, controls, PPE, trainings,
-    /// chemicals and photos.
+    /// chemicals and photos; attendees and signatures, the JSA's photo, e-mail, offline use and
+    /// sync (paid accounts), managing users, registration and login assistance.
     /// </summary>
     public class JsaTests
     {
@@ -39,6 +40,49 @@ namespace BrilaRio.Tests
             => screen.Split('\n').Where(l => l.Contains(text)).Skip(nth - 1).First().Trim().Split(' ')[0];
 
         static object Scalar(TestPhone phone, string sql, params object[] args) => phone.Server.Store.Scalar(sql, args);
+
+        /// <summary>Runs the command and waits for the host's notice (a page opened, a mail drafted, a file shared); gives the screens seen.</summary>
+        static string Shown(TestPhone phone, string command, string text)
+        {
+            var screens = phone.Do(command);
+            for (int i = 0; i < 50 && !screens.Contains(text); i++, System.Threading.Thread.Sleep(200))
+                screens += phone.Do("show");
+            Assert.Contains(text, screens);
+            return screens;
+        }
+
+        /// <summary>The test's own change: Northwind (alice's account) becomes the paid account 5000.</summary>
+        static TestPhone LogInPaid()
+        {
+            var phone = new TestPhone("SafetyJSA.App");
+            phone.Server.Store.Exec("INSERT INTO accounts (id, name, email) VALUES (5000, 'Northwind Builders', 'office@northwind.example')");
+            foreach (var table in new[] { "users", "jsa_users", "jsa_user_groups", "jsa_topics", "jsa_settings" })
+                phone.Server.Store.Exec($"UPDATE {table} SET account_id = 5000 WHERE account_id = 100001");
+            return LogIn(phone: phone);
+        }
+
+        /// <summary>Downloads the lists and the Roof Membrane JSA, then works offline on the JSA list.</summary>
+        static TestPhone Offline()
+        {
+            var phone = LogInPaid();
+            try
+            {
+                phone.Do("tap \"Menu Settings\"", "tap \"Tab Download\"", "tap BtnDownloadOfflineDatabases");
+                phone.Until("Title Databases Downloaded");
+                phone.Do("alert Btn OK", "tap BtnJSAsOffline", "tap \"( ) Roof Membrane Replacement\"", "tap \"Btn Download Selected JSAs\"", "alert Btn Download");
+                phone.Until("> SettingsPage");
+                phone.Do("tap \"Tab Account\"", "tap \"Lbl Online\"", "alert Btn Go Offline");
+                phone.Until("Title Download Offline Databases");
+                phone.Do("alert Btn OK", "tap \"Menu JSAs\"");
+                phone.Until("Roof Membrane Replacement");
+                return phone;
+            }
+            catch
+            {
+                phone.Dispose();
+                throw;
+            }
+        }
 
         /// <summary>Waits (up to 10 s) for a condition on the server's store that the app's calls bring about.</summary>
         static void Eventually(Func<bool> condition)
@@ -345,6 +389,147 @@ namespace BrilaRio.Tests
             Eventually(() => (long)Scalar(phone, "SELECT COUNT(*) FROM jsa_photos") == 0);
         }
 
+        [Fact]
+        public void AttendeesArePickedByGroupAndSignAndTheSignatureIsDeleted()
+        {
+            using var phone = LogInPaid();
+            Open(phone, "Trench Excavation for Water Main");
+            phone.Do("tap workers.png", "tap \"( ) Civil Crew\"");
+            phone.Until("( ) Turner, Tom");
+            Assert.DoesNotContain("Garcia", phone.Screen);
+            phone.Do("tap \"( ) Lee, Sam\"", "tap \"Btn Save Users\"", "alert Btn OK");
+            Assert.Equal(5007L, Scalar(phone, "SELECT jsa_user_id FROM jsa_topic_users WHERE topic_id = 7002"));
+            phone.Do("tap signatureNav.png", "tap Lee", "tap Accept", "tap SaveButton");
+            phone.Until("Title Save Signature");
+            var file = (string)Scalar(phone, "SELECT signature_file FROM jsa_topic_users WHERE topic_id = 7002");
+            Assert.True(File.Exists(Path.Combine(phone.Server.Store.FilesDir, file)));
+            phone.Do("alert Btn OK", "tap Lee", "tap DeleteButton");
+            phone.Until("Title Success Delete Signature");
+            Assert.Equal("", Scalar(phone, "SELECT signature_file FROM jsa_topic_users WHERE topic_id = 7002"));
+        }
+
+        [Fact]
+        public void TheJsaPhotoIsUploadedAndDeleted()
+        {
+            using var phone = LogInPaid();
+            var picture = Path.Combine(Path.GetTempPath(), "jsa-camera-" + Guid.NewGuid().ToString("N") + ".jpg");
+            File.WriteAllBytes(picture, new byte[] { 0xFF, 0xD8, 0xFF, 0xE0, 9, 8, 7, 0xFF, 0xD9 });
+            Open(phone, "Roof Membrane Replacement");
+            phone.Do("tap camera.png", "tap \"Add photo\"", "alert " + picture, "tap UploadButton");
+            phone.Until("Title Upload Photo");
+            Assert.Equal(File.ReadAllBytes(picture), File.ReadAllBytes(Path.Combine(phone.Server.Store.FilesDir, (string)Scalar(phone, "SELECT picture_file FROM jsa_topics WHERE id = 7001"))));
+            phone.Do("alert Btn OK", "tap DeleteButton", "alert Btn Delete");
+            phone.Until("Title Deleted Photo");
+            Assert.Equal("", Scalar(phone, "SELECT picture_file FROM jsa_topics WHERE id = 7001"));
+        }
+
+        [Fact]
+        public void TheReportIsPreviewedAndEmailedWithASavedCc()
+        {
+            using var phone = LogInPaid();
+            Open(phone, "Roof Membrane Replacement");
+            phone.Do("tap email.png", "type \"Txt Email To\" not-an-address", "tap BtnEmailJSADocument");
+            phone.Until("Validate Emai Address");
+            phone.Do("alert Btn OK", "type \"Txt Email To\" site@northwind.example", "type \"Txt Email CC 1\" boss@northwind.example");
+            phone.Do("tap " + Line(phone.Screen, "[ ] Chk Save"), "tap \"( ) Rbt Word\"");
+            Shown(phone, "tap BtnPreviewJSADocument", "[open] https://login.jsaportal.example/JSAReports/7001.html");
+            phone.Do("tap BtnEmailJSADocument");
+            phone.Until("Title Email Sent");
+            var mail = phone.Server.Store.Row("SELECT * FROM emails WHERE kind = 'jsa report'");
+            Assert.Equal("site@northwind.example,boss@northwind.example", mail["to_list"]);
+            Assert.Equal("Word", mail["format"]);
+            phone.Do("alert Btn OK");
+            Open(phone, "Roof Membrane Replacement");
+            phone.Do("tap email.png");
+            phone.Until("Entry \"Txt Email CC 1\" = \"boss@northwind.example\"");
+        }
+
+        [Fact]
+        public void AnUnapprovedJsaAsksForApprovalInsteadOfMailing()
+        {
+            using var phone = LogInPaid();
+            Open(phone, "Warehouse Racking Install");
+            phone.Do("tap email.png", "tap BtnEmailJSADocument");
+            phone.Until("Title Email Request Sent");
+            Assert.Equal("P", Scalar(phone, "SELECT status FROM jsa_topics WHERE id = 7003"));
+            Assert.Equal("office@northwind.example", Scalar(phone, "SELECT to_list FROM emails WHERE kind = 'approval request'"));
+        }
+
+        [Fact]
+        public void AnOfflineJsaIsEditedItsPdfSharedAndAllOfflineJsasDeleted()
+        {
+            using var phone = Offline();
+            Assert.DoesNotContain("Trench Excavation", phone.Screen);
+            Open(phone, "Roof Membrane Replacement");
+            phone.Do("type \"Txt Division\" Roofing West", "tap BtnUpdateJSA");
+            phone.Until("Title Save JSA");
+            phone.Do("alert Btn OK", "tap EmailButton");
+            phone.Until("JSA-7001.pdf\"");
+            var pdf = Shown(phone, "tap " + Line(phone.Screen, "JSA-7001.pdf"), "[share] Roof Membrane Replacement: ").Split("[share] Roof Membrane Replacement: ")[1].Split('\n')[0].Trim();
+            Assert.StartsWith("%PDF", File.ReadAllText(pdf));
+            Assert.Equal("Roofing", Scalar(phone, "SELECT division FROM jsa_topics WHERE id = 7001"));
+            phone.Do("tap \"Menu Settings\"", "tap \"Tab Download\"", "tap BtnDeleteAllOfflineJSAs", "alert Btn Delete All");
+            phone.Until("Offline JSAs Deleted Msg");
+            phone.Do("alert Btn OK", "tap \"Menu JSAs\"");
+            phone.Until("Lbl My JSAs");
+            Assert.DoesNotContain("Roof Membrane Replacement", phone.Do("wait 500"));
+        }
+
+        [Fact]
+        public void AJsaEditedOfflineIsSyncedToTheServer()
+        {
+            using var phone = Offline();
+            Open(phone, "Roof Membrane Replacement");
+            phone.Do("type \"Txt Division\" Roofing West", "tap BtnUpdateJSA", "alert Btn OK", "tap \"Menu Settings\"", "tap \"Tab Sync\"");
+            phone.Until("none of [Roof Membrane Replacement]");
+            phone.Do("select \"Ddl Sync JSA\" 0", "tap BtnSyncJSACloud");
+            phone.Until("Title Sync Complete");
+            Assert.Equal("Roofing West", Scalar(phone, "SELECT division FROM jsa_topics WHERE id = 7001"));
+            Assert.Equal(3L, Scalar(phone, "SELECT COUNT(*) FROM jsa_tasks WHERE topic_id = 7001"));
+            phone.Do("alert Btn OK");
+            phone.Until("none of []");
+        }
+
+        [Fact]
+        public void UsersAreAddedEditedAndDeleted()
+        {
+            using var phone = LogIn();
+            phone.Do("tap \"Menu Manage Users\"", "tap \"Btn Add New User\"", "type \"Txt First Name\" Nina", "type \"Txt Last Name\" Novak", "tap \"( ) Supervisors\"", "tap \"Btn Save User\"");
+            phone.Until("Title User Saved");
+            phone.Do("alert Btn OK", "tap \"Lee,\"", "type \"Txt First Name\" Samuel", "tap \"Btn Save User\"", "alert Btn OK");
+            phone.Do("tap \"Patel,\"", "tap \"Btn Delete Users\"", "alert Btn Delete");
+            phone.Until("Delete Employee Success Msg");
+            phone.Do("alert Btn OK");
+            phone.Until("Row \"Novak, |  Nina\"");
+            Assert.Contains("Row \"Lee, |  Samuel\"", phone.Screen);
+            Assert.DoesNotContain("Patel", phone.Screen);
+            var nina = Scalar(phone, "SELECT id FROM jsa_users WHERE last_name = 'Novak'");
+            Assert.Equal("5502,5503", Scalar(phone, "SELECT group_concat(group_id) FROM (SELECT group_id FROM jsa_user_group_members WHERE jsa_user_id = @p0 ORDER BY group_id)", nina));
+        }
+
+        [Fact]
+        public void RegistrationChecksTheFormThenRequestsTheAccount()
+        {
+            using var phone = new TestPhone("SafetyJSA.App");
+            phone.Do("tap \"Lbl Create Account\"", "tap \"Btn Register\"");
+            phone.Until("Title Missing First Name");
+            phone.Do("alert Btn Okay");
+            foreach (var (field, value) in new[] { ("First Name", "Hana"), ("Last Name", "Ito"), ("Email", "hana@ito.test"), ("Confirm Email", "hana@ito.test"), ("Company", "Ito Works"),
+                                                   ("Address 1", "1 Main St"), ("City", "Springfield"), ("Zip Code", "12345"), ("Phone", "5551234567") })
+                phone.Do("type \"Txt " + field + "\" " + value);
+            phone.Do("select \"Ddl State\" 4", "tap \"Btn Register\"");
+            phone.Until("Register Success Msg");
+            Assert.Equal("hana@ito.test", Scalar(phone, "SELECT to_list FROM emails WHERE kind = 'registration'"));
+        }
+
+        [Fact]
+        public void LoginAssistanceDraftsAMailToSupport()
+        {
+            using var phone = new TestPhone("SafetyJSA.App");
+            phone.Do("tap \"Lbl Login Assistance Support\"");
+            Shown(phone, "tap BtnEmailSupport", "[mail] to: support@helpdesk.example");
+        }
+
         // ---- the rules they rest on ----
 
         /// <summary>The form's own checks, a wrong password and the account states the server answers: no session is handed out.</summary>
@@ -404,6 +589,21 @@ namespace BrilaRio.Tests
             phone.Do("tap \"" + row + "\"");
             phone.Until(pageShown);
             Assert.DoesNotContain(newField, phone.Screen);
+        }
+        /// <summary>A free account gets no attendee, signature, camera or e-mail tab, nor offline use.</summary>
+        [Theory]
+        [InlineData("Open", "workers.png", "signatureNav.png", "camera.png", "email.png")]
+        [InlineData("Settings", "Tab Download", "Tab Sync", "Lbl Work Online", "Lbl Online")]
+        public void AFreeAccountStaysGated(string where, params string[] hidden)
+        {
+            using var phone = LogIn();
+            if (where == "Open")
+                Open(phone, "Roof Membrane Replacement");
+            else
+                phone.Do("tap \"Menu Settings\"");
+            phone.Until(where == "Open" ? "training.png" : "Lbl Logged In");
+            foreach (var text in hidden)
+                Assert.DoesNotContain(text, phone.Screen);
         }
     }
 }

@@ -382,13 +382,14 @@ namespace PhoneHost
                 return line.Kind + " takes no text";
             if (!input.IsEnabled || input.IsReadOnly)
                 return line.Kind + " is read-only";
-            // A trailing \n is the keyboard's Return key (Entry.Completed and its ReturnCommand).
+            // A trailing \n is the keyboard's Return key (Entry.Completed and its ReturnCommand; a SearchBar's search).
             var enter = text.EndsWith("\\n");
             input.SetValueFromRenderer(InputView.TextProperty, enter ? text.Substring(0, text.Length - 2) : text);
             if (enter)
             {
                 (input as IEntryController)?.SendCompleted();
                 (input as IEditorController)?.SendCompleted();
+                (input as ISearchBarController)?.OnSearchButtonPressed();
             }
             return null;
         }

@@ -24,6 +24,8 @@ namespace Server
         /// history address. insp_selected: the account a user of a master account works in.
         /// insp_profiles: what new accounts send (profile, checklists, registration steps).
         /// insp_user_settings: a user's defaults for a new inspection (input mode, report type).
+        /// insp_report_forms / insp_report_ccs / insp_job_ccs: the report types, the account's CC addresses and those chosen for an
+        /// inspection; insp_reports: the previews and submissions sent (the free mode's monthly quota counts them).
         /// insp_cat_types (report type r, account 0: every account), insp_categories and
         /// insp_subcategories (archived rows are left out of the lists and given by the archive
         /// calls, sync_id the version that changed them), insp_job_types, insp_settings (one row an
@@ -71,6 +73,9 @@ CREATE TABLE IF NOT EXISTS insp_jobs (id INTEGER PRIMARY KEY, account_id INTEGER
   m2 TEXT DEFAULT '', deleted INTEGER DEFAULT 0, changed TEXT);
 CREATE TABLE IF NOT EXISTS insp_user_settings (user_id INTEGER PRIMARY KEY, input_mode TEXT DEFAULT '0', report_type TEXT DEFAULT '');
 CREATE TABLE IF NOT EXISTS insp_reports (id INTEGER PRIMARY KEY, user_id INTEGER, job_id INTEGER, kind TEXT, to_list TEXT DEFAULT '', sent TEXT);
+CREATE TABLE IF NOT EXISTS insp_report_forms (id INTEGER PRIMARY KEY, name TEXT, t TEXT, d TEXT, a TEXT DEFAULT '1');
+CREATE TABLE IF NOT EXISTS insp_report_ccs (id INTEGER PRIMARY KEY, account_id INTEGER, email TEXT, name TEXT);
+CREATE TABLE IF NOT EXISTS insp_job_ccs (job_id INTEGER, cc_id INTEGER, PRIMARY KEY (job_id, cc_id));
 CREATE TABLE IF NOT EXISTS insp_job_parties (job_id INTEGER, party_id INTEGER, PRIMARY KEY (job_id, party_id));
 CREATE TABLE IF NOT EXISTS insp_job_cats (job_id INTEGER, category_id INTEGER, comments TEXT DEFAULT '', ord INTEGER DEFAULT 0,
   PRIMARY KEY (job_id, category_id));
@@ -302,11 +307,16 @@ CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INT
                 return Store.Reply("Success");
             });
 
-            // "Valid" for a full account; a free one gets "Limited" for the full mode's settings.
+            // "Valid" for a full account; a free one gets "Limited" for the full mode's settings, and
+            // "Valid" for PreviewsPerMonth / SubmissionsPerMonth while under FreeReports this month
+            // (userid may carry ~jobid).
             Post("CheckAppModeSetting", (r, f) =>
             {
-                var user = User(f);
-                return Raw(user != null && Mode(db, Account(user)) == "F" ? "Valid" : "Limited");
+                var user = User(k => k == "userid" ? f(k).Split('~')[0] : f(k));
+                if (user == null) return Raw("Limited");
+                if (Mode(db, Account(user)) == "F") return Raw("Valid");
+                var kind = f("setting") == "PreviewsPerMonth" ? "preview" : f("setting") == "SubmissionsPerMonth" ? "submit" : null;
+                return Raw(kind != null && (long)Monthly(db, user["id"], kind) < FreeReports ? "Valid" : "Limited");
             });
 
             Post("GetPhotoControlFlag", (r, f) =>
@@ -544,6 +554,35 @@ CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INT
                     }).ToArray();
             });
 
+            // The items of the inspection's checklist whose name holds the search text, category by category.
+            List("jobsubcatsearch", (a, f) => db.Query(
+                "SELECT CAST(c.id AS TEXT) AS c, CAST(c.id AS TEXT) AS jcid, CAST(c.id AS TEXT) AS jc, c.name AS cn, COALESCE(x.comments, '') AS cc, COALESCE(x.comments, '') AS m, s.name AS n " +
+                "FROM insp_subcategories s JOIN insp_categories c ON c.id = s.category_id JOIN insp_jobs j ON j.id = @p0 AND j.account_id = @p1 AND j.deleted = 0 " +
+                "LEFT JOIN insp_job_cats x ON x.job_id = j.id AND x.category_id = c.id " +
+                "WHERE c.report_type = j.report_type AND c.account_id IN (0, @p1) AND c.archived = 0 AND s.archived = 0 AND s.name LIKE '%' || @p2 || '%' ORDER BY c.id, s.id",
+                Store.Id(f("jobid")), a, f("search")));
+
+            // The photos of one item (subcatid, instance ii) of the inspection; file: the address below the server.
+            List("getsubcatpictures", (a, f) => db.Query(
+                "SELECT '/Uploads/' || p.file AS file, p.description AS desc, CAST(p.id AS TEXT) AS jobRecId, CAST(p.subcategory_id AS TEXT) AS s, CAST(p.ii AS TEXT) AS ii, " +
+                "CAST(c.category_id AS TEXT) AS c FROM insp_pictures p JOIN insp_jobs j ON j.id = p.job_id LEFT JOIN insp_subcategories c ON c.id = p.subcategory_id " +
+                "WHERE p.job_id = @p0 AND j.account_id = @p1 AND p.subcategory_id = @p2 AND p.ii = @p3 ORDER BY p.id",
+                Store.Id(f("jobid")), a, Store.Id(f("subcatid")), Store.Id(f("ii"))));
+
+            // One more instance (ii) of an item of the inspection. The app sends no device id here: the
+            // inspection need only be of the user's account.
+            Post("createsubcatinstance", (r, f) =>
+            {
+                var user = db.Row("SELECT * FROM users WHERE id = @p0", Store.Id(f("userid")));
+                var job = user == null ? null : db.Row("SELECT * FROM insp_jobs WHERE id = @p0 AND account_id = @p1 AND deleted = 0", Store.Id(f("jobid")), Account(user));
+                var catId = db.Scalar("SELECT category_id FROM insp_subcategories WHERE id = @p0", Store.Id(f("subcatid")));
+                if (job == null || catId == null) return Store.Reply("Invalid");
+                db.Exec("INSERT OR IGNORE INTO insp_job_items (job_id, subcategory_id, ii, category_id) VALUES (@p0, @p1, 0, @p2)", job["id"], Store.Id(f("subcatid")), catId);
+                db.Exec("INSERT INTO insp_job_items (job_id, subcategory_id, ii, category_id) SELECT @p0, @p1, MAX(ii) + 1, @p2 FROM insp_job_items WHERE job_id = @p0 AND subcategory_id = @p1",
+                        job["id"], Store.Id(f("subcatid")), catId);
+                return Store.Reply("OK");
+            });
+
             // The inspection's score as the app computes it offline: passes over answered items
             // (input mode 1: the counts), less 5 an item rated 4, plus 10 an item rated 5; none when nothing is answered.
             List("getjobsummary", (a, f) =>
@@ -584,7 +623,83 @@ CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INT
                 }
             });
 
-            // The answers of one category of the inspection (jsonObj: its items), with the category's comments.
+            // The inspection's two signatures (siURL the first, siURLt the second; "" when not signed).
+            List("getjobsig", (a, f) =>
+            {
+                var job = db.Row("SELECT * FROM insp_jobs WHERE id = @p0 AND account_id = @p1 AND deleted = 0", Store.Id(f("jobid")), a);
+                return job == null ? new object[0] : new[] { new Dictionary<string, object> { ["siURL"] = Signature(db, job["id"], "11"), ["siURLt"] = Signature(db, job["id"], "22") } };
+            });
+
+            // signum 1 (or 11): the first signature, 2 (or 22): the second.
+            Post("deleteSignature", (r, f) =>
+            {
+                var job = Job(User(f), f("jobid"));
+                if (job == null) return Store.Reply("Invalid");
+                var signum = f("signum").Length == 1 ? f("signum") + f("signum") : f("signum");
+                return Store.Reply(db.Exec("DELETE FROM insp_signatures WHERE job_id = @p0 AND signum = @p1", job["id"], signum) > 0 ? "OK" : "");
+            });
+
+            // ---- reports ----
+
+            List("getJobReportDefaultsForUser", (a, f) => new[] { new Dictionary<string, object>
+            {
+                ["custom"] = "", ["tId"] = "1", ["dt"] = "PDF", ["cl"] = "False", ["p"] = "True", ["r"] = "True", ["s"] = "Y"
+            } });
+            List("getreportforms", (a, f) => db.Query("SELECT CAST(id AS TEXT) AS i, name AS n, t, d, '' AS o, a FROM insp_report_forms ORDER BY id"));
+            // The inspector's and the customer's addresses, and the account's CC addresses (j 1: chosen for this inspection).
+            List("getreportemailsForJob", (a, f) =>
+            {
+                var inspector = Store.Text(db.Scalar("SELECT email FROM users WHERE id = @p0", Store.Id(f("userid"))));
+                return db.Query("SELECT CAST(c.id AS TEXT) AS id, c.email AS cc, c.name AS ccn, CAST((SELECT COUNT(*) FROM insp_job_ccs x WHERE x.job_id = @p1 AND x.cc_id = c.id) AS TEXT) AS j " +
+                                "FROM insp_report_ccs c WHERE c.account_id = @p0 ORDER BY c.id", a, Store.Id(f("jobid")))
+                    .Select(c => { c["e"] = inspector; c["c"] = ""; c["f"] = ""; return c; }).ToList();
+            });
+            // cclist: the chosen CC ids, comma-separated.
+            Post("saveemailccsforjob", (r, f) =>
+            {
+                var job = Job(User(f), f("jobid"));
+                if (job == null) return Store.Reply("Invalid");
+                db.Exec("DELETE FROM insp_job_ccs WHERE job_id = @p0", job["id"]);
+                foreach (var cc in f("cclist").Split(',', StringSplitOptions.RemoveEmptyEntries))
+                    db.Exec("INSERT OR IGNORE INTO insp_job_ccs (job_id, cc_id) VALUES (@p0, @p1)", job["id"], Store.Id(cc.Split('~')[0]));
+                return Store.Reply("OK");
+            });
+            // The report of the inspection (jsonObj: [SubmitReport]); what the account requires must
+            // be filled in ("Error~Location is required;..."). A preview (ec ending ~preview) answers
+            // OK~its address; a submission mails it to the inspector (e), the customer's contact (co), the chosen CCs ("name:address") and typed addresses (icc).
+            Post("emailreport", (r, f) =>
+            {
+                var user = User(f);
+                var job = Job(user, f("jobid"));
+                if (job == null) return Store.Reply("Invalid");
+                var rep = Store.Fields(f("jsonObj"));
+                var settings = db.Settings("insp_settings", Account(user));
+                var missing = new[] { ("require_location", "location", "Location"), ("require_description", "description", "Description"), ("require_division", "division", "Division") }
+                    .Where(x => settings[x.Item1] == "Y" && Store.Text(job[x.Item2]).Trim() == "").Select(x => x.Item3 + " is required;").ToArray();
+                if (missing.Length > 0) return Store.Reply("Error~" + string.Join("", missing));
+                var preview = rep("ec").EndsWith("~preview");
+                var name = "insp_" + job["id"] + "_" + Guid.NewGuid().ToString("N") + ".html";
+                System.IO.Directory.CreateDirectory(db.ReportsDir);
+                System.IO.File.WriteAllText(System.IO.Path.Combine(db.ReportsDir, name), "<html><body><h1>" + System.Net.WebUtility.HtmlEncode(Store.Text(job["name"])) + "</h1><p>" +
+                    System.Net.WebUtility.HtmlEncode(Store.Text(job["description"])) + "</p></body></html>");
+                var to = string.Join(",", new[] { rep("e"), rep("co") }.Concat(rep("icc").Split('~', StringSplitOptions.RemoveEmptyEntries))
+                    .Select(e => e.Substring(e.LastIndexOf(':') + 1).Trim()).Where(e => e.Contains('@')));
+                db.Insert("INSERT INTO insp_reports (user_id, job_id, kind, to_list, sent) VALUES (@p0,@p1,@p2,@p3,@p4)", user["id"], job["id"], preview ? "preview" : "submit", to, DateTime.UtcNow.ToString("o"));
+                if (preview) return Store.Reply("OK~https://" + r.Host + "/InspectionReports/" + name);
+                db.Mail("inspection report", to, "Inspection report: " + job["name"], rep("ec"), rep("w"), rep("sd"));
+                return Store.Reply("OK");
+            });
+            app.MapGet("/InspectionReports/{name}", (string name) => Program.SendFile(System.IO.Path.Combine(db.ReportsDir, System.IO.Path.GetFileName(name))));
+            // The documents that may go with a report: the active ones for the product (as GetActiveSafetyDocs).
+            app.MapPost("/SafetyDocs.asmx/GetSafetyDocs", async (HttpRequest request) =>
+            {
+                var f = await Store.Form(request);
+                return Store.Reply(db.Query("SELECT CAST(id AS TEXT) AS Id, name AS FullName, url AS Url FROM safety_docs WHERE active = 1 AND product_id = @p1 AND account_id IN (0, @p0) ORDER BY name",
+                                            Store.Id(f("accountId")), Store.Id(f("productId"))));
+            });
+
+            // The answers of one category of the inspection (jsonObj: its items, as the sync sends them (answer pi,
+            // counts pc/fc) or as the checklist screen does (answer i, counts p/f)), with the category's comments.
             Post("updatesubcatsJobType", (r, f) =>
             {
                 var job = Job(User(f), f("jobid"));
@@ -598,7 +713,7 @@ CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INT
                     if (comments == "") comments = V("cm");
                     db.Exec("INSERT OR REPLACE INTO insp_job_items (job_id, subcategory_id, ii, category_id, answer, yb, nb, pc, fc, ic, iv, ip, scl, udf_one, udf_two, im, platform) " +
                             "VALUES (@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8,@p9,@p10,@p11,@p12,@p13,@p14,@p15,@p16)",
-                            job["id"], Store.Id(V("s")), Store.Id(V("ii")), catId, item.TryGetProperty("i", out _) ? V("i") : V("pi"), V("yb"), V("nb"), V("pc"), V("fc"), V("ic"), V("iv"), V("ip"), V("scl"),
+                            job["id"], Store.Id(V("s")), Store.Id(V("ii")), catId, item.TryGetProperty("i", out _) ? V("i") : V("pi"), V("yb"), V("nb"), V("pc") != "" ? V("pc") : V("p"), V("fc") != "" ? V("fc") : V("f"), V("ic"), V("iv"), V("ip"), V("scl"),
                             V("udfOne"), V("udfTwo"), V("im"), V("pf"));
                 }
                 db.Exec("INSERT INTO insp_job_cats (job_id, category_id, comments, ord) VALUES (@p0,@p1,@p2,(SELECT COUNT(*) FROM insp_job_cats WHERE job_id = @p0)) " +

@@ -746,6 +746,8 @@ namespace SafetyJSA.Converters
         /// </summary>
         private string ConvertImageToBase64(string imageFilePath)
         {
+            // Signatures and photos are kept by file name in the phone's photo folder.
+            imageFilePath = Splat.Locator.Current.GetService<Services.IFileManager>().ConvertToFullPath(imageFilePath);
             if (!System.IO.File.Exists(imageFilePath))
             {
                 return string.Empty;

@@ -29,7 +29,9 @@ namespace SafetyJSA.Services
             if (_Connection != null)
                 return;
 
-            _Connection = new SQLite.SQLiteAsyncConnection(filePath);
+            // Without FullMutex the connection takes its own lock around each call, so the
+            // settings page's parallel list downloads don't interleave their transactions.
+            _Connection = new SQLite.SQLiteAsyncConnection(filePath, SQLite.SQLiteOpenFlags.ReadWrite | SQLite.SQLiteOpenFlags.Create);
             // Blocks the calling thread so the tables exist before the first query.
             Task.Run(() => CreateTablesIfNeeded()).Wait();
         }

@@ -76,6 +76,8 @@ namespace SafetyJSA.Services
             await _Database.Save(users, topicId);
             foreach (var user in users.Where(x => !string.IsNullOrWhiteSpace(x.SignatureFile)))
                 await _Database.SaveSignature(topicId, user.UserId, await _Service.GetPhotoBytes(user.SignatureFile));
+            // Saving the parts marked it modified: saved again, it counts as unchanged.
+            await _Database.Save(topic, 0);
 
             OnProgress(AppResources.LogDownloadComplete);
         }

@@ -196,9 +196,12 @@ namespace SafetyJSA.ViewModels
                 _UserList.First(x => x.UserId.ToString() == cb.Value).Selected = cb.IsChecked ? "1" : "0";
             }
 
-            // The save result is ignored, so the same confirmation is shown whether or not the
-            // save succeeded.
-            await TryToSaveToDataProvider();
+            if (!await TryToSaveToDataProvider())
+            {
+                await _DialogService.DisplayAlert(AppResources.TitleErrorSaving, string.Empty, AppResources.BtnOK);
+                IsBusy = false;
+                return;
+            }
 
             await _DialogService.DisplayAlert(
                 AppResources.TitleSaveUser,

@@ -179,7 +179,7 @@ namespace SafetyJSA.ViewModels
                     TrainingViewModel.Trainings.ToList(),
                     TrainingViewModel.Chemicals.ToList(),
                     TrainingViewModel.Photos.ToList(),
-                    UsersViewModel.UserList.Where(x => UsersViewModel.Users.Any(z => z.IsChecked && z.Value == x.UserId.ToString())).ToList());
+                    (UsersViewModel.UserList ?? new System.Collections.Generic.List<JSAUser>()).Where(x => UsersViewModel.Users.Any(z => z.IsChecked && z.Value == x.UserId.ToString())).ToList());
 
                 IFileManager fileManager = Locator.Current.GetService<IFileManager>();
                 // The file name comes from the topic id, so regenerating the PDF for the same

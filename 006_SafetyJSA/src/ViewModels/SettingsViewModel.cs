@@ -381,7 +381,7 @@ namespace SafetyJSA.ViewModels
 
         async Task<bool> TryToSavePPEToDatabase(List<Models.PPE> ppe)
         {
-            try { return await _Database.Save(ppe); } catch (Exception e) { System.IO.File.WriteAllText("/tmp/jsa2/ex.txt", e.ToString()); return false; }
+            try { return await _Database.Save(ppe); }
             catch { return false; }
         }
 

@@ -109,7 +109,7 @@ namespace SafetyInspection.ViewModels
 
         private async Task CancelInspection()
         {
-            await Application.Current.MainPage.Navigation.PopModalAsync();
+            await _Routing.GoBack();
 
         }
 

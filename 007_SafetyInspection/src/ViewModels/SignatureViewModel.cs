@@ -532,14 +532,15 @@ namespace SafetyInspection.ViewModels
         /// The delete is keyed by user, slot ("1" or "2") and job. The result is stripped of CRLF,
         /// quotes and "/g". It returns null after showing an alert when the call throws.
         /// </summary>
-        private async Task<String> TryToDeleteSignature(String uuid)
+        private async Task<String> TryToDeleteSignature(String sigNumber)
         {
             try
             {
                 Dictionary<string, string> parameters = new Dictionary<string, string>();
 
                 parameters["userid"] = _Variables.Userid;
-                parameters["uuid"] = uuid;
+                parameters["uuid"] = _Variables.UUID;
+                parameters["signum"] = sigNumber;
                 parameters["jobid"] = _Variables.CurrentJobId;
 
                 var response = await _Service.PostAsync(_Variables.GetServerDomain() + "/" + "loginserv.asmx/" + "deleteSignature", new FormUrlEncodedContent(parameters));
