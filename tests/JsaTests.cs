@@ -470,9 +470,8 @@ namespace BrilaRio.Tests
             Assert.Equal("Roofing", Scalar(phone, "SELECT division FROM jsa_topics WHERE id = 7001"));
             phone.Do("tap \"Menu Settings\"", "tap \"Tab Download\"", "tap BtnDeleteAllOfflineJSAs", "alert Btn Delete All");
             phone.Until("Offline JSAs Deleted Msg");
-            phone.Do("alert Btn OK", "tap \"Menu JSAs\"");
-            phone.Until("Lbl My JSAs");
-            Assert.DoesNotContain("Roof Membrane Replacement", phone.Do("wait 500"));
+            phone.Do("alert Btn OK", "tap \"Tab Sync\"");
+            phone.Until("Picker \"Ddl Sync JSA\" = none of []");
         }
 
         [Fact]

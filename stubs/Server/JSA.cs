@@ -3,7 +3,9 @@
 // SafetyDocs.asmx/GetActiveSafetyDocs, product 4, in Forms.cs; its photos from /Uploads/). The JSA
 // bank (groups and bank JSAs), the hazard, control, PPE, training and chemical lists, the user
 // groups, the employees and the menu are seeded; JSAs, their sections, tasks, task hazards and
-// controls, PPE, trainings, chemicals and photos are stored as they are sent. Replies use the
+// controls, PPE, trainings, chemicals and photos, attendees and their signatures, the JSA's own
+// photo and the employees managed from the phone are stored as they are sent; reports (preview,
+// e-mail, approval requests) are rendered under /JSAReports/ and mails recorded. Replies use the
 // client's model names (Topic, TopicTask, TaskHazard, JSAUser ...).
 using System;
 using System.Collections.Generic;
