@@ -70,7 +70,9 @@ CREATE TABLE IF NOT EXISTS insp_jobs (id INTEGER PRIMARY KEY, account_id INTEGER
   g TEXT DEFAULT '', division TEXT DEFAULT '', manhours TEXT DEFAULT '0', report_type TEXT DEFAULT '', i TEXT DEFAULT '0', orig_job TEXT DEFAULT '0',
   due TEXT DEFAULT '', bank_job TEXT DEFAULT '0', include_ccs TEXT DEFAULT '0', pgp TEXT DEFAULT '', perpetual TEXT DEFAULT 'N',
   cc TEXT DEFAULT '', dm TEXT DEFAULT '', pm TEXT DEFAULT '', cm TEXT DEFAULT '', ne TEXT DEFAULT '', nc TEXT DEFAULT '', m1 TEXT DEFAULT '',
-  m2 TEXT DEFAULT '', deleted INTEGER DEFAULT 0, changed TEXT);
+  m2 TEXT DEFAULT '', deleted INTEGER DEFAULT 0, changed TEXT, wx TEXT DEFAULT '');
+CREATE TABLE IF NOT EXISTS insp_wx_stations (code TEXT PRIMARY KEY, city TEXT, state TEXT, lat REAL, lon REAL, observed TEXT, description TEXT,
+  temp TEXT, windchill TEXT DEFAULT '', heatindex TEXT DEFAULT '', humidity TEXT, wind_dir TEXT, wind_speed TEXT, wind_gust TEXT DEFAULT '');
 CREATE TABLE IF NOT EXISTS insp_user_settings (user_id INTEGER PRIMARY KEY, input_mode TEXT DEFAULT '0', report_type TEXT DEFAULT '');
 CREATE TABLE IF NOT EXISTS insp_reports (id INTEGER PRIMARY KEY, user_id INTEGER, job_id INTEGER, kind TEXT, to_list TEXT DEFAULT '', sent TEXT);
 CREATE TABLE IF NOT EXISTS insp_report_forms (id INTEGER PRIMARY KEY, name TEXT, t TEXT, d TEXT, a TEXT DEFAULT '1');
@@ -382,8 +384,8 @@ CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INT
                 } };
             });
 
-            List("selectSeverityRatings", (a, f) => db.Query("SELECT CAST(id AS TEXT) AS i, short_name AS dn, name AS n FROM insp_severity WHERE account_id IN (0, @p0) ORDER BY id", a));
-            List("selectContributingFactors", (a, f) => db.Query("SELECT CAST(id AS TEXT) AS i, short_name AS dn, name AS n FROM insp_factors WHERE account_id IN (0, @p0) ORDER BY id", a));
+            List("selectSeverityRatings", (a, f) => db.Query("SELECT CAST(id AS TEXT) AS i, 'Severity Rating' AS dn, name AS n FROM insp_severity WHERE account_id IN (0, @p0) ORDER BY id", a));
+            List("selectContributingFactors", (a, f) => db.Query("SELECT CAST(id AS TEXT) AS i, 'Contributing Factor' AS dn, name AS n FROM insp_factors WHERE account_id IN (0, @p0) ORDER BY id", a));
             List("getrespparty", (a, f) => db.Query("SELECT CAST(id AS TEXT) AS i, name AS n FROM insp_parties WHERE account_id = @p0 ORDER BY name", a));
             const string PartyCustomers = "SELECT CAST(x.party_id AS TEXT) AS i, CAST(x.customer_id AS TEXT) AS c FROM insp_party_customers x JOIN insp_parties p ON p.id = x.party_id WHERE p.account_id = @p0 AND x.kind = @p1";
             List("getresppartycompanyexcludes", (a, f) => db.Query(PartyCustomers, a, "E"));
@@ -548,6 +550,7 @@ CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INT
                         ["mj"] = Store.Text(job["id"]), ["j"] = Store.Text(job["id"]), ["s"] = Store.Text(i["s"]), ["c"] = Store.Text(i["c"]), ["jc"] = Store.Text(i["c"]),
                         ["n"] = i["n"], ["i"] = Store.Text(i["answer"]) == "" ? "N" : i["answer"], ["pi"] = "", ["yb"] = Store.Text(i["yb"]) == "" ? "off" : i["yb"],
                         ["nb"] = Store.Text(i["nb"]) == "" ? "off" : i["nb"], ["p"] = Store.Text(i["pc"]) == "" ? "0" : i["pc"], ["f"] = Store.Text(i["fc"]) == "" ? "0" : i["fc"],
+                        ["pc"] = Store.Text(i["pc"]) == "" ? "0" : i["pc"], ["fc"] = Store.Text(i["fc"]) == "" ? "0" : i["fc"], ["opc"] = Store.Text(i["pc"]) == "" ? "0" : i["pc"], ["ofc"] = Store.Text(i["fc"]) == "" ? "0" : i["fc"],
                         ["op"] = Store.Text(i["photos"]), ["of"] = "0", ["m"] = Store.Text(job["i"]), ["ic"] = Store.Text(i["ic"]), ["iv"] = Store.Text(i["iv"]),
                         ["ip"] = Store.Text(i["ip"]) == "" ? "0" : i["ip"], ["scl"] = Store.Text(i["scl"]), ["udfOne"] = Store.Text(i["udf_one"]),
                         ["udfTwo"] = Store.Text(i["udf_two"]), ["ii"] = Store.Text(i["ii"]), ["im"] = Store.Text(i["im"]) == "" ? "0" : i["im"]
@@ -569,8 +572,8 @@ CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INT
                 "WHERE p.job_id = @p0 AND j.account_id = @p1 AND p.subcategory_id = @p2 AND p.ii = @p3 ORDER BY p.id",
                 Store.Id(f("jobid")), a, Store.Id(f("subcatid")), Store.Id(f("ii"))));
 
-            // One more instance (ii) of an item of the inspection. The app sends no device id here: the
-            // inspection need only be of the user's account.
+            // One more instance (ii) of an item of the inspection; answers its number. The app sends no
+            // device id here: the inspection need only be of the user's account.
             Post("createsubcatinstance", (r, f) =>
             {
                 var user = db.Row("SELECT * FROM users WHERE id = @p0", Store.Id(f("userid")));
@@ -580,7 +583,7 @@ CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INT
                 db.Exec("INSERT OR IGNORE INTO insp_job_items (job_id, subcategory_id, ii, category_id) VALUES (@p0, @p1, 0, @p2)", job["id"], Store.Id(f("subcatid")), catId);
                 db.Exec("INSERT INTO insp_job_items (job_id, subcategory_id, ii, category_id) SELECT @p0, @p1, MAX(ii) + 1, @p2 FROM insp_job_items WHERE job_id = @p0 AND subcategory_id = @p1",
                         job["id"], Store.Id(f("subcatid")), catId);
-                return Store.Reply("OK");
+                return Store.Reply(Store.Text(db.Scalar("SELECT MAX(ii) FROM insp_job_items WHERE job_id = @p0 AND subcategory_id = @p1", job["id"], Store.Id(f("subcatid")))));
             });
 
             // The inspection's score as the app computes it offline: passes over answered items
@@ -617,7 +620,7 @@ CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INT
                     case "ObservationStats":
                         return Raw($"Observations: {db.Scalar("SELECT COUNT(*) FROM insp_job_items WHERE job_id = @p0 AND answer NOT IN ('', 'N')", jobId)} of 10 used");
                     case "PhotoStats":
-                        return Raw($"Photos: {db.Scalar("SELECT COUNT(*) FROM insp_pictures WHERE job_id = @p0", jobId)} of 5 used");
+                        return Raw($"Photos: {db.Scalar("SELECT COUNT(*) FROM insp_pictures WHERE job_id = @p0", jobId)} of {FreePhotos} used");
                     default:
                         return Raw($"Previews: {Monthly(db, user["id"], "preview")} of {FreeReports} used~Submissions: {Monthly(db, user["id"], "submit")} of {FreeReports} used");
                 }
@@ -721,13 +724,16 @@ CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INT
                 return Store.Reply("OK");
             });
 
-            // A photo (multipart, File) of the inspection: a new one (picrecid 0) or a new file for one.
+            // A photo (multipart, File) of the inspection: a new one (picrecid 0) or a new file for one. A free
+            // account's inspection that holds FreePhotos photos takes no more uploads: the refusal "…!message*".
             PostAsync("updatePhoto", async (r, form) =>
             {
                 string F(string key) => (string)form[key] ?? "";
                 var job = Job(User(F), F("jobid"));
                 var file = form.Files.GetFile("File");
                 if (job == null || file == null || file.Length == 0) return Store.Reply("Invalid");
+                if (Mode(db, (long)job["account_id"]) == "B" && (long)db.Scalar("SELECT COUNT(*) FROM insp_pictures WHERE job_id = @p0", job["id"]) >= FreePhotos)
+                    return Store.Reply($"Limit!The free version keeps {FreePhotos} photos an inspection; upgrade to add more.*");
                 var name = await db.Keep(file, "insp_photo", ".jpg");
                 if (Store.Id(F("picrecid")) > 0 && db.Exec("UPDATE insp_pictures SET file = @p1, description = @p2 WHERE id = @p0 AND job_id = @p3",
                                                             Store.Id(F("picrecid")), name, F("desc"), job["id"]) > 0)
@@ -747,7 +753,108 @@ CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INT
                 db.Exec("INSERT OR REPLACE INTO insp_signatures (job_id, signum, file) VALUES (@p0,@p1,@p2)", job["id"], F("signum"), await db.Keep(file, "insp_sig", ".png"));
                 return Store.Reply("OK");
             });
+
+            // ---- ad-hoc observations: items of the Adhoc categories (status 1 positive, 2 negative), ic "observation~recommendation" ----
+
+            List("getobs", (a, f) => db.Query(
+                "SELECT i.* FROM insp_job_items i JOIN insp_jobs j ON j.id = i.job_id JOIN insp_categories c ON c.id = i.category_id " +
+                "WHERE i.job_id = @p0 AND j.account_id = @p1 AND j.deleted = 0 AND c.report_type = 'Adhoc' ORDER BY i.ii DESC", Store.Id(f("jobid")), a).Select(Obs).ToList());
+
+            // obj: [jobobs]; a new one (cid 0) goes to the Adhoc category of its type as the next
+            // instance of that category's item. Answers the observations with their keys.
+            Post("updateobs", (r, f) =>
+            {
+                var job = Job(User(f), f("jobid"));
+                if (job == null) return Store.Reply("Invalid");
+                var saved = new List<Dictionary<string, object>>();
+                using var items = JsonDocument.Parse(f("obj") == "" ? "[]" : f("obj"));
+                foreach (var item in items.RootElement.EnumerateArray())
+                {
+                    var o = Store.Fields(item.GetRawText());
+                    long catId = Store.Id(o("cid")), subId = Store.Id(o("scid")), ii = Store.Id(o("ii"));
+                    if (catId == 0)
+                    {
+                        catId = db.Scalar("SELECT id FROM insp_categories WHERE report_type = 'Adhoc' AND status = @p0 AND account_id IN (0, @p1) ORDER BY id",
+                                          o("pf") == "P" ? "1" : "2", job["account_id"]) is long c ? c : 0;
+                        subId = db.Scalar("SELECT MAX(id) FROM insp_subcategories WHERE category_id = @p0", catId) is long s ? s : 0;
+                        ii = db.Scalar("SELECT MAX(ii) + 1 FROM insp_job_items WHERE job_id = @p0 AND subcategory_id = @p1", job["id"], subId) is long n ? n : 1;
+                    }
+                    var positive = o("pf") == "P";
+                    db.Exec("INSERT OR REPLACE INTO insp_job_items (job_id, subcategory_id, ii, category_id, answer, yb, nb, pc, fc, ic, iv, ip, scl, udf_one) " +
+                            "VALUES (@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8,@p9,@p10,@p11,@p12,@p13)", job["id"], subId, ii, catId, o("pf"), positive ? "on" : "off",
+                            positive ? "off" : "on", positive ? "1" : "0", positive ? "0" : "1", o("obs") + "~" + o("rec"), o("ic"), o("sr"), o("scl"), o("cf"));
+                    saved.Add(Obs(db.Row("SELECT * FROM insp_job_items WHERE job_id = @p0 AND subcategory_id = @p1 AND ii = @p2", job["id"], subId, ii)));
+                }
+                return Store.Reply(saved);
+            });
+
+            Post("deleteobs", (r, f) =>
+            {
+                var job = Job(User(f), f("jobid"));
+                if (job == null) return Store.Reply("Invalid");
+                db.Exec("DELETE FROM insp_job_items WHERE job_id = @p0 AND category_id = @p1 AND subcategory_id = @p2 AND ii = @p3", job["id"], Store.Id(f("cid")), Store.Id(f("scid")), Store.Id(f("ii")));
+                return Store.Reply("OK");
+            });
+
+            // ---- the inspection's photos (picRecId) ----
+
+            // The photo when it is of an inspection of the signed-in user's account.
+            Dictionary<string, object> Picture(Func<string, string> f)
+            {
+                var user = User(f);
+                return user == null ? null : db.Row("SELECT p.* FROM insp_pictures p JOIN insp_jobs j ON j.id = p.job_id WHERE p.id = @p0 AND j.account_id = @p1",
+                                                    Store.Id(f("picRecId")), Account(user));
+            }
+            Post("updatePicture", (r, f) => Picture(f) is { } p && db.Exec("UPDATE insp_pictures SET description = @p1 WHERE id = @p0", p["id"], f("desc")) > 0
+                ? Store.Reply("OK") : Store.Reply("Invalid"));
+            Post("updatePictureSubCatIDV2", (r, f) => Picture(f) is { } p && db.Exec("UPDATE insp_pictures SET subcategory_id = @p1, ii = @p2 WHERE id = @p0",
+                                                                                     p["id"], Store.Id(f("subcatid")), Store.Id(f("itemInstance"))) > 0
+                ? Store.Reply("OK") : Store.Reply("Invalid"));
+            Post("deletePicture", (r, f) => Picture(f) is { } p && db.Exec("DELETE FROM insp_pictures WHERE id = @p0", p["id"]) > 0
+                ? Store.Reply("OK") : Store.Reply(""));
+
+            // ---- weather: the reading of the station nearest the position, and the one kept with the inspection ----
+
+            List("getjobwx", (a, f) =>
+            {
+                double lat = Store.Number(f("lat")), lon = Store.Number(f("lon"));
+                var station = db.Query("SELECT * FROM insp_wx_stations").OrderBy(s => Math.Pow((double)s["lat"] - lat, 2) + Math.Pow((double)s["lon"] - lon, 2)).FirstOrDefault();
+                var job = db.Row("SELECT wx FROM insp_jobs WHERE id = @p0 AND account_id = @p1 AND deleted = 0", Store.Id(f("jobid")), a);
+                if (station == null || job == null) return new object[0];
+                var kept = Store.Fields(Store.Text(job["wx"]));
+                return new[] { new Dictionary<string, object>
+                {
+                    ["c"] = station["city"], ["s"] = station["state"], ["wxtime"] = station["observed"], ["wxdesc"] = station["description"], ["wxicon"] = "",
+                    ["wxtemp"] = station["temp"], ["wxwindchill"] = station["windchill"], ["wxheatindex"] = station["heatindex"], ["wxhumidity"] = station["humidity"],
+                    ["wxwinddir"] = station["wind_dir"], ["wxwindspeed"] = station["wind_speed"], ["wxwindgust"] = station["wind_gust"], ["saveddatetime"] = kept("saveddatetime"),
+                    ["sone"] = station["code"], ["stwo"] = "", ["sthree"] = "", ["savedwxcity"] = kept("city"), ["savedwxstate"] = kept("state"), ["savedwxtime"] = kept("timestamp"),
+                    ["savedwxdesc"] = kept("desc"), ["savedwxicon"] = kept("icon"), ["savedwxtemp"] = kept("temp"), ["savedwxwindchill"] = kept("windchill"),
+                    ["savedwxheatindex"] = kept("heatindex"), ["savedwxhumidity"] = kept("humidity"), ["savedwxwindgust"] = kept("windgust")
+                } };
+            });
+            // jsonWx: the reading to keep with the inspection ("" removes it). The app sends no device
+            // id here: the inspection need only be of the user's account.
+            Post("UpdateJobWx", (r, f) =>
+            {
+                var user = db.Row("SELECT * FROM users WHERE id = @p0", Store.Id(f("userid")));
+                return user != null && db.Exec("UPDATE insp_jobs SET wx = @p2 WHERE id = @p0 AND account_id = @p1 AND deleted = 0", Store.Id(f("jobid")), Account(user), f("jsonWx")) > 0
+                    ? Store.Reply("OK") : Store.Reply("Invalid");
+            });
         }
+
+        /// <summary>An ad-hoc observation (an item of an Adhoc category) as the clients' jobobs reads it.</summary>
+        static Dictionary<string, object> Obs(Dictionary<string, object> i)
+        {
+            var text = Store.Text(i["ic"]).Split('~');
+            return new Dictionary<string, object>
+            {
+                ["jcid"] = "0", ["cid"] = Store.Text(i["category_id"]), ["scid"] = Store.Text(i["subcategory_id"]), ["ii"] = Store.Text(i["ii"]), ["obs"] = text[0], ["obsd"] = text[0],
+                ["rec"] = text.Length > 1 ? text[1] : "", ["pf"] = i["answer"], ["ic"] = i["iv"], ["sr"] = i["ip"], ["cf"] = i["udf_one"], ["scl"] = i["scl"]
+            };
+        }
+
+        /// <summary>Photos a free account's inspection may keep (CheckAppModeStats' PhotoStats).</summary>
+        public const int FreePhotos = 5;
 
         /// <summary>Previews and submissions a free account may make a month.</summary>
         public const int FreeReports = 3;

@@ -1629,8 +1629,11 @@ namespace SafetyInspection.ViewModels
                 {
                     sc.iv = "N";
                 }
-                // A selected severity is required, or this line throws.
-                sc.ip = SelectedSeverityRating.Value;
+                // A missing severity leaves ip unchanged.
+                if (SelectedSeverityRating != null)
+                {
+                    sc.ip = SelectedSeverityRating.Value;
+                }
                 // A missing factor leaves udfOne unchanged.
                 if (SelectedContributingFactor != null)
                 {

@@ -95,6 +95,10 @@ namespace SafetyInspection.ViewModels
             InspectionDate = _Variables.DueDate;
             Location = _Variables.CurrentLocation;
             SafetyScore = _Variables.CurrentJobScore;
+            if (_Variables.JobStat == "online")
+            {
+                _Variables.PhotoGalleryEnabled = await _Service.GetPhotoControlFlagAsync();
+            }
             PhotoIsVisible = _Variables.PhotoGalleryEnabled || _Variables.JobStat == "offline";
             AutoCropPhotos = _Variables.AutoCropPhotos == "Y";
 
@@ -121,7 +125,7 @@ namespace SafetyInspection.ViewModels
                     };
                     var json = await _Service.PostWebServiceAsync(_Variables.GetServerDomain() + "/loginserv.asmx/getpictures", parameters);
                     var rows = string.IsNullOrWhiteSpace(json) ? new List<jobpics>() : JsonConvert.DeserializeObject<List<jobpics>>(json) ?? new List<jobpics>();
-                    photos = rows.Where(r => r.del == 0).Select(r => ToPhoto(r, _Variables.GetServerDomain() + r.n)).ToList();
+                    photos = rows.Where(r => r.del == 0).Select(r => ToPhoto(r, _Variables.GetServerDomain() + r.p)).ToList();
                 }
                 else
                 {
@@ -177,7 +181,12 @@ namespace SafetyInspection.ViewModels
                 {
                     if (_Variables.JobStat == "online")
                     {
-                        await _Service.UpdatePhotoAsync(_Variables.CurrentJobId, "0", "0", CurrentPhotoDescription, bytes, "0");
+                        // A refusal carries its text between "!" and "*" (the free version's photo quota).
+                        var reply = await _Service.UpdatePhotoAsync(_Variables.CurrentJobId, "0", "0", CurrentPhotoDescription, bytes, "0");
+                        if (reply.IndexOf("!") > -1 && reply.IndexOf("*") > reply.IndexOf("!"))
+                        {
+                            await _DialogService.DisplayAlert(AppResources.UpgradeFullVersionTitle + "?", reply.Substring(reply.IndexOf("!") + 1, reply.IndexOf("*") - reply.IndexOf("!") - 1), AppResources.BtnOkay);
+                        }
                     }
                     else
                     {
