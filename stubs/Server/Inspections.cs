@@ -413,19 +413,26 @@ CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INT
                 "SELECT j.*, COALESCE(c.name, '') AS customer FROM insp_jobs j LEFT JOIN customers c ON c.id = j.customer_id WHERE j.account_id = @p0 AND j.deleted = 0 ORDER BY j.id DESC", a)
                 .Select(j => WsJob(db, j)).ToList());
 
+            // The inspection's whole checklist: every category of its report type, with each item
+            // (instance 0 and the instances added) and what was answered ("" where nothing yet); an
+            // ad-hoc inspection (Adhoc) holds only the observations made.
             List("getjobcategoryAndSubCategories", (a, f) => db.Query(
-                "SELECT x.job_id AS mj, x.category_id AS c, c.name AS n, c.report_type AS r, x.comments AS m, x.ord AS t FROM insp_job_cats x JOIN insp_categories c ON c.id = x.category_id " +
-                "JOIN insp_jobs j ON j.id = x.job_id WHERE x.job_id = @p0 AND j.account_id = @p1 ORDER BY x.ord, x.category_id", Store.Id(f("jobid")), a).Select(c => new Dictionary<string, object>
+                "SELECT j.id AS mj, c.id AS c, c.name AS n, c.report_type AS r, COALESCE(x.comments, '') AS m, COALESCE(x.ord, 0) AS t FROM insp_categories c " +
+                "JOIN insp_jobs j ON j.id = @p0 AND j.account_id = @p1 AND c.report_type = j.report_type LEFT JOIN insp_job_cats x ON x.job_id = j.id AND x.category_id = c.id " +
+                "WHERE c.account_id IN (0, @p1) AND c.archived = 0 ORDER BY c.id", Store.Id(f("jobid")), a).Select(c => new Dictionary<string, object>
                 {
                     ["mj"] = c["mj"], ["jc"] = c["c"], ["n"] = c["n"], ["r"] = c["r"], ["j"] = c["mj"], ["c"] = c["c"], ["m"] = c["m"], ["i"] = "Y", ["t"] = c["t"],
-                    ["subCats"] = db.Query("SELECT i.*, s.name FROM insp_job_items i JOIN insp_subcategories s ON s.id = i.subcategory_id WHERE i.job_id = @p0 AND i.category_id = @p1 ORDER BY i.subcategory_id, i.ii",
-                                           c["mj"], c["c"]).Select(i => new Dictionary<string, object>
+                    ["subCats"] = db.Query("SELECT s.id AS subcategory_id, s.category_id, s.name, COALESCE(i.ii, 0) AS ii, i.answer, i.yb, i.nb, i.pc, i.fc, i.ic, i.iv, i.ip, i.scl, i.udf_one, i.udf_two, i.im " +
+                                           "FROM insp_subcategories s LEFT JOIN insp_job_items i ON i.job_id = @p0 AND i.subcategory_id = s.id " +
+                                           "WHERE s.category_id = @p1 AND s.archived = 0 AND (i.job_id IS NOT NULL OR @p2 <> 'Adhoc') ORDER BY s.id, COALESCE(i.ii, 0)",
+                                           c["mj"], c["c"], c["r"]).Select(i => new Dictionary<string, object>
                     {
-                        ["mj"] = Store.Text(i["job_id"]), ["s"] = Store.Text(i["subcategory_id"]), ["c"] = Store.Text(i["category_id"]), ["n"] = i["name"],
-                        ["i"] = i["answer"], ["pi"] = i["answer"], ["j"] = Store.Text(i["job_id"]), ["jc"] = Store.Text(i["category_id"]), ["yb"] = i["yb"], ["nb"] = i["nb"],
-                        ["p"] = i["pc"], ["f"] = i["fc"], ["op"] = i["pc"], ["of"] = i["fc"], ["m"] = "0", ["t"] = "0", ["u"] = "N", ["hp"] = "",
-                        ["ic"] = i["ic"], ["iv"] = i["iv"], ["ip"] = i["ip"], ["scl"] = i["scl"], ["udfOne"] = i["udf_one"], ["udfTwo"] = i["udf_two"],
-                        ["ii"] = Store.Text(i["ii"]), ["im"] = i["im"]
+                        ["mj"] = Store.Text(c["mj"]), ["s"] = Store.Text(i["subcategory_id"]), ["c"] = Store.Text(i["category_id"]), ["n"] = i["name"],
+                        ["i"] = Store.Text(i["answer"]), ["pi"] = Store.Text(i["answer"]), ["j"] = Store.Text(c["mj"]), ["jc"] = Store.Text(i["category_id"]), ["yb"] = Store.Text(i["yb"]),
+                        ["nb"] = Store.Text(i["nb"]), ["p"] = Store.Text(i["pc"]) == "" ? "0" : i["pc"], ["f"] = Store.Text(i["fc"]) == "" ? "0" : i["fc"], ["op"] = Store.Text(i["pc"]) == "" ? "0" : i["pc"],
+                        ["of"] = Store.Text(i["fc"]) == "" ? "0" : i["fc"], ["m"] = "0", ["t"] = "0", ["u"] = "N", ["hp"] = "", ["ic"] = Store.Text(i["ic"]), ["iv"] = Store.Text(i["iv"]),
+                        ["ip"] = Store.Text(i["ip"]) == "" ? "0" : i["ip"], ["scl"] = Store.Text(i["scl"]), ["udfOne"] = Store.Text(i["udf_one"]), ["udfTwo"] = Store.Text(i["udf_two"]),
+                        ["ii"] = Store.Text(i["ii"]), ["im"] = Store.Text(i["im"]) == "" ? "0" : i["im"]
                     }).ToList()
                 }).ToList());
 

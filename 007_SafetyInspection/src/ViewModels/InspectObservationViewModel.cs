@@ -732,6 +732,7 @@ namespace SafetyInspection.ViewModels {
                 ", ip = " + SqlText(PassedSelectedItem.sr) + ", scl = " + SqlText(PassedSelectedItem.scl) + ", udfOne = " + SqlText(PassedSelectedItem.cf) +
                 ", udfTwo = '', im = '0' WHERE mj = " + SqlNumber(_Variables.CurrentJobId) + " and s = " + SqlNumber(PassedSelectedItem.scid) + " and ii = " + SqlNumber(PassedSelectedItem.ii));
             }
+            queries.Add("UPDATE jobs SET u = 'Y' WHERE j = " + SqlNumber(_Variables.CurrentJobId));
             if (queries.Count > 0) {
                 await App.Database.ExecuteTrans(queries);
                 queries = new ArrayList();
