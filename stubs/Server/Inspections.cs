@@ -429,10 +429,10 @@ CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INT
                     {
                         ["mj"] = Store.Text(c["mj"]), ["s"] = Store.Text(i["subcategory_id"]), ["c"] = Store.Text(i["category_id"]), ["n"] = i["name"],
                         ["i"] = Store.Text(i["answer"]), ["pi"] = Store.Text(i["answer"]), ["j"] = Store.Text(c["mj"]), ["jc"] = Store.Text(i["category_id"]), ["yb"] = Store.Text(i["yb"]),
-                        ["nb"] = Store.Text(i["nb"]), ["p"] = Store.Text(i["pc"]) == "" ? "0" : i["pc"], ["f"] = Store.Text(i["fc"]) == "" ? "0" : i["fc"], ["op"] = Store.Text(i["pc"]) == "" ? "0" : i["pc"],
-                        ["of"] = Store.Text(i["fc"]) == "" ? "0" : i["fc"], ["m"] = "0", ["t"] = "0", ["u"] = "N", ["hp"] = "", ["ic"] = Store.Text(i["ic"]), ["iv"] = Store.Text(i["iv"]),
-                        ["ip"] = Store.Text(i["ip"]) == "" ? "0" : i["ip"], ["scl"] = Store.Text(i["scl"]), ["udfOne"] = Store.Text(i["udf_one"]), ["udfTwo"] = Store.Text(i["udf_two"]),
-                        ["ii"] = Store.Text(i["ii"]), ["im"] = Store.Text(i["im"]) == "" ? "0" : i["im"]
+                        ["nb"] = Store.Text(i["nb"]), ["p"] = OrZero(i["pc"]), ["f"] = OrZero(i["fc"]), ["op"] = OrZero(i["pc"]),
+                        ["of"] = OrZero(i["fc"]), ["m"] = "0", ["t"] = "0", ["u"] = "N", ["hp"] = "", ["ic"] = Store.Text(i["ic"]), ["iv"] = Store.Text(i["iv"]),
+                        ["ip"] = OrZero(i["ip"]), ["scl"] = Store.Text(i["scl"]), ["udfOne"] = Store.Text(i["udf_one"]), ["udfTwo"] = Store.Text(i["udf_two"]),
+                        ["ii"] = Store.Text(i["ii"]), ["im"] = OrZero(i["im"])
                     }).ToList()
                 }).ToList());
 
@@ -556,11 +556,11 @@ CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INT
                     {
                         ["mj"] = Store.Text(job["id"]), ["j"] = Store.Text(job["id"]), ["s"] = Store.Text(i["s"]), ["c"] = Store.Text(i["c"]), ["jc"] = Store.Text(i["c"]),
                         ["n"] = i["n"], ["i"] = Store.Text(i["answer"]) == "" ? "N" : i["answer"], ["pi"] = "", ["yb"] = Store.Text(i["yb"]) == "" ? "off" : i["yb"],
-                        ["nb"] = Store.Text(i["nb"]) == "" ? "off" : i["nb"], ["p"] = Store.Text(i["pc"]) == "" ? "0" : i["pc"], ["f"] = Store.Text(i["fc"]) == "" ? "0" : i["fc"],
-                        ["pc"] = Store.Text(i["pc"]) == "" ? "0" : i["pc"], ["fc"] = Store.Text(i["fc"]) == "" ? "0" : i["fc"], ["opc"] = Store.Text(i["pc"]) == "" ? "0" : i["pc"], ["ofc"] = Store.Text(i["fc"]) == "" ? "0" : i["fc"],
+                        ["nb"] = Store.Text(i["nb"]) == "" ? "off" : i["nb"], ["p"] = OrZero(i["pc"]), ["f"] = OrZero(i["fc"]),
+                        ["pc"] = OrZero(i["pc"]), ["fc"] = OrZero(i["fc"]), ["opc"] = OrZero(i["pc"]), ["ofc"] = OrZero(i["fc"]),
                         ["op"] = Store.Text(i["photos"]), ["of"] = "0", ["m"] = Store.Text(job["i"]), ["ic"] = Store.Text(i["ic"]), ["iv"] = Store.Text(i["iv"]),
-                        ["ip"] = Store.Text(i["ip"]) == "" ? "0" : i["ip"], ["scl"] = Store.Text(i["scl"]), ["udfOne"] = Store.Text(i["udf_one"]),
-                        ["udfTwo"] = Store.Text(i["udf_two"]), ["ii"] = Store.Text(i["ii"]), ["im"] = Store.Text(i["im"]) == "" ? "0" : i["im"]
+                        ["ip"] = OrZero(i["ip"]), ["scl"] = Store.Text(i["scl"]), ["udfOne"] = Store.Text(i["udf_one"]),
+                        ["udfTwo"] = Store.Text(i["udf_two"]), ["ii"] = Store.Text(i["ii"]), ["im"] = OrZero(i["im"])
                     }).ToArray();
             });
 
@@ -627,7 +627,7 @@ CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INT
                     case "ObservationStats":
                         return Raw($"Observations: {db.Scalar("SELECT COUNT(*) FROM insp_job_items WHERE job_id = @p0 AND answer NOT IN ('', 'N')", jobId)} of 10 used");
                     case "PhotoStats":
-                        return Raw($"Photos: {db.Scalar("SELECT COUNT(*) FROM insp_pictures WHERE job_id = @p0", jobId)} of {FreePhotos} used");
+                        return Raw($"Photos: {Photos(db, jobId)} of {FreePhotos} used");
                     default:
                         return Raw($"Previews: {Monthly(db, user["id"], "preview")} of {FreeReports} used~Submissions: {Monthly(db, user["id"], "submit")} of {FreeReports} used");
                 }
@@ -739,7 +739,7 @@ CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INT
                 var job = Job(User(F), F("jobid"));
                 var file = form.Files.GetFile("File");
                 if (job == null || file == null || file.Length == 0) return Store.Reply("Invalid");
-                if (Mode(db, (long)job["account_id"]) == "B" && (long)db.Scalar("SELECT COUNT(*) FROM insp_pictures WHERE job_id = @p0", job["id"]) >= FreePhotos)
+                if (Mode(db, (long)job["account_id"]) == "B" && Photos(db, job["id"]) >= FreePhotos)
                     return Store.Reply($"Limit!The free version keeps {FreePhotos} photos an inspection; upgrade to add more.*");
                 var name = await db.Keep(file, "insp_photo", ".jpg");
                 if (Store.Id(F("picrecid")) > 0 && db.Exec("UPDATE insp_pictures SET file = @p1, description = @p2 WHERE id = @p0 AND job_id = @p3",
@@ -859,6 +859,12 @@ CREATE TABLE IF NOT EXISTS insp_sync_errors (id INTEGER PRIMARY KEY, user_id INT
                 ["rec"] = text.Length > 1 ? text[1] : "", ["pf"] = i["answer"], ["ic"] = i["iv"], ["sr"] = i["ip"], ["cf"] = i["udf_one"], ["scl"] = i["scl"]
             };
         }
+
+        /// <summary>A count or rating as the clients parse it: "0" where none is stored.</summary>
+        static object OrZero(object value) => Store.Text(value) == "" ? "0" : value;
+
+        /// <summary>The photos the inspection holds.</summary>
+        static long Photos(Store db, object jobId) => (long)db.Scalar("SELECT COUNT(*) FROM insp_pictures WHERE job_id = @p0", jobId);
 
         /// <summary>Photos a free account's inspection may keep (CheckAppModeStats' PhotoStats).</summary>
         public const int FreePhotos = 5;

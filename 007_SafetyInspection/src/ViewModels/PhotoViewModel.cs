@@ -183,9 +183,10 @@ namespace SafetyInspection.ViewModels
                     {
                         // A refusal carries its text between "!" and "*" (the free version's photo quota).
                         var reply = await _Service.UpdatePhotoAsync(_Variables.CurrentJobId, "0", "0", CurrentPhotoDescription, bytes, "0");
-                        if (reply.IndexOf("!") > -1 && reply.IndexOf("*") > reply.IndexOf("!"))
+                        int start = reply.IndexOf("!"), end = reply.IndexOf("*");
+                        if (start > -1 && end > start)
                         {
-                            await _DialogService.DisplayAlert(AppResources.UpgradeFullVersionTitle + "?", reply.Substring(reply.IndexOf("!") + 1, reply.IndexOf("*") - reply.IndexOf("!") - 1), AppResources.BtnOkay);
+                            await _DialogService.DisplayAlert(AppResources.UpgradeFullVersionTitle + "?", reply.Substring(start + 1, end - start - 1), AppResources.BtnOkay);
                         }
                     }
                     else
