@@ -59,10 +59,10 @@ namespace BrilaRio.Tests
             return path;
         }
 
-        /// <summary>Fills the form of a free account (its location is the typed text) as a positive observation.</summary>
+        /// <summary>Fills the form of a free account (its location is the typed text) as a negative observation, the form's default.</summary>
         static void Fill(TestPhone phone, string location, string description)
         {
-            phone.Do("type Location " + location, "tap ( ) Positive");
+            phone.Do("type Location " + location);
             phone.Do("type " + Below(phone.Screen, "\"What did you see?\"") + " " + description);
         }
 
@@ -219,7 +219,7 @@ namespace BrilaRio.Tests
             phone.Do("tap Submit");
             var home = phone.Until("Today: " + (before + 1));
             Assert.Contains("Button \"New Observations\"", home);
-            var id = Scalar(phone, "SELECT id FROM observations WHERE user_id = 2001 AND status = 'S' AND data LIKE '%\"location\":\"Loading dock\"%' AND data LIKE '%Pallets stacked in the walkway%'");
+            var id = Scalar(phone, "SELECT id FROM observations WHERE user_id = 2001 AND status = 'S' AND data LIKE '%\"location\":\"Loading dock\"%' AND data LIKE '%Pallets stacked in the walkway%' AND data LIKE '%\"type\":\"2\"%'");
             Assert.NotNull(id);
             Assert.Equal(2L, Scalar(phone, "SELECT COUNT(*) FROM obs_photos WHERE observation_id = @p0", id));
             Assert.Equal("safety@northwind.example", Scalar(phone, "SELECT to_list FROM emails WHERE kind = 'observation'"));   // the account mails sent ones
@@ -231,15 +231,12 @@ namespace BrilaRio.Tests
         }
 
         [Theory]
-        [InlineData("", "Pallets stacked in the walkway", false, "Please select")]
-        [InlineData("Loading dock", "", false, "Please enter observation")]
-        [InlineData("Loading dock", "Pallets stacked in the walkway", true, "Please select")]   // a negative one needs a cause: none for a free account
-        public void SubmitWithRequiredFieldEmptyShowsTheMessage(string location, string description, bool negative, string message)
+        [InlineData("", "Pallets stacked in the walkway", "Please select")]
+        [InlineData("Loading dock", "", "Please enter observation")]
+        public void SubmitWithRequiredFieldEmptyShowsTheMessage(string location, string description, string message)
         {
             using var phone = NewObservation();
             Fill(phone, location, description);
-            if (negative)
-                phone.Do("tap ( ) Negative");
             phone.Do("tap Submit");
             phone.Until(message);
             Assert.DoesNotContain("ObsUpdateAndSend", Calls(phone));

@@ -21,7 +21,7 @@ namespace Server
         /// </summary>
         public const string Schema = @"
 CREATE TABLE IF NOT EXISTS obs_settings (account_id INTEGER PRIMARY KEY, aer TEXT DEFAULT '', aef TEXT DEFAULT '', upn TEXT DEFAULT 'Y',
-  uc TEXT DEFAULT 'Y', usr TEXT DEFAULT 'Y', uat TEXT DEFAULT 'Y', ujb TEXT DEFAULT 'N', se TEXT DEFAULT 'N', sel TEXT DEFAULT '',
+  uc TEXT DEFAULT 'N', usr TEXT DEFAULT 'Y', uat TEXT DEFAULT 'Y', ujb TEXT DEFAULT 'N', se TEXT DEFAULT 'N', sel TEXT DEFAULT '',
   ugl TEXT DEFAULT 'N', uolrp TEXT DEFAULT 'N', photos INTEGER DEFAULT 1);
 CREATE TABLE IF NOT EXISTS obs_items (id INTEGER PRIMARY KEY, account_id INTEGER, kind TEXT, parent_id INTEGER DEFAULT 0, name TEXT);
 CREATE TABLE IF NOT EXISTS observations (id INTEGER PRIMARY KEY, account_id INTEGER, user_id INTEGER, status TEXT DEFAULT 'U',
