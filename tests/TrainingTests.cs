@@ -365,24 +365,20 @@ namespace BrilaRio.Tests
             var data = Path.Combine(Path.GetTempPath(), "brilario-tests", Guid.NewGuid().ToString("N"), "phone");
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
             Directory.CreateDirectory(Path.GetDirectoryName(LocalDb));
-            using (var db = new SqliteConnection("Data Source=" + LocalDb))
-            {
-                db.Open();
-                using var command = db.CreateCommand();
-                command.CommandText = "CREATE TABLE menu (t TEXT, a TEXT, au INTEGER, o INTEGER, oo INTEGER);" +
+            // Written with the app's own SQLite library, which readies SQLitePCL as the app does at its start.
+            using (var db = new SQLite.SQLiteConnection(LocalDb))
+                foreach (var sql in ("CREATE TABLE menu (t TEXT, a TEXT, au INTEGER, o INTEGER, oo INTEGER);" +
                     "INSERT INTO menu VALUES ('Toolbox Talks', 'toolboxtalks', 1, 1, 0), ('Settings', 'settings', 0, 2, 0);" +
                     "CREATE TABLE trainingEvents (te INTEGER PRIMARY KEY, Title TEXT, MeetingDate TEXT);" +
                     "CREATE INDEX trainingEventsIdx1 ON trainingEvents (MeetingDate);" +
-                    "CREATE TABLE trainingEventUsers (Id INTEGER PRIMARY KEY, te INTEGER, tu INTEGER, s INTEGER);";
-                command.ExecuteNonQuery();
-            }
-            SqliteConnection.ClearAllPools();
+                    "CREATE TABLE trainingEventUsers (Id INTEGER PRIMARY KEY, te INTEGER, tu INTEGER, s INTEGER)").Split(';'))
+                    db.Execute(sql);
             typeof(SafetyTraining.Services.SqliteDatabase).GetField("_Connection", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
             using (var phone = new PhoneHost.Phone())
                 Assert.Contains("> LoginPage", phone.Start("SafetyTraining.App"));
 
-            Assert.Equal(SafetyTraining.Variables.AppVersion.Replace("V ", ""), LocalScalar("SELECT CurrentVersion FROM DbVersion"));
+            Assert.Equal(typeof(PhoneHost.Phone).Assembly.GetName().Version.ToString(3), LocalScalar("SELECT CurrentVersion FROM DbVersion"));
             Assert.Equal("1,Toolbox Talks|2,Settings", LocalScalar("SELECT group_concat(rowId || ',' || t, '|') FROM menu"));
             Assert.Equal(1L, LocalScalar("SELECT COUNT(*) FROM sqlite_master WHERE name = 'trainingEventUsersIdx2'"));
             Assert.Equal(0L, LocalScalar("SELECT COUNT(*) FROM sqlite_master WHERE name IN ('trainingEventsIdx1', 'menu_temp')"));

@@ -54,6 +54,7 @@ namespace PhoneHost
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => Open(Dialog.Alert(args)));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => Open(Dialog.ActionSheet(args)));
             MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, args) => Open(Dialog.Prompt(args)));
+            AppInfo.Package = typeof(Phone).Assembly;   // the host stands for the app's package, whose version the app shows
             HostScreen.Show = text => { lock (_shown) _shown.Add(text); };
             HostScreen.Ask = prompt =>
             {

@@ -2,6 +2,10 @@
 // command line (default BrilaRio.App) on the phone stand-in and reads screen commands from standard input.
 using System;
 
+// The app package's version (Directory.Build.props generates no assembly info), as the launcher's Forms
+// variables name it ("V 2.1"); the Essentials stand-in's AppInfo and VersionTracking report it.
+[assembly: System.Reflection.AssemblyVersion("2.1.0.0")]
+
 namespace PhoneHost
 {
     public static class Program

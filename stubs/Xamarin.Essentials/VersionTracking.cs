@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Essentials' VersionTracking: the version and build of the running program.
+// Stand-in for Xamarin.Essentials' VersionTracking: the version and build of the app's package (AppInfo.Package).
 namespace Xamarin.Essentials
 {
     public static class VersionTracking
