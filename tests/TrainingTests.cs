@@ -292,6 +292,7 @@ namespace BrilaRio.Tests
             phone.Do("tap Manage Employees");
             phone.Until("Row \"Patel, |  Priya\"");
             Assert.Contains("ListView = 1 rows", phone.Do("type \"Txt Employee Search\" pat\\n"));
+            Assert.Contains("ListView = 8 rows", phone.Do("type \"Txt Employee Search\" \\n", "wait 1000"));
 
             phone.Do("tap BtnAddNewEmployee", "type \"Txt first name\" Nina", "type \"Txt last name\" Ortiz", "tap ( ) Crew A", "tap Btn Save User");
             phone.Until("Title User Saved");

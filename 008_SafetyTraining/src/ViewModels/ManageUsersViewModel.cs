@@ -153,12 +153,13 @@ namespace SafetyTraining.ViewModels
 
         private async Task LoadUsers()
         {
+            var userList = await TryToGetUsersFromRestService();
+
             if (Users.Count > 0)
             {
                 Users.Clear();
             }
 
-            var userList = await TryToGetUsersFromRestService();
             if (userList == null || userList.Count == 0)
             {
                 return;
