@@ -1968,7 +1968,7 @@ namespace SafetyInspection.Views
                         string pf  = Device.RuntimePlatform + "*" + Variables.AppVer;
 
                         subCatSync subCat = new subCatSync();
-                        subCat.pi   = jsc.pi;
+                        subCat.pi   = jsc.i;
                         subCat.yb   = yb;
                         subCat.nb   = nb;
                         subCat.s    = jsc.s.ToString();
