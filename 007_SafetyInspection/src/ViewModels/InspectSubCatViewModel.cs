@@ -171,8 +171,8 @@ namespace SafetyInspection.ViewModels
                 {
                     foreach (var item in items)
                     {
-                        await App.Database.Execute("UPDATE jobsubcat SET i = ?, yb = ?, nb = ?, p = ?, f = ? WHERE mj = ? and s = ? and ii = ?",
-                            item.i ?? "", item.yb ?? "off", item.nb ?? "off", item.p ?? "0", item.f ?? "0", _Variables.CurrentJobId, item.s, item.ii ?? "0");
+                        await App.Database.Execute("UPDATE jobsubcat SET i = ?, yb = ?, nb = ?, p = ?, f = ?, scl = ? WHERE mj = ? and s = ? and ii = ?",
+                            item.i ?? "", item.yb ?? "off", item.nb ?? "off", item.p ?? "0", item.f ?? "0", item.scl ?? "", _Variables.CurrentJobId, item.s, item.ii ?? "0");
                     }
                     await App.Database.Execute("UPDATE jobcat SET m = ? WHERE mj = ? and c = ?", Comment ?? "", _Variables.CurrentJobId, _CatId);
                     await App.Database.Execute("UPDATE jobs SET u = 'Y' WHERE j = ?", _Variables.CurrentJobId);
