@@ -2295,7 +2295,7 @@ namespace SafetyInspection.Views
                 _Variables.Downloading  = _DownloadDefaultStarted;
                 _Variables.DBDownload   = "";
 
-                // Type "2" keeps company, cat, subcat and the job bank tables; any other value
+                // Type "2" keeps company, cat and subcat; any other value
                 // drops everything. The tables are dropped before reloading, so a failed download
                 // leaves them empty.
                 if (SelectedDownloadType.Value == "2")
@@ -2308,6 +2308,10 @@ namespace SafetyInspection.Views
                     await App.Database.DropResponsiblePartiesAsync();
                     await App.Database.DropResponsiblePartiesCustomerExcludesAsync();
                     await App.Database.DropResponsiblePartiesCustomerIncludesAsync();
+                    await App.Database.DropJobBankGroupsAsync();
+                    await App.Database.DropJobBankJobsAsync();
+                    await App.Database.DropJobBankCommentsAsync();
+                    await App.Database.DropJobBankJobsGroupsXrefAsync();
 
                     await LoadChecklists();
                 }
