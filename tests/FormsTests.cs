@@ -67,9 +67,13 @@ namespace BrilaRio.Tests
             phone.Do("type PasswordEntry alice-pass", "tap Login");
             Answer(phone, "Verification Sent", "Ok");
             Answer(phone, "Please enter the verification code.", "Ok");
+            phone.Do("type AccessCodeEntry 000000", "tap Login");
+            Answer(phone, "Access Code is not valid.", "Ok");
+            Answer(phone, "Please enter the verification code.", "Ok");
             phone.Do("type AccessCodeEntry 482913", "tap Login");
             phone.Until("Site Safety Inspection");
             Assert.Equal(2L, phone.Server.Store.Scalar("SELECT COUNT(*) FROM devices WHERE user_id = 2001"));
+            Assert.Equal(4, phone.Server.Store.Requests.Count(p => p.EndsWith("/UserLoginStepTwo")));
         }
 
         [Fact]
@@ -311,6 +315,22 @@ namespace BrilaRio.Tests
             Answer(phone, "Access Code is not valid.", "Ok");
             Assert.Equal(1L, phone.Server.Store.Scalar("SELECT COUNT(*) FROM devices WHERE user_id = 2001"));
             Assert.Equal(0L, phone.Server.Store.Scalar("SELECT COUNT(*) FROM sessions"));
+        }
+
+        [Fact]
+        public void TwoCustomerLoadsAtOnceListEachCustomerOnce()
+        {
+            using var phone = LogIn("bob", "bob-pass", "731546");
+            phone.Do("tap BtnStartNew");
+            phone.Until("[Customer Site Audit]");
+            // "All" then none: two loads of every customer start together, as on the way back from a created form.
+            phone.Phone.Ui.Invoke(() =>
+            {
+                var create = (PelbeLor.ViewModels.CreateFormViewModel)Xamarin.Forms.Shell.Current.CurrentPage.BindingContext;
+                create.SelectedCustomerGroup = create.CustomerGroups[0];
+                return create.SelectedCustomerGroup = null;
+            });
+            Assert.Contains("= none of [Acme Stores|Fresh Mart|Harbor Plant|Steelworks Ltd]", phone.Do("wait 2000"));
         }
 
         [Fact]

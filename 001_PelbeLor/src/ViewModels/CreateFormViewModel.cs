@@ -292,13 +292,15 @@ namespace PelbeLor.ViewModels
 
         private async Task LoadCustomers()
         {
-            Customers.Clear();
             // With no group selected, "0" is sent as the group id. This is set on every load, so
             // clearing the group resets the filter.
             _CustomersProvider.Parameters["customerGroupId"] = SelectedCustomerGroup?.Value ?? "0";
             if (IsSubAccountVisible == true)
                 _CustomersProvider.Parameters["accountId"] = SelectedSubAccount?.Value ?? _CustomersProvider.Parameters["accountId"];
-            (await _CustomersProvider.GetAll()).ForEach(x => Customers.Add(x));
+            // Cleared after the fetch, so two loads running at once each replace the list rather than add to it.
+            var customers = await _CustomersProvider.GetAll();
+            Customers.Clear();
+            customers.ForEach(x => Customers.Add(x));
         }
 
         private async Task LoadLocations()

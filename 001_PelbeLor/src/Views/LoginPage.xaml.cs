@@ -293,6 +293,9 @@ namespace PelbeLor.Views
             else if (user.UserId == "Invalid Access Code")
             {
                 await _DialogService.DisplayAlert(AppResources.AlertTiteAlert, AppResources.AlertAccesssCodeInvalid, AppResources.AlertBtnOK);
+                // Shown again, emptied, so the code can be typed anew; this tap's access-code step then asks for it.
+                AccessCodeEntry.Text = "";
+                AccessCodeEntry.IsVisible = true;
             }
             else if (user.UserId == "Account On Hold")
             {
