@@ -69,6 +69,8 @@ namespace BrilaRio.Tests
             Answer(phone, "Please enter the verification code.", "Ok");
             phone.Do("type AccessCodeEntry 000000", "tap Login");
             Answer(phone, "Access Code is not valid.", "Ok");
+            Assert.Equal(1L, phone.Server.Store.Scalar("SELECT COUNT(*) FROM devices WHERE user_id = 2001"));
+            Assert.Equal(0L, phone.Server.Store.Scalar("SELECT COUNT(*) FROM sessions"));
             Answer(phone, "Please enter the verification code.", "Ok");
             phone.Do("type AccessCodeEntry 482913", "tap Login");
             phone.Until("Site Safety Inspection");
@@ -301,19 +303,6 @@ namespace BrilaRio.Tests
             phone.Do($"type EmailEntry {user}", $"type PasswordEntry {password}", "tap Login");
             Answer(phone, message, "Ok");
             Assert.Contains("> LoginPage", phone.Screen);
-            Assert.Equal(0L, phone.Server.Store.Scalar("SELECT COUNT(*) FROM sessions"));
-        }
-
-        [Fact]
-        public void WrongAccessCodeShowsTheAppsMessageAndAddsNoDevice()
-        {
-            using var phone = new TestPhone("PelbeLor.App");
-            phone.Do("type EmailEntry alice", "type PasswordEntry alice-pass", "tap Login");
-            Answer(phone, "Verification Sent", "Ok");
-            Answer(phone, "Please enter the verification code.", "Ok");
-            phone.Do("type AccessCodeEntry 000000", "tap Login");
-            Answer(phone, "Access Code is not valid.", "Ok");
-            Assert.Equal(1L, phone.Server.Store.Scalar("SELECT COUNT(*) FROM devices WHERE user_id = 2001"));
             Assert.Equal(0L, phone.Server.Store.Scalar("SELECT COUNT(*) FROM sessions"));
         }
 
