@@ -127,21 +127,24 @@ namespace BrilaRio.Tests
             Assert.Contains("AppShell > ItemsPage", phone.Do("tap " + exitItem));
         }
 
-        [Theory]
-        [InlineData("Forms", FormsLogin, "Site Safety Inspection", "Start a New Form", "Forms_")]
-        [InlineData("Incidents", IncidentsLogin, "Cut hand at Warehouse 3", "Start New Incident", "Incidents_")]
-        public void ASessionRefusedByTheServerEndsAtTheModulesLogin(string item, string login, string home, string action, string keys)
+        [Fact]
+        public void ASessionRefusedByTheServerEndsAtTheModulesLogin()
         {
             using var phone = new TestPhone("BrilaRio.App");
-            phone.Do("tap " + item);
-            Run(phone, login);
-            phone.Until(home);
+            phone.Do("tap Inspections");
+            Run(phone, InspectionsLogin);
+            phone.Until("Harbor Mall walk");
 
             phone.Server.Store.Exec("UPDATE sessions SET expires = @p0", DateTime.UtcNow.AddHours(-1).ToString("o"));
-            phone.Do("tap " + action);
-            phone.Until("-- alert \"Unauthorized\"");
+            phone.Do("tap \"Harbor Mall walk\"");
+            // The inspection's own error alert opens over the module's "Unauthorized" one.
+            phone.Until("\"Job summary error msg\"");
+            Assert.Contains("-- alert \"Unauthorized\" \"Unauthorized\" [OK]", phone.Do("alert Btn okay"));
             Assert.Contains("> LoginPage", phone.Do("alert OK"));
-            Assert.Null(Xamarin.Essentials.Preferences.Get(keys + "SessionToken", null));
+            Assert.Null(Xamarin.Essentials.SecureStorage.GetAsync("Inspections_SessionToken").Result);
+
+            Run(phone, InspectionsLogin);
+            Assert.Contains("Harbor Mall walk", phone.Until("> HomePage"));
         }
     }
 }

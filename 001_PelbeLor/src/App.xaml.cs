@@ -141,7 +141,7 @@ namespace PelbeLor
         /// <summary>
         /// A null message falls back to the session-expired text.
         /// </summary>
-        public ICommand UnauthorizedRequestCommand => new Command<string>(x =>
+        public static ICommand UnauthorizedRequestCommand => new Command<string>(x =>
         {
             if (x == null)
                 x = AppResources.LblSessionExpired;
@@ -151,7 +151,7 @@ namespace PelbeLor
         /// <summary>
         /// Async void: exceptions here are not returned to the command caller.
         /// </summary>
-        private async void HandleUnauthorizedRequest(string message)
+        private static async void HandleUnauthorizedRequest(string message)
         {
             var vars = Locator.Current.GetService<IVariables>();
             // Logs out before the alert so the session is cleared even if the dialog or navigation

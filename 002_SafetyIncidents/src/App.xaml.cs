@@ -109,7 +109,7 @@ namespace SafetyIncidents
 		/// <summary>
 		/// Each read of this property builds a new Command instance.
 		/// </summary>
-		public ICommand UnauthorizedRequestCommand =>
+		public static ICommand UnauthorizedRequestCommand =>
 			new Command<string>((message) =>
 			{
 				// A null message falls back to the generic session-expired text.
@@ -128,7 +128,7 @@ namespace SafetyIncidents
 		/// Clears the session first, then waits for the alert to be dismissed, and only then routes
 		/// to login.
 		/// </summary>
-		private async void HandleUnauthorizedRequest(string message)
+		private static async void HandleUnauthorizedRequest(string message)
 		{
 			var identity = Locator.Current.GetService<IVariables>();
 			identity.Logout();

@@ -23,7 +23,7 @@ namespace SafetyJSA
         /// A new command is built on each read of this property; a null message falls back to the
         /// default session-expired text.
         /// </summary>
-        public ICommand UnauthorizedRequestCommand => new Command<string>(x =>
+        public static ICommand UnauthorizedRequestCommand => new Command<string>(x =>
         {
             if (x == null)
             {
@@ -36,7 +36,7 @@ namespace SafetyJSA
         /// Logout runs before the alert and navigation, so session state is already cleared while
         /// the alert is shown.
         /// </summary>
-        async void HandleUnauthorizedRequest(string message)
+        static async void HandleUnauthorizedRequest(string message)
         {
             Locator.Current.GetService<IVariables>().Logout();
             await Locator.Current.GetService<IDialogService>().DisplayAlert("Unauthorized", message, "OK");

@@ -84,7 +84,7 @@ namespace SafetyInspection
         /// Each read of this property builds a new Command. A null message falls back to the
         /// default session-expired text.
         /// </summary>
-        public ICommand UnauthorizedRequestCommand => new Command<string>(x =>
+        public static ICommand UnauthorizedRequestCommand => new Command<string>(x =>
         {
             if (x == null)
             {
@@ -94,7 +94,7 @@ namespace SafetyInspection
             HandleUnauthorizedRequest(x);
         });
 
-        private async void HandleUnauthorizedRequest(string message)
+        private static async void HandleUnauthorizedRequest(string message)
         {
             // unauthorized - show a message, clear auth tokens
             Splat.Locator.Current.GetService<IVariables>().Logout();

@@ -35,7 +35,7 @@ namespace SafetyTraining
             MainPage = new AppShell();
         }
 
-        public ICommand UnauthorizedRequestCommand
+        public static ICommand UnauthorizedRequestCommand
         {
             get
             {
@@ -54,7 +54,7 @@ namespace SafetyTraining
         /// Being async void, exceptions here never reach the command's caller. Logout runs first,
         /// so the session is cleared even if the alert or navigation fails.
         /// </summary>
-        private async void HandleUnauthorizedRequest(string message)
+        private static async void HandleUnauthorizedRequest(string message)
         {
             var variables = Locator.Current.GetService<IVariables>();
             variables.Logout();

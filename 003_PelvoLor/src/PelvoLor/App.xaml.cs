@@ -70,7 +70,7 @@ namespace PelvoLor
         /// Returns a new Command on each read; a null parameter falls back to the default
         /// session-expired text.
         /// </summary>
-        public ICommand UnauthorizedRequestCommand => new Command<string>((x) =>
+        public static ICommand UnauthorizedRequestCommand => new Command<string>((x) =>
         {
             if (x == null)
             {
@@ -82,7 +82,7 @@ namespace PelvoLor
         /// <summary>
         /// Logs out before alerting, then routes to login only after the user dismisses the alert.
         /// </summary>
-        private async void HandleUnauthorizedRequest(string message)
+        private static async void HandleUnauthorizedRequest(string message)
         {
             Locator.Current.GetService<IVariables>().Logout();
             await Locator.Current.GetService<IDialogService>().DisplayAlert("Unauthorized", message, "OK");

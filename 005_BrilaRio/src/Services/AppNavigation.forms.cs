@@ -121,32 +121,23 @@ namespace BrilaRio.Services
     {
         private readonly ICommand _ExitCommand;
         private readonly ICommand _UnauthorizedCommand;
-        private Action _LogoutCurrentModule;
 
         public AppNavigation()
         {
             // The exit command is created once and shared by every module shell this instance
             // starts.
             _ExitCommand = new Command(PerformAppExit);
-            // A 401 from the running module's server ends its session and shows its login page.
-            _UnauthorizedCommand = new Command<string>(async message =>
-            {
-                _LogoutCurrentModule?.Invoke();
-                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Unauthorized", message, "OK");
-                await Xamarin.Forms.Shell.Current.GoToAsync("///login");
-            });
         }
 
         public async Task StartSRForms()
         {
-            _LogoutCurrentModule = () => Locator.Current.GetService<FormsVariables>().Logout();
             // Splat resolves the most recent registration for a type. Registering again each time
             // a module starts therefore replaces the services of any module started earlier. Every
             // factory runs only on first resolution, not here.
             Locator.CurrentMutable.RegisterLazySingleton<FormsVariables>(
                 () => new FormsVariablesImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<FormsRestService>(
-                () => new FormsRestServiceImplementation(variables: null, unauthorizedCommand: _UnauthorizedCommand));
+                () => new FormsRestServiceImplementation(variables: null, unauthorizedCommand: FormsApp.UnauthorizedRequestCommand));
             Locator.CurrentMutable.RegisterLazySingleton<FormsRoutingService>(
                 () => new FormsRoutingServiceImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<FormsIdentityService>(
@@ -194,13 +185,12 @@ namespace BrilaRio.Services
 
         public async Task StartSRObs()
         {
-            _LogoutCurrentModule = () => Locator.Current.GetService<ObsVariables>().Logout();
             Locator.CurrentMutable.RegisterLazySingleton<ObsVariables>(
                 () => new ObsVariablesImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<ObsFileManager>(
                 () => new ObsFileManagerImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<ObsRestService>(
-                () => new ObsRestServiceImplementation(variables: null, unauthorizedCommand: _UnauthorizedCommand));
+                () => new ObsRestServiceImplementation(variables: null, unauthorizedCommand: PelvoLor.App.UnauthorizedRequestCommand));
             Locator.CurrentMutable.RegisterLazySingleton<ObsRoutingService>(
                 () => new PelvoLor.Services.Routing.ShellRoutingService());
             Locator.CurrentMutable.RegisterLazySingleton<IObsIdentityService>(
@@ -225,7 +215,6 @@ namespace BrilaRio.Services
 
         public async Task StartSRScan()
         {
-            _LogoutCurrentModule = () => Locator.Current.GetService<ScanVariables>().Logout();
             Locator.CurrentMutable.RegisterLazySingleton<ScanVariables>(
                 () => new ScanVariablesImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<ScanRestService>(
@@ -256,11 +245,10 @@ namespace BrilaRio.Services
 
         public async Task StartSRIncidents()
         {
-            _LogoutCurrentModule = () => Locator.Current.GetService<SIncidentsVariables>().Logout();
             Locator.CurrentMutable.RegisterLazySingleton<SIncidentsVariables>(
                 () => new SIncidentsVariablesImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<SIncidentsRestService>(
-                () => new SIncidentsRestServiceImplementation(variables: null, unauthorizedCommand: _UnauthorizedCommand));
+                () => new SIncidentsRestServiceImplementation(variables: null, unauthorizedCommand: SafetyIncidents.App.UnauthorizedRequestCommand));
             Locator.CurrentMutable.RegisterLazySingleton<SIncidentsRoutingService>(
                 () => new SIncidentsRoutingServiceImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<SIncidentsIdentityService>(
@@ -306,11 +294,10 @@ namespace BrilaRio.Services
 
         public async Task StartSRInspections()
         {
-            _LogoutCurrentModule = () => Locator.Current.GetService<SInspectionVariables>().Logout();
             Locator.CurrentMutable.RegisterLazySingleton<SInspectionVariables>(
                 () => new SInspectionVariablesImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<SInspectionRestService>(
-                () => new SInspectionRestServiceImplementation(variables: null, unauthorized: _UnauthorizedCommand));
+                () => new SInspectionRestServiceImplementation(variables: null, unauthorized: SafetyInspection.App.UnauthorizedRequestCommand));
             Locator.CurrentMutable.RegisterLazySingleton<SInspectionRoutingService>(
                 () => new SInspectionRoutingServiceImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<SInspectionIdentityService>(
@@ -335,11 +322,10 @@ namespace BrilaRio.Services
 
         public async Task StartSRTraining()
         {
-            _LogoutCurrentModule = () => Locator.Current.GetService<STrainingVariables>().Logout();
             Locator.CurrentMutable.RegisterLazySingleton<STrainingVariables>(
                 () => new STrainingVariablesImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<STrainingRestService>(
-                () => new STrainingRestServiceImplementation(variables: null, unauthorized: _UnauthorizedCommand));
+                () => new STrainingRestServiceImplementation(variables: null, unauthorized: SafetyTraining.App.UnauthorizedRequestCommand));
             Locator.CurrentMutable.RegisterLazySingleton<STrainingRoutingService>(
                 () => new STrainingRoutingServiceImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<STrainingIdentityService>(
@@ -387,11 +373,10 @@ namespace BrilaRio.Services
 
         public async Task StartSRJSA()
         {
-            _LogoutCurrentModule = () => Locator.Current.GetService<JSAIVariables>().Logout();
             Locator.CurrentMutable.RegisterLazySingleton<JSAIVariables>(
                 () => new JSAVariablesImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<JSAIRestService>(
-                () => new JSAIRestServiceImplementation(variables: null, unauthorized: _UnauthorizedCommand));
+                () => new JSAIRestServiceImplementation(variables: null, unauthorized: SafetyJSA.App.UnauthorizedRequestCommand));
             Locator.CurrentMutable.RegisterLazySingleton<JSAIRoutingService>(
                 () => new JSAIRoutingServiceImplementation());
             Locator.CurrentMutable.RegisterLazySingleton<IJSAIdentityService>(
