@@ -61,12 +61,14 @@ namespace BrilaRio.Tests
             return LogIn(phone: phone);
         }
 
-        /// <summary>Downloads the lists and the Roof Membrane JSA, then works offline on the JSA list.</summary>
+        /// <summary>Downloads the lists and the Roof Membrane JSA (with a photo), then works offline on the JSA list.</summary>
         static TestPhone Offline()
         {
             var phone = LogInPaid();
             try
             {
+                File.WriteAllBytes(Path.Combine(phone.Server.Store.FilesDir, "roof.jpg"), new byte[] { 0xFF, 0xD8, 0xFF, 0xE0, 5, 6, 0xFF, 0xD9 });
+                phone.Server.Store.Exec("INSERT INTO jsa_photos (topic_id, task_id, description, file) VALUES (7001, 7202, 'Old membrane', 'roof.jpg')");
                 phone.Do("tap \"Menu Settings\"", "tap \"Tab Download\"", "tap BtnDownloadOfflineDatabases");
                 phone.Until("Title Databases Downloaded");
                 phone.Do("alert Btn OK", "tap BtnJSAsOffline", "tap \"( ) Roof Membrane Replacement\"", "tap \"Btn Download Selected JSAs\"", "alert Btn Download");
@@ -461,9 +463,12 @@ namespace BrilaRio.Tests
             using var phone = Offline();
             Assert.DoesNotContain("Trench Excavation", phone.Screen);
             Open(phone, "Roof Membrane Replacement");
+            phone.Until("Label \"Old membrane\"");
             phone.Do("type \"Txt Division\" Roofing West", "tap BtnUpdateJSA");
             phone.Until("Title Save JSA");
-            phone.Do("alert Btn OK", "tap EmailButton");
+            phone.Do("alert Btn OK", "tap signatureNav.png", "tap Garcia", "tap Accept", "tap SaveButton");
+            phone.Until("Title Save Signature");
+            phone.Do("alert Btn OK", "tap training.png", "tap EmailButton");
             phone.Until("JSA-7001.pdf\"");
             var pdf = Shown(phone, "tap " + Line(phone.Screen, "JSA-7001.pdf"), "[share] Roof Membrane Replacement: ").Split("[share] Roof Membrane Replacement: ")[1].Split('\n')[0].Trim();
             Assert.StartsWith("%PDF", File.ReadAllText(pdf));
@@ -479,12 +484,29 @@ namespace BrilaRio.Tests
         {
             using var phone = Offline();
             Open(phone, "Roof Membrane Replacement");
-            phone.Do("type \"Txt Division\" Roofing West", "tap BtnUpdateJSA", "alert Btn OK", "tap \"Menu Settings\"", "tap \"Tab Sync\"");
+            phone.Do("type \"Txt Division\" Roofing West", "tap BtnUpdateJSA", "alert Btn OK", "tap \"Lbl Tasks\"");
+            phone.Until("Lbl New Task");
+            phone.Do("type " + Line(phone.Screen, "Editor") + " Clean up roof", "tap \"Btn Add\"");
+            phone.Until("Label \"Clean up roof\"");
+            phone.Do("back", "tap \"Lbl Enter Hazard\"");
+            phone.Until("Slips, trips and falls");
+            phone.Do("tap " + (int.Parse(Line(phone.Screen, "\"Slips, trips and falls\"")) - 2), "tap \"Btn Update\"");
+            phone.Until("Lbl Hazard: Slips, trips and falls");
+            phone.Do("tap " + Line(phone.Screen, "Lbl Enter Control", 2));
+            phone.Until("Keep walkways clear");
+            phone.Do("tap " + (int.Parse(Line(phone.Screen, "\"Keep walkways clear\"")) - 1), "tap \"Btn Update\"");
+            phone.Until("Lbl Control: Keep walkways clear");
+            phone.Do("tap \"Menu Settings\"", "tap \"Tab Sync\"");
             phone.Until("none of [Roof Membrane Replacement]");
             phone.Do("select \"Ddl Sync JSA\" 0", "tap BtnSyncJSACloud");
             phone.Until("Title Sync Complete");
             Assert.Equal("Roofing West", Scalar(phone, "SELECT division FROM jsa_topics WHERE id = 7001"));
-            Assert.Equal(3L, Scalar(phone, "SELECT COUNT(*) FROM jsa_tasks WHERE topic_id = 7001"));
+            Assert.Equal("Set up access and edge protection 6001 6101|Set up access and edge protection 6001 6102|Strip old membrane 6002 6103|" +
+                         "Lay new membrane 6005 |Clean up roof 6003 6104", Scalar(phone,
+                "SELECT group_concat(row, '|') FROM (SELECT t.name || ' ' || th.hazard_id || ' ' || COALESCE(c.control_id, '') AS row FROM jsa_tasks t " +
+                "JOIN jsa_task_hazards th ON th.task_id = t.id LEFT JOIN jsa_task_hazard_controls c ON c.task_hazard_id = th.id WHERE t.topic_id = 7001 ORDER BY t.number, th.id, c.id)"));
+            Assert.Equal("6201,6205", Scalar(phone, "SELECT group_concat(ppe_id) FROM (SELECT ppe_id FROM jsa_topic_ppe WHERE topic_id = 7001 ORDER BY id)"));
+            Assert.Equal("6301", Scalar(phone, "SELECT group_concat(training_id) FROM jsa_topic_trainings WHERE topic_id = 7001"));
             phone.Do("alert Btn OK");
             phone.Until("none of []");
         }

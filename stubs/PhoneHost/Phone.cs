@@ -1,7 +1,8 @@
 // Stand-in for the phone running the app (Xamarin.Forms' Android platform and its renderers): sets Forms up
-// for this machine, runs the UI thread, creates the Application, raises Appearing/Disappearing as renderers
-// do, shows the current page as text and turns commands (tap, type, select, back, go, alert) into the
-// input a renderer would send. The exe (Program) is a loop over it; tests use it as a library.
+// for this machine, gives the app its data folder, runs the UI thread, creates the Application, raises
+// Appearing/Disappearing as renderers do, shows the current page as text and turns commands (tap, type,
+// select, back, go, alert) into the input a renderer would send. The exe (Program) is a loop over it; tests
+// use it as a library.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -42,6 +43,8 @@ namespace PhoneHost
             // A phone always has a language: where this machine has none (the invariant culture), en-US.
             if (CultureInfo.CurrentUICulture.Name == "")
                 CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.GetCultureInfo("en-US");
+            // The phone gives every app its data folder, /data/data/<package>/.
+            Directory.CreateDirectory("/data/data/" + AppInfo.PackageName);
             Ui = new UiThread();
             Ui.Crashed = OnCrash;
             Ui.Idle = () => { if (App != null) Sync(); };

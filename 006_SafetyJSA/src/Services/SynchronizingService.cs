@@ -97,29 +97,46 @@ namespace SafetyJSA.Services
             if (serviceTopicId == 0)
                 serviceTopicId = topicId;
 
+            // The local lists hold every hazard, control, PPE item and training, with id 0 for what the
+            // JSA does not link: only the links go up, under the service's id for the same item, or
+            // 0 (a new row) for what was added offline under a local id.
+            var serviceTasks = await _Service.GetTasks(serviceTopicId) ?? new List<TopicTask>();
             foreach (var task in (await _Database.GetTasks(topicId) ?? new List<TopicTask>()).GroupBy(x => x.TaskId).Select(x => x.First()))
             {
                 int localTaskId = task.TaskId;
+                task.TaskId = serviceTasks.Any(x => x.TaskId == localTaskId) ? localTaskId : 0;
                 int serviceTaskId = await _Service.Save(serviceTopicId, task);
-                foreach (var hazard in await _Database.GetTaskHazards(topicId, localTaskId) ?? new List<TaskHazard>())
+                var serviceHazards = await _Service.GetTaskHazards(serviceTopicId, serviceTaskId) ?? new List<TaskHazard>();
+                foreach (var hazard in (await _Database.GetTaskHazards(topicId, localTaskId) ?? new List<TaskHazard>()).Where(x => x.TaskHazardId != 0))
                 {
                     int localTaskHazardId = hazard.TaskHazardId;
                     hazard.TaskId = serviceTaskId;
+                    hazard.TaskHazardId = serviceHazards.FirstOrDefault(x => x.HazardId == hazard.HazardId)?.TaskHazardId ?? 0;
                     int serviceTaskHazardId = await _Service.Save(serviceTopicId, hazard);
-                    foreach (var control in await _Database.GetTaskHazardControls(topicId, localTaskId, hazard.HazardId, localTaskHazardId) ?? new List<TaskHazardControl>())
+                    var serviceControls = await _Service.GetTaskHazardControls(serviceTopicId, serviceTaskId, hazard.HazardId, serviceTaskHazardId) ?? new List<TaskHazardControl>();
+                    foreach (var control in (await _Database.GetTaskHazardControls(topicId, localTaskId, hazard.HazardId, localTaskHazardId) ?? new List<TaskHazardControl>()).Where(x => x.TaskHazardControlId != 0))
                     {
                         control.TaskId = serviceTaskId;
                         control.TaskHazardId = serviceTaskHazardId;
+                        control.TaskHazardControlId = serviceControls.FirstOrDefault(x => x.ControlId == control.ControlId)?.TaskHazardControlId ?? 0;
                         await _Service.Save(serviceTopicId, control);
                     }
                 }
             }
 
-            foreach (var ppe in await _Database.GetPPE(topicId) ?? new List<TopicPPE>())
+            var servicePPE = await _Service.GetPPE(serviceTopicId) ?? new List<TopicPPE>();
+            foreach (var ppe in (await _Database.GetPPE(topicId) ?? new List<TopicPPE>()).Where(x => x.TopicReqPPEId != 0))
+            {
+                ppe.TopicReqPPEId = servicePPE.FirstOrDefault(x => x.PPEId == ppe.PPEId)?.TopicReqPPEId ?? 0;
                 await _Service.Save(serviceTopicId, ppe);
+            }
 
-            foreach (var training in await _Database.GetTrainings(topicId) ?? new List<TopicTraining>())
+            var serviceTrainings = await _Service.GetTrainings(serviceTopicId) ?? new List<TopicTraining>();
+            foreach (var training in (await _Database.GetTrainings(topicId) ?? new List<TopicTraining>()).Where(x => x.TopicReqTrainingId != 0))
+            {
+                training.TopicReqTrainingId = serviceTrainings.FirstOrDefault(x => x.TrainingId == training.TrainingId)?.TopicReqTrainingId ?? 0;
                 await _Service.Save(serviceTopicId, training);
+            }
 
             foreach (var chemical in await _Database.GetChemicals(topicId) ?? new List<TopicChemical>())
                 await _Service.Save(serviceTopicId, chemical);
