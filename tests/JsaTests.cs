@@ -507,6 +507,7 @@ namespace BrilaRio.Tests
                 "JOIN jsa_task_hazards th ON th.task_id = t.id LEFT JOIN jsa_task_hazard_controls c ON c.task_hazard_id = th.id WHERE t.topic_id = 7001 ORDER BY t.number, th.id, c.id)"));
             Assert.Equal("6201,6205", Scalar(phone, "SELECT group_concat(ppe_id) FROM (SELECT ppe_id FROM jsa_topic_ppe WHERE topic_id = 7001 ORDER BY id)"));
             Assert.Equal("6301", Scalar(phone, "SELECT group_concat(training_id) FROM jsa_topic_trainings WHERE topic_id = 7001"));
+            Assert.Equal(1L, Scalar(phone, "SELECT COUNT(*) FROM jsa_photos WHERE topic_id = 7001"));   // its unchanged photo is not sent again
             phone.Do("alert Btn OK");
             phone.Until("none of []");
         }

@@ -43,8 +43,6 @@ namespace PhoneHost
             // A phone always has a language: where this machine has none (the invariant culture), en-US.
             if (CultureInfo.CurrentUICulture.Name == "")
                 CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.GetCultureInfo("en-US");
-            // The phone gives every app its data folder, /data/data/<package>/.
-            Directory.CreateDirectory("/data/data/" + AppInfo.PackageName);
             Ui = new UiThread();
             Ui.Crashed = OnCrash;
             Ui.Idle = () => { if (App != null) Sync(); };
@@ -58,6 +56,8 @@ namespace PhoneHost
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => Open(Dialog.ActionSheet(args)));
             MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, args) => Open(Dialog.Prompt(args)));
             AppInfo.Package = typeof(Phone).Assembly;   // the host stands for the app's package, whose version the app shows
+            // The phone gives every app its data folder, /data/data/<package>/.
+            Directory.CreateDirectory("/data/data/" + AppInfo.PackageName);
             HostScreen.Show = text => { lock (_shown) _shown.Add(text); };
             HostScreen.Ask = prompt =>
             {

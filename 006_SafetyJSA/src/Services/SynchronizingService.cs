@@ -101,11 +101,12 @@ namespace SafetyJSA.Services
             // JSA does not link: only the links go up, under the service's id for the same item, or
             // 0 (a new row) for what was added offline under a local id.
             var serviceTasks = await _Service.GetTasks(serviceTopicId) ?? new List<TopicTask>();
+            var serviceTaskIds = new Dictionary<int, int>();
             foreach (var task in (await _Database.GetTasks(topicId) ?? new List<TopicTask>()).GroupBy(x => x.TaskId).Select(x => x.First()))
             {
                 int localTaskId = task.TaskId;
                 task.TaskId = serviceTasks.Any(x => x.TaskId == localTaskId) ? localTaskId : 0;
-                int serviceTaskId = await _Service.Save(serviceTopicId, task);
+                int serviceTaskId = serviceTaskIds[localTaskId] = await _Service.Save(serviceTopicId, task);
                 var serviceHazards = await _Service.GetTaskHazards(serviceTopicId, serviceTaskId) ?? new List<TaskHazard>();
                 foreach (var hazard in (await _Database.GetTaskHazards(topicId, localTaskId) ?? new List<TaskHazard>()).Where(x => x.TaskHazardId != 0))
                 {
@@ -141,8 +142,16 @@ namespace SafetyJSA.Services
             foreach (var chemical in await _Database.GetChemicals(topicId) ?? new List<TopicChemical>())
                 await _Service.Save(serviceTopicId, chemical);
 
-            foreach (var photo in await _Database.GetPhotos(topicId) ?? new List<Photo>())
-                await _Service.Save(serviceTopicId, photo.TaskId, photo.Description, await _Database.GetPhotoBytes(photo.File));
+            // Only photos added or edited offline (Modified) go up: an edit updates the service's photo.
+            var servicePhotos = await _Service.GetPhotos(serviceTopicId) ?? new List<Photo>();
+            foreach (var photo in (await _Database.GetPhotos(topicId) ?? new List<Photo>()).Where(x => x.Modified == 1))
+            {
+                photo.TaskId = serviceTaskIds.TryGetValue(photo.TaskId, out var serviceTaskId) ? serviceTaskId : photo.TaskId;
+                if (servicePhotos.Any(x => x.PictureId == photo.PictureId))
+                    await _Service.Save(serviceTopicId, photo, await _Database.GetPhotoBytes(photo.File));
+                else
+                    await _Service.Save(serviceTopicId, photo.TaskId, photo.Description, await _Database.GetPhotoBytes(photo.File));
+            }
 
             var users = await _Database.GetTopicUsers(topicId) ?? new List<JSAUser>();
             await _Service.Save(users, serviceTopicId);
