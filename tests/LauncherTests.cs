@@ -145,6 +145,9 @@ namespace BrilaRio.Tests
 
             Run(phone, InspectionsLogin);
             Assert.Contains("Harbor Mall walk", phone.Until("> HomePage"));
+            // The Inspect tab left open finds no job (the login resets it); the job then opens with its categories.
+            Run(phone, "alert Btn okay|tap \"Harbor Mall walk\"");
+            phone.Until("Fire Protection");
         }
     }
 }

@@ -221,6 +221,10 @@ namespace PhoneHost
             // A container's Disappearing goes on to its current page: skip it where that page is still on screen (a Shell's modal).
             foreach (var gone in _appeared.Where(p => !chain.Contains(p) && !chain.Contains((p as Shell)?.CurrentPage ?? (p as IPageContainer<Page>)?.CurrentPage)).Reverse().ToList())
                 gone.SendDisappearing();
+            // Only a tabbed page's current tab stays appeared, as its renderer has it (a Shell pop may show another in between).
+            foreach (var tabs in chain.OfType<MultiPage<Page>>())
+                foreach (var tab in tabs.Children.Where(t => t != tabs.CurrentPage))
+                    tab.SendDisappearing();
             var appeared = _appeared;
             _appeared = chain;
             foreach (var page in chain)
