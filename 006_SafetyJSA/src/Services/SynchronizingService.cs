@@ -147,10 +147,11 @@ namespace SafetyJSA.Services
             foreach (var photo in (await _Database.GetPhotos(topicId) ?? new List<Photo>()).Where(x => x.Modified == 1))
             {
                 photo.TaskId = serviceTaskIds.TryGetValue(photo.TaskId, out var serviceTaskId) ? serviceTaskId : photo.TaskId;
+                var bytes = await _Database.GetPhotoBytes(photo.File);
                 if (servicePhotos.Any(x => x.PictureId == photo.PictureId))
-                    await _Service.Save(serviceTopicId, photo, await _Database.GetPhotoBytes(photo.File));
+                    await _Service.Save(serviceTopicId, photo, bytes);
                 else
-                    await _Service.Save(serviceTopicId, photo.TaskId, photo.Description, await _Database.GetPhotoBytes(photo.File));
+                    await _Service.Save(serviceTopicId, photo.TaskId, photo.Description, bytes);
             }
 
             var users = await _Database.GetTopicUsers(topicId) ?? new List<JSAUser>();
