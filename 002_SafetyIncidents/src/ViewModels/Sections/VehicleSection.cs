@@ -605,7 +605,8 @@ namespace SafetyIncidents.ViewModels.Sections
             enumerable.ForEach(x => _PhotoRecords.Add(new Photo
             {
                 PictureId = "0",
-                PhotoBytes = x
+                PhotoBytes = x,
+                Description = CurrentPhotoDescription
             }));
 
             ResetCurrentPhotoIndex();
