@@ -113,7 +113,7 @@ namespace SafetyInspection.ViewModels
                 }
                 else
                 {
-                    items = await App.Database.QueryJobSubCatDisplayTable("SELECT jobsubcat.mj, jobsubcat.s, jobsubcat.c, subcat.n, jobsubcat.i, jobsubcat.pi, jobsubcat.yb, jobsubcat.nb, jobsubcat.p, jobsubcat.f, jobsubcat.op, jobsubcat.of, jobsubcat.m, jobsubcat.t, jobsubcat.u, jobsubcat.jc, jobsubcat.ic, jobsubcat.iv, jobsubcat.ip, jobsubcat.scl, jobsubcat.udfOne, jobsubcat.udfTwo, jobsubcat.ii, jobsubcat.im FROM jobsubcat LEFT OUTER JOIN subcat ON jobsubcat.s = subcat.s WHERE jobsubcat.mj = ? and jobsubcat.c = ? ORDER BY jobsubcat.t, jobsubcat.ii",
+                    items = await App.Database.QueryJobSubCatDisplayTable("SELECT jobsubcat.mj, jobsubcat.s, jobsubcat.c, subcat.n, jobsubcat.i, jobsubcat.pi, jobsubcat.yb, jobsubcat.nb, jobsubcat.p, jobsubcat.f, jobsubcat.p AS pc, jobsubcat.f AS fc, jobsubcat.op, jobsubcat.of, jobsubcat.m, jobsubcat.t, jobsubcat.u, jobsubcat.jc, jobsubcat.ic, jobsubcat.iv, jobsubcat.ip, jobsubcat.scl, jobsubcat.udfOne, jobsubcat.udfTwo, jobsubcat.ii, jobsubcat.im FROM jobsubcat LEFT OUTER JOIN subcat ON jobsubcat.s = subcat.s WHERE jobsubcat.mj = ? and jobsubcat.c = ? ORDER BY jobsubcat.t, jobsubcat.ii",
                         _Variables.CurrentJobId, _CatId);
                 }
             }
@@ -171,8 +171,9 @@ namespace SafetyInspection.ViewModels
                 {
                     foreach (var item in items)
                     {
-                        await App.Database.Execute("UPDATE jobsubcat SET i = ?, yb = ?, nb = ?, p = ?, f = ?, scl = ? WHERE mj = ? and s = ? and ii = ?",
-                            item.i ?? "", item.yb ?? "off", item.nb ?? "off", item.p ?? "0", item.f ?? "0", item.scl ?? "", _Variables.CurrentJobId, item.s, item.ii ?? "0");
+                        await App.Database.Execute("UPDATE jobsubcat SET i = ?, yb = ?, nb = ?, p = ?, f = ?, scl = ?, ic = ?, iv = ?, ip = ?, udfOne = ?, im = ? WHERE mj = ? and s = ? and ii = ?",
+                            item.i ?? "", item.yb ?? "off", item.nb ?? "off", item.p ?? "0", item.f ?? "0", item.scl ?? "", item.ic ?? "", item.iv ?? "", item.ip ?? "0", item.udfOne ?? "",
+                            item.im ?? "0", _Variables.CurrentJobId, item.s, item.ii ?? "0");
                     }
                     await App.Database.Execute("UPDATE jobcat SET m = ? WHERE mj = ? and c = ?", Comment ?? "", _Variables.CurrentJobId, _CatId);
                     await App.Database.Execute("UPDATE jobs SET u = 'Y' WHERE j = ?", _Variables.CurrentJobId);
