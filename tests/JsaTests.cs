@@ -275,6 +275,7 @@ namespace BrilaRio.Tests
                 phone.Do("type " + Line(phone.Screen, "Editor") + " " + task, "tap \"Btn Add\"");
                 phone.Until("Label \"" + task + "\"");
             }
+            phone.Until("> AddEditTasksPage\n");
             phone.Do("tap " + Line(phone.Screen, "#UpImageButton", 2));
             phone.Until("Title Move Task");
             phone.Do("alert Btn OK");
@@ -488,28 +489,58 @@ namespace BrilaRio.Tests
             phone.Until("Lbl New Task");
             phone.Do("type " + Line(phone.Screen, "Editor") + " Clean up roof", "tap \"Btn Add\"");
             phone.Until("Label \"Clean up roof\"");
+            phone.Until("> AddEditTasksPage\n");
+            phone.Do("tap " + Line(phone.Screen, "#UpImageButton", 1));
+            phone.Until("Title Move Task");
+            phone.Do("alert Btn OK");
+            phone.Until("> AddEditTasksPage\n");
+            phone.Do("tap " + Line(phone.Screen, "#DeleteImageButton", 3), "alert Btn Delete");
+            phone.Until("Msg Delete Success Task");
+            phone.Do("alert Btn OK");
             phone.Do("back", "tap \"Lbl Enter Hazard\"");
             phone.Until("Slips, trips and falls");
             phone.Do("tap " + (int.Parse(Line(phone.Screen, "\"Slips, trips and falls\"")) - 2), "tap \"Btn Update\"");
             phone.Until("Lbl Hazard: Slips, trips and falls");
-            phone.Do("tap " + Line(phone.Screen, "Lbl Enter Control", 2));
+            phone.Do("tap " + Line(phone.Screen, "Lbl Enter Control"));
             phone.Until("Keep walkways clear");
             phone.Do("tap " + (int.Parse(Line(phone.Screen, "\"Keep walkways clear\"")) - 1), "tap \"Btn Update\"");
             phone.Until("Lbl Control: Keep walkways clear");
-            phone.Do("tap \"Menu Settings\"", "tap \"Tab Sync\"");
-            phone.Until("none of [Roof Membrane Replacement]");
-            phone.Do("select \"Ddl Sync JSA\" 0", "tap BtnSyncJSACloud");
-            phone.Until("Title Sync Complete");
+            phone.Do("tap \"Lbl Required PPE\"");
+            phone.Until("Full-body harness");
+            phone.Do("tap " + (int.Parse(Line(phone.Screen, "\"Full-body harness\"")) - 1), "tap \"Btn Update\"");
+            phone.Until("> EditPage");
+            phone.Do("tap \"Menu JSAs\"", "tap \"Btn New JSA\"", "alert JSA Source Standard");
+            phone.Until("Btn Save New JSA");
+            phone.Do("type \"Txt JSA Name\" Scaffold Tower Erection", "type \"Txt Ref No\" SC-3101", "tap \"Btn Save New JSA\"");
+            phone.Until("Entry \"Txt JSA Name\" = \"Scaffold Tower Erection\"");
+            phone.Do("tap \"Lbl Tasks\"");
+            phone.Until("Lbl New Task");
+            phone.Do("type " + Line(phone.Screen, "Editor") + " Erect base frames", "tap \"Btn Add\"");
+            phone.Until("Label \"Erect base frames\"");
+            phone.Do("back", "tap \"Menu Settings\"", "tap \"Tab Sync\"");
+            phone.Until("Scaffold Tower Erection");
+            foreach (var name in new[] { "Scaffold Tower Erection", "Roof Membrane Replacement" })
+            {
+                var jsas = phone.Screen.Split('\n').First(l => l.Contains("Picker \"Ddl Sync JSA\"")).Split('[', ']')[1].Split('|');
+                phone.Do("select \"Ddl Sync JSA\" " + Array.IndexOf(jsas, name), "tap BtnSyncJSACloud");
+                phone.Until("Title Sync Complete");
+                phone.Do("alert Btn OK");
+            }
             Assert.Equal("Roofing West", Scalar(phone, "SELECT division FROM jsa_topics WHERE id = 7001"));
-            Assert.Equal("Set up access and edge protection 6001 6101|Set up access and edge protection 6001 6102|Strip old membrane 6002 6103|" +
-                         "Lay new membrane 6005 |Clean up roof 6003 6104", Scalar(phone,
-                "SELECT group_concat(row, '|') FROM (SELECT t.name || ' ' || th.hazard_id || ' ' || COALESCE(c.control_id, '') AS row FROM jsa_tasks t " +
+            Assert.Equal("1 Strip old membrane 6002 6103|2 Set up access and edge protection 6001 6101|2 Set up access and edge protection 6001 6102|3 Clean up roof 6003 6104", Scalar(phone,
+                "SELECT group_concat(row, '|') FROM (SELECT t.number || ' ' || t.name || ' ' || th.hazard_id || ' ' || COALESCE(c.control_id, '') AS row FROM jsa_tasks t " +
                 "JOIN jsa_task_hazards th ON th.task_id = t.id LEFT JOIN jsa_task_hazard_controls c ON c.task_hazard_id = th.id WHERE t.topic_id = 7001 ORDER BY t.number, th.id, c.id)"));
-            Assert.Equal("6201,6205", Scalar(phone, "SELECT group_concat(ppe_id) FROM (SELECT ppe_id FROM jsa_topic_ppe WHERE topic_id = 7001 ORDER BY id)"));
+            Assert.Equal("6201", Scalar(phone, "SELECT group_concat(ppe_id) FROM jsa_topic_ppe WHERE topic_id = 7001"));
             Assert.Equal("6301", Scalar(phone, "SELECT group_concat(training_id) FROM jsa_topic_trainings WHERE topic_id = 7001"));
             Assert.Equal(1L, Scalar(phone, "SELECT COUNT(*) FROM jsa_photos WHERE topic_id = 7001"));   // its unchanged photo is not sent again
-            phone.Do("alert Btn OK");
+            // The JSA made offline is a new one; the account's others are as they were.
+            Assert.Equal("Roof Membrane Replacement|Trench Excavation for Water Main|Warehouse Racking Install|Scaffold Tower Erection SC-3101 Erect base frames", Scalar(phone,
+                "SELECT group_concat(row, '|') FROM (SELECT j.name || COALESCE(' ' || j.number || ' ' || t.name, '') AS row FROM jsa_topics j LEFT JOIN jsa_tasks t ON t.topic_id = j.id AND j.id > 7003 " +
+                "WHERE j.account_id = 5000 ORDER BY j.id)"));
             phone.Until("none of []");
+            phone.Do("tap \"Menu JSAs\"", "back");
+            phone.Until("Label \"Scaffold Tower Erection\"");
+            Assert.Single(phone.Screen.Split('\n'), l => l.Contains("Label \"Scaffold Tower Erection\""));
         }
 
         [Fact]

@@ -91,14 +91,15 @@ namespace SafetyJSA.Services
         }
 
         /// <summary>
-        /// A new JSA (TopicId 0) gets the next local id and is marked modified. The JSA Bank is
-        /// not kept offline, so bankTopicId is not used here.
+        /// A new JSA (TopicId 0) gets the next local id below zero, which no JSA of the web service
+        /// has, and is marked modified. The JSA Bank is not kept offline, so bankTopicId is not
+        /// used here.
         /// </summary>
         public async Task<int> Save(Topic topic, int bankTopicId)
         {
             if (topic.TopicId == 0)
             {
-                topic.TopicId = await NextId<Topic>(x => x.TopicId);
+                topic.TopicId = Math.Min(0, (await _Connection.Table<Topic>().ToListAsync()).Select(x => x.TopicId).DefaultIfEmpty().Min()) - 1;
                 topic.Modified = 1;
             }
 
