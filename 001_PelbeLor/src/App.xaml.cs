@@ -124,12 +124,11 @@ namespace PelbeLor
             // Pixels are divided by density, e.g. 1080x1920 at density 3 gives 360x640, which
             // counts as small.
             var di = DeviceDisplay.MainDisplayInfo;
-            var width = (int)di.Width;
-            var height = (int)di.Height;
-            var density = (int)di.Density;
+            var width = di.Width;
+            var height = di.Height;
+            var density = di.Density;
 
-            // Density is truncated to an int, so a value below 1 becomes 0 and is treated as 1 to
-            // avoid division by zero.
+            // A density of 0 is treated as 1 to avoid division by zero.
             if (density == 0)
                 density = 1;
 
