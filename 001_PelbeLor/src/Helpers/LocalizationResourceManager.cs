@@ -44,7 +44,7 @@ namespace PelbeLor.Helpers
             // A new ResourceManager is built on every call. The base name is looked up in the
             // assembly that holds TranslateExtension.
             var _ResourceManager = new ResourceManager(ResourceId, typeof(TranslateExtension).GetTypeInfo().Assembly);
-            return _ResourceManager.GetString(text, CultureInfo.CurrentCulture);
+            return _ResourceManager.GetString(text, CurrentCulture);
         }
         public event PropertyChangedEventHandler PropertyChanged;
 
