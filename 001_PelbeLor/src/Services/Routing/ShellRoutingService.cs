@@ -1,3 +1,4 @@
+using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using PelbeLor.Models;
@@ -60,9 +61,9 @@ namespace PelbeLor.Services.Routing
             EditQuestionViewModel.PassedFormItems = sectionItems;
             EditQuestionViewModel.PassedSelectedItem = selectedItem;
 
-            // The query values are not URL-escaped, so a section name containing & or = breaks the
+            // The section name is URL-escaped so that characters such as & or = do not break the
             // parsed route.
-            string route = $"question?formid={formId}&sectionid={sectionId}&formitemid={selectedItem.ChecklistItemId}&sectionname={sectionName}";
+            string route = $"question?formid={formId}&sectionid={sectionId}&formitemid={selectedItem.ChecklistItemId}&sectionname={Uri.EscapeDataString(sectionName ?? string.Empty)}";
             return NavigateTo(route);
         }
 
