@@ -356,7 +356,8 @@ namespace PelbeLor
             PassCode = "";
             UsersEmail = "";
             UsersFullName = "";
-            // AccessToken and the CC addresses are not cleared here and remain after sign-out.
+            // The CC addresses are not cleared here and remain after sign-out.
+            AccessToken = "";
             RefreshToken = "";
             SessionToken = null;
         }
