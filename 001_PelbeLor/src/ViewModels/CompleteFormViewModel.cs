@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
@@ -349,11 +350,11 @@ namespace PelbeLor.ViewModels
 			}
 
 			GeoLocationMapUrl = $"https://login.formsportal.example/geoLocation.aspx?" +
-			                    $"lat={GeoLocation.Latitude}" +
-			                    $"&lon={GeoLocation.Longitude}" +
+			                    $"lat={Convert.ToString(GeoLocation.Latitude, CultureInfo.InvariantCulture)}" +
+			                    $"&lon={Convert.ToString(GeoLocation.Longitude, CultureInfo.InvariantCulture)}" +
 			                    $"&FormsId={Id}" +
 			                    $"&userId={_Variables.FormsUserId}" +
-			                    $"&dt={currentDateTime}" +
+			                    $"&dt={Uri.EscapeDataString(currentDateTime)}" +
 			                    $"&lang={lang}";
 		}
 
