@@ -644,9 +644,8 @@ namespace PelbeLor.ViewModels
                 CurrentFormItemId = currentItem.InspectionItemId;
 
                 ShowCorrectiveAction = currentItem.ShowCorrectiveAction;
-                // Anything other than "N" or "0" counts as requiring action, including null or
-                // empty.
-                RequiresCorrectiveAction = currentItem.Cat != "N" && currentItem.Cat != "0";
+                // Only "Y" or "1" counts as requiring action; null or empty does not.
+                RequiresCorrectiveAction = currentItem.Cat == "Y" || currentItem.Cat == "1";
                 CorrectiveActionNotes = currentItem.CatNotes;
 
                 // For YesNoNA questions, notes are hidden when the answer is "/". Other types only
