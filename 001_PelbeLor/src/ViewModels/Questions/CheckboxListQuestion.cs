@@ -103,9 +103,9 @@ namespace PelbeLor.ViewModels.Questions
 			SelectedOptions.Clear();
 			foreach (var option in Options)
 			{
-				if (selectedValues.Contains(option.Value))
+				option.IsChecked = selectedValues.Contains(option.Value);
+				if (option.IsChecked)
 				{
-					option.IsChecked = true;
 					SelectedOptions.Add(option);
 				}
 			}
