@@ -1,6 +1,7 @@
 using PelbeLor.LocalizationResources;
 using PelbeLor.Models;
 using System;
+using System.Globalization;
 
 namespace PelbeLor.ViewModels.Questions
 {
@@ -69,14 +70,14 @@ namespace PelbeLor.ViewModels.Questions
 						// Date at midnight plus time of day, e.g. 03/04/2024 + 14:30 gives
 						// "03/04/2024 02:30 PM".
 						var dateAndTime = EnteredDate.Value + EnteredTime.Value;
-						Item.ItemOptionValue = dateAndTime.ToString("MM/dd/yyyy hh:mm tt");
+						Item.ItemOptionValue = dateAndTime.ToString("MM/dd/yyyy hh:mm tt", CultureInfo.InvariantCulture);
 					}
 				}
 				else
 				{
 					if (EnteredDate.HasValue)
 					{
-						Item.ItemOptionValue = EnteredDate.Value.ToString("MM/dd/yyyy");
+						Item.ItemOptionValue = EnteredDate.Value.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
 					}
 				}
 			}
@@ -114,7 +115,7 @@ namespace PelbeLor.ViewModels.Questions
 		{
 			DateTime dateTime;
 			// An unparsable value yields DateTime.MinValue, not an exception.
-			DateTime.TryParse(value, out dateTime);
+			DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out dateTime);
 			return dateTime;
 		}
 	}
