@@ -88,8 +88,8 @@ namespace PelbeLor.ViewModels.Questions
 				return;
 			}
 			var valueArray = valueString.Split('~');
-			for (int i = 0; i < valueArray.Length; i++)
-				TextValues[i].TextValue = valueArray[i];
+			for (int i = 0; i < TextValues.Count; i++)
+				TextValues[i].TextValue = valueArray.Length > i ? valueArray[i] : string.Empty;
 		}
 
 		private int ConvertToInteger(string value)
