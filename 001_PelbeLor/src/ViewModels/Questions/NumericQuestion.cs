@@ -50,10 +50,10 @@ namespace PelbeLor.ViewModels.Questions
 
 		protected override void OnPropertyChanged(string propertyName = "")
 		{
-			// base.OnPropertyChanged is not called, so PropertyChanged listeners receive no
-			// notifications from this question.
+			// base.OnPropertyChanged raises PropertyChanged for listeners of this question.
 			if (propertyName == nameof(CurrentValue))
 				Item.ItemValue = CurrentValue.ToString();
+			base.OnPropertyChanged(propertyName);
 		}
 
 		private void LoadInfo()
