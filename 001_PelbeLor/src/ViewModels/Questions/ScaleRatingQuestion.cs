@@ -70,6 +70,8 @@ namespace PelbeLor.ViewModels.Questions
 				if (option.Value == Item.ItemValue)
 					SelectedOption = option;
 			}
+			if (SelectedOption == null)
+				SetSelectedValue(Item.ItemValue);
 		}
 
 		private void SetSelectedValue(string value)
