@@ -172,8 +172,8 @@ namespace SafetyIncidents
 
 			var width = (int)mainDisplayInfo.Width;
 			var height = (int)mainDisplayInfo.Height;
-			var density = (int)mainDisplayInfo.Density;
-			// Density is truncated to int before dividing, and the division is integer. For
+			var density = mainDisplayInfo.Density;
+			// Density is kept fractional, so the division is in floating point. For
 			// example, 1080x1920 at density 3 gives 360x640.
 			var widthInDp = width / density;
 			var heightInDp = height / density;
