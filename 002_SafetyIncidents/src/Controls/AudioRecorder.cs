@@ -288,8 +288,15 @@ namespace SafetyIncidents.Controls
 
                     // An existing file with the same name is reused without downloading, even if
                     // it came from a different URL.
-                    if (!File.Exists(downloadedFilePath))
-						await DownloadFileForPlayback(WavFilePath, downloadedFilePath);
+                    if (!File.Exists(downloadedFilePath) &&
+						!await DownloadFileForPlayback(WavFilePath, downloadedFilePath))
+					{
+						if (File.Exists(downloadedFilePath))
+							File.Delete(downloadedFilePath);
+						await SetMediaSourceAndCanPlayFlag(null, false);
+						await SetPlaybackMediaElementToInvisible();
+						return;
+					}
 
 					await SetMediaSourceAndCanPlayFlag(Xamarin.CommunityToolkit.Core.MediaSource.FromUri(new Uri(downloadedFilePath)), true);
 				}
@@ -341,7 +348,7 @@ namespace SafetyIncidents.Controls
                 typeof(string),
                 typeof(AudioRecorder),
                 default(string),
-                BindingMode.OneWay,
+                BindingMode.TwoWay,
                 propertyChanged: async (bindable, oldValue, newValue) => await ((Controls.AudioRecorder)bindable).OnWavFilePathChanged());
 
         public string WavFilePath
