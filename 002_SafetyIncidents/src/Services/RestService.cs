@@ -384,8 +384,8 @@ namespace SafetyIncidents.Services
             // Contains rather than StartsWith, and only the segment after the first tilde is kept,
             // so "OK~a~b" yields "a". Any other reply, such as an error text, is returned
             // unchanged, so callers must tell an id from a message themselves.
-            response = response.Trim().Replace("\"", "");
-            if (response.Contains("OK~"))
+            response = response?.Trim().Replace("\"", "");
+            if (response != null && response.Contains("OK~"))
             {
                 // Split takes the text between the first and second tilde.
                 return response.Split('~')[1];
@@ -398,7 +398,7 @@ namespace SafetyIncidents.Services
             var parameters = CreateServiceParameters();
             parameters["incidentId"] = incidentId;
             var response = await PostAndReturnString(DeleteIncidentUrl, parameters);
-            response = response.Trim().Replace("\"", "");
+            response = response?.Trim().Replace("\"", "");
             // Deletion counts as successful only on an exact "OK" after quotes and whitespace are
             // removed. The raw text is returned alongside the result so the caller can show it.
             return (response == "OK", response);
@@ -412,7 +412,7 @@ namespace SafetyIncidents.Services
             // The step-one message is sent as a one-element array, with its incident id repeated
             // as a separate field. Each update overload below follows the same pattern against its
             // own endpoint.
-            return (await PostAndReturnString(UpdateIncidentStepOneUrl, parameters)).Trim().Replace("\"", "");
+            return (await PostAndReturnString(UpdateIncidentStepOneUrl, parameters))?.Trim().Replace("\"", "");
         }
 
         public async Task<string> UpdateIncident(UpdateIncidentStepTwoMessage message)
@@ -420,7 +420,7 @@ namespace SafetyIncidents.Services
             var parameters = CreateServiceParameters();
             parameters["incidentId"] = message.IncidentId;
             parameters["jsonObj"] = JsonConvert.SerializeObject(new[] { message });
-            return (await PostAndReturnString(UpdateIncidentStepTwoUrl, parameters)).Trim().Replace("\"", "");
+            return (await PostAndReturnString(UpdateIncidentStepTwoUrl, parameters))?.Trim().Replace("\"", "");
         }
 
         public async Task<string> UpdateIncident(UpdateIncidentGLMessage message)
@@ -428,7 +428,7 @@ namespace SafetyIncidents.Services
             var parameters = CreateServiceParameters();
             parameters["incidentId"] = message.IncidentId;
             parameters["jsonObj"] = JsonConvert.SerializeObject(new[] { message });
-            return (await PostAndReturnString(UpdateIncidentsGLUrl, parameters)).Trim().Replace("\"", "");
+            return (await PostAndReturnString(UpdateIncidentsGLUrl, parameters))?.Trim().Replace("\"", "");
         }
 
         public async Task<string> UpdateIncident(UpdateIncidentInjuryMessage message)
@@ -436,7 +436,7 @@ namespace SafetyIncidents.Services
             var parameters = CreateServiceParameters();
             parameters["incidentId"] = message.IncidentId;
             parameters["jsonObj"] = JsonConvert.SerializeObject(new[] { message });
-            return (await PostAndReturnString(UpdateIncidentInjuryUrl, parameters)).Trim().Replace("\"", "");
+            return (await PostAndReturnString(UpdateIncidentInjuryUrl, parameters))?.Trim().Replace("\"", "");
         }
 
         public async Task<string> UpdateIncident(UpdateIncidentIllnessMessage message)
@@ -444,7 +444,7 @@ namespace SafetyIncidents.Services
             var parameters = CreateServiceParameters();
             parameters["incidentId"] = message.IncidentId;
             parameters["jsonObj"] = JsonConvert.SerializeObject(new[] { message });
-            return (await PostAndReturnString(UpdateIncidentIllnessUrl, parameters)).Trim().Replace("\"", "");
+            return (await PostAndReturnString(UpdateIncidentIllnessUrl, parameters))?.Trim().Replace("\"", "");
         }
 
         public async Task<string> UpdateIncident(UpdateIncidentInjuryFeaturesListMessage message)
@@ -456,7 +456,7 @@ namespace SafetyIncidents.Services
             parameters["location"] = message.FrontOrBack;
             parameters["injuryLocationId"] = message.InjuryLocationId;
             parameters["jsonObj"] = JsonConvert.SerializeObject(new[] { message });
-            return (await PostAndReturnString(UpdateIncidentInjuryLocationFeaturesUrl, parameters)).Trim().Replace("\"", "");
+            return (await PostAndReturnString(UpdateIncidentInjuryLocationFeaturesUrl, parameters))?.Trim().Replace("\"", "");
         }
 
         public async Task<string> UpdateIncident(UpdateIncidentTreatmentMessage message)
@@ -464,7 +464,7 @@ namespace SafetyIncidents.Services
             var parameters = CreateServiceParameters();
             parameters["incidentId"] = message.IncidentId;
             parameters["jsonObj"] = JsonConvert.SerializeObject(new[] { message });
-            return (await PostAndReturnString(UpdateIncidentTreatmentUrl, parameters)).Trim().Replace("\"", "");
+            return (await PostAndReturnString(UpdateIncidentTreatmentUrl, parameters))?.Trim().Replace("\"", "");
         }
 
         public async Task<string> UpdateIncident(UpdateIncidentVehicleMessage message)
@@ -472,7 +472,7 @@ namespace SafetyIncidents.Services
             var parameters = CreateServiceParameters();
             parameters["incidentId"] = message.IncidentId;
             parameters["jsonObj"] = JsonConvert.SerializeObject(new[] { message });
-            return (await PostAndReturnString(UpdateIncidentVehicleOneAndTwoUrl, parameters)).Trim().Replace("\"", "");
+            return (await PostAndReturnString(UpdateIncidentVehicleOneAndTwoUrl, parameters))?.Trim().Replace("\"", "");
         }
 
         public async Task<string> UpdateIncident(UpdateIncidentVehicleThreeMessage message)
@@ -480,7 +480,7 @@ namespace SafetyIncidents.Services
             var parameters = CreateServiceParameters();
             parameters["incidentId"] = message.IncidentId;
             parameters["jsonObj"] = JsonConvert.SerializeObject(new[] { message });
-            return (await PostAndReturnString(UpdateIncidentVehicleThreeUrl, parameters)).Trim().Replace("\"", "");
+            return (await PostAndReturnString(UpdateIncidentVehicleThreeUrl, parameters))?.Trim().Replace("\"", "");
         }
 
         public async Task<string> UpdateIncident(UpdateIncidentConditionsMessage message)
@@ -488,7 +488,7 @@ namespace SafetyIncidents.Services
             var parameters = CreateServiceParameters();
             parameters["incidentId"] = message.IncidentId;
             parameters["jsonObj"] = JsonConvert.SerializeObject(new[] { message });
-            return (await PostAndReturnString(UpdateIncidentConditionsUrl, parameters)).Trim().Replace("\"", "");
+            return (await PostAndReturnString(UpdateIncidentConditionsUrl, parameters))?.Trim().Replace("\"", "");
         }
 
         public async Task<string> UpdateIncident(UpdateIncidentBehaviorsMessage message)
@@ -496,7 +496,7 @@ namespace SafetyIncidents.Services
             var parameters = CreateServiceParameters();
             parameters["incidentId"] = message.IncidentId;
             parameters["jsonObj"] = JsonConvert.SerializeObject(new[] { message });
-            return (await PostAndReturnString(UpdateIncidentBehaviorsUrl, parameters)).Trim().Replace("\"", "");
+            return (await PostAndReturnString(UpdateIncidentBehaviorsUrl, parameters))?.Trim().Replace("\"", "");
         }
 
         public async Task<UserDefinedFieldNames> GetUserDefinedFieldNames(string incidentTypeId)
@@ -557,7 +557,7 @@ namespace SafetyIncidents.Services
             var parameters = CreateServiceParameters();
             parameters["incidentId"] = incidentId;
             parameters["location"] = frontOrBack;
-            return (await PostAndReturnString(GetInjuryLocationFeaturesUrl, parameters)).Trim().Replace("\"", "");
+            return (await PostAndReturnString(GetInjuryLocationFeaturesUrl, parameters))?.Trim().Replace("\"", "");
         }
 
         public Task<List<TreatmentType>> GetTreatmentTypes(string incidentId)
@@ -609,7 +609,7 @@ namespace SafetyIncidents.Services
             var response = await PostAndReturnString(DeletePhotoUrl, parameters);
             // For this endpoint, success means the reply is empty once quotes and whitespace are
             // removed. Any text at all is treated as failure.
-            return string.IsNullOrWhiteSpace(response.Trim().Replace("\"", ""));
+            return response != null && string.IsNullOrWhiteSpace(response.Trim().Replace("\"", ""));
         }
 
         public async Task<bool> UpdatePhoto(string incidentId, string pictureId, string description, byte[] photoBytes, PhotoType type)
@@ -623,7 +623,7 @@ namespace SafetyIncidents.Services
             // The photo record must be accepted, meaning a non-empty reply, before the bytes are
             // sent. The same parameter set, including pictureId, desc and type, is then repeated
             // as form fields in the multipart upload.
-            if (string.IsNullOrWhiteSpace(response.Trim().Replace("\"", "")))
+            if (string.IsNullOrWhiteSpace(response?.Trim().Replace("\"", "")))
             {
                 return false;
             }
@@ -681,7 +681,7 @@ namespace SafetyIncidents.Services
             // is addressed by it.
             parameters["incidentWSId"] = person.IncidentWitnessStatementId;
             parameters["jsonObj"] = JsonConvert.SerializeObject(new[] { person });
-            return (await PostAndReturnString(UpdateWitnessesUrl, parameters)).Trim().Replace("\"", "");
+            return (await PostAndReturnString(UpdateWitnessesUrl, parameters))?.Trim().Replace("\"", "");
         }
 
         public Task<bool> DeletePerson(Person person)
@@ -811,8 +811,8 @@ namespace SafetyIncidents.Services
                     TryHandleUnauthorizedResponse(response);
                     return null;
                 }
-                // A failed request yields null. Callers that trim the result assume a successful
-                // reply.
+                // A failed request yields null. Callers that trim the result check for null
+                // first.
                 return await GetJsonString(response);
             }
         }
