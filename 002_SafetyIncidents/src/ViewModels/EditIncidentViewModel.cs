@@ -95,9 +95,9 @@ namespace SafetyIncidents.ViewModels
 
 			await LoadIncident();
 
-			// Sections are built only on the first appearance, so returning from another page
-			// keeps the user's place.
-			if (Sections.Count == 0)
+			// Sections are built only on the first appearance with a loaded incident, so returning
+			// from another page keeps the user's place.
+			if (Sections.Count == 0 && Incident != null)
 			{
 				await SetupSections();
 			}
