@@ -369,7 +369,7 @@ namespace SafetyIncidents.ViewModels
 
                 var webAuthenticatorResult = await WebAuthenticator.AuthenticateAsync(authUrl, callBackUrl);
                 // Reading Properties["code"] throws KeyNotFoundException if the callback has no
-                // code parameter. Only cancellation is caught below.
+                // code parameter. That case shows the invalid-login alert below.
                 var authCode = webAuthenticatorResult?.Properties["code"];
 
                 await ProcessSsoCode(authCode);
@@ -377,6 +377,10 @@ namespace SafetyIncidents.ViewModels
             catch (TaskCanceledException)
             {
                 // no-op
+            }
+            catch (KeyNotFoundException)
+            {
+                await _DialogService.DisplayAlert(AppResources.AlertTittle, AppResources.AlertMessageInvalidLogin, AppResources.DialogOK);
             }
         }
 
@@ -391,7 +395,12 @@ namespace SafetyIncidents.ViewModels
             // Exchanges the authorization code at the token endpoint for access, refresh and id
             // tokens.
             var microsoftResponse = await _RestService.PostWebServiceAsync("https://login.microsoftonline.com/common/oauth2/token", p);
-            var response = JsonConvert.DeserializeObject<MicrosoftAuthResponse>(microsoftResponse);
+            var response = string.IsNullOrWhiteSpace(microsoftResponse) ? null : JsonConvert.DeserializeObject<MicrosoftAuthResponse>(microsoftResponse);
+            if (response?.IdToken == null)
+            {
+                await _DialogService.DisplayAlert(AppResources.AlertTittle, AppResources.AlertMessageInvalidLogin, AppResources.DialogOK);
+                return;
+            }
             // The id token is a JWT in header.payload.signature form, and the payload at index 1
             // is what the backend receives.
             var jwtPayload = response.IdToken.Split(new[] { '.' });
@@ -401,8 +410,8 @@ namespace SafetyIncidents.ViewModels
 
             var user = await _RestService.ProcessLoginTokenAsync(jwtPayload[1]);
 
-            // This check runs after the response has been deserialized and split, so an empty
-            // response fails earlier, before reaching this point.
+            // This check runs after the response has been deserialized and split. An empty
+            // response or one with no id token has already been rejected above.
             if (string.IsNullOrWhiteSpace(microsoftResponse) || user == null)
             {
                 await _DialogService.DisplayAlert(AppResources.AlertTittle, AppResources.AlertMessageInvalidLogin, AppResources.DialogOK);
