@@ -585,13 +585,17 @@ namespace SafetyIncidents.ViewModels.Sections
             }
         }
 
-        private Task SaveGLToService()
+        private async Task SaveGLToService()
         {
             var message = (UpdateIncidentGLMessage)Incident;
             // Every damage type is sent with its checked state, not only the checked ones.
             message.GLTypesList = CreateGLTypeListForService();
 
-            return TryToUpdateIncidentInTheService(message);
+            var be = await TryToUpdateIncidentInTheService(message);
+            if (be == null || !string.IsNullOrWhiteSpace(be))
+            {
+                await _DialogService.DisplayAlert(AppResources.AlertTitleErrorSaving, be, AppResources.DialogOK);
+            }
         }
 
         private async Task<string> TryToUpdateIncidentInTheService(UpdateIncidentGLMessage message)
