@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
@@ -595,9 +596,9 @@ namespace SafetyIncidents.ViewModels.Sections
 
             PersonName = Incident.PersonAffected;
 
-            // Date and time are stored as separate strings and parsed together with the current
+            // Date and time are stored as separate strings and parsed together with the invariant
             // culture. If parsing fails, or nothing is stored, the current local time is used.
-            if (DateTime.TryParse(Incident.Date + " " + Incident.Time, out var d))
+            if (DateTime.TryParse(Incident.Date + " " + Incident.Time, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d))
             {
                 Date = d.Date;
                 Time = d.TimeOfDay;
@@ -659,8 +660,8 @@ namespace SafetyIncidents.ViewModels.Sections
 
             // Stored date and time use fixed US-style patterns, e.g. 03/07/2024 and 02:05 PM.
             // LoadFieldsFromIncident parses these back.
-            Incident.Date = Date.ToString("MM/dd/yyyy");
-            Incident.Time = (Date + Time).ToString("hh:mm tt");
+            Incident.Date = Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
+            Incident.Time = (Date + Time).ToString("hh:mm tt", CultureInfo.InvariantCulture);
 
             if (SelectedActivity != null)
                 Incident.WorkDayPeriod = SelectedActivity.Value;
