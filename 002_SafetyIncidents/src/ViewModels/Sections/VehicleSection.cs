@@ -184,8 +184,8 @@ namespace SafetyIncidents.ViewModels.Sections
             // stays ahead of the Task.WhenAll.
             SetValuesBackToIncident();
 
-            // The incident update and the photo sync run concurrently, and each swallows its own
-            // errors.
+            // The incident update and the photo sync run concurrently. A failed incident update is
+            // shown in an alert, while photo errors are swallowed.
             await Task.WhenAll(
                 Save(),
                 SavePhotos());
@@ -195,7 +195,9 @@ namespace SafetyIncidents.ViewModels.Sections
         {
             var message = (UpdateIncidentVehicleMessage)Incident;
 
-            await TryToUpdateIncidentInService(message);
+            var error = await TryToUpdateIncidentInService(message);
+            if (error == null || !string.IsNullOrWhiteSpace(error))
+                await _DialogService.DisplayAlert(AppResources.AlertTitleErrorSaving, error, AppResources.DialogOK);
         }
 
         private void SetValuesBackToIncident()
