@@ -98,6 +98,7 @@ namespace SafetyIncidents.ViewModels.Sections
         {
             // Subscribes for a single close event only. The handler detaches itself, so each page
             // opening adds exactly one subscription.
+            EditPersonViewModel.PageClosed -= EditPerson_PageClosed;
             EditPersonViewModel.PageClosed += EditPerson_PageClosed;
 
             await _RoutingService.EditPerson(person, true);
@@ -105,6 +106,7 @@ namespace SafetyIncidents.ViewModels.Sections
 
         private async Task AddPerson()
         {
+            EditPersonViewModel.PageClosed -= EditPerson_PageClosed;
             EditPersonViewModel.PageClosed += EditPerson_PageClosed;
 
             var person = new Person
@@ -160,13 +162,16 @@ namespace SafetyIncidents.ViewModels.Sections
             if (passedPerson.IncidentWitnessStatementId == "0")
                 passedPerson.IncidentWitnessStatementId = incidentIdAsInt.ToString();
 
-            if (passedPerson.SignatureBytes != null)
-                await TryToUpdateSignatureInTheService(passedPerson);
+            if (passedPerson.SignatureBytes != null && !await TryToUpdateSignatureInTheService(passedPerson))
+                await _DialogService.DisplayAlert(
+                    AppResources.AlertTitleErrorSaving, string.Empty, AppResources.DialogOK);
 
             // Only local recordings are uploaded. A path starting with "http" is audio that is
             // already stored on the service.
-            if (!string.IsNullOrWhiteSpace(passedPerson.AudioFile) && !passedPerson.AudioFile.StartsWith("http"))
-                await TryToUpdateAudioInTheService(passedPerson);
+            if (!string.IsNullOrWhiteSpace(passedPerson.AudioFile) && !passedPerson.AudioFile.StartsWith("http")
+                && !await TryToUpdateAudioInTheService(passedPerson))
+                await _DialogService.DisplayAlert(
+                    AppResources.AlertTitleErrorSaving, string.Empty, AppResources.DialogOK);
         }
 
         private async Task<bool> TryToUpdateAudioInTheService(Person passedPerson)
