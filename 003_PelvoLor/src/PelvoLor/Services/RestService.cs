@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -216,10 +217,9 @@ namespace PelvoLor.Services
         {
             var parameters = CreateServiceParameters();
             parameters["obsId"] = observationId;
-            // ToString uses the current culture, so on some devices the decimal separator is a
-            // comma.
-            parameters["Lat"] = geoLocation.Latitude.ToString();
-            parameters["Lon"] = geoLocation.Longitude.ToString();
+            // ToString uses the invariant culture, so the decimal separator is always a point.
+            parameters["Lat"] = geoLocation.Latitude.ToString(CultureInfo.InvariantCulture);
+            parameters["Lon"] = geoLocation.Longitude.ToString(CultureInfo.InvariantCulture);
             using (HttpClient http = GetClientWithAuthorization())
             {
                 //create the message to send
