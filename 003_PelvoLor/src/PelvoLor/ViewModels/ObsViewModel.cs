@@ -550,8 +550,8 @@ namespace PelvoLor.ViewModels
                 language = Preferences.Get("UserPreferedLanguage", null);
 
             GeoLocationMapUrl = "https://portal.example/geoLocation.aspx?" +
-                                $"lat={GeoLocation.Latitude}" +
-                                $"&lon={GeoLocation.Longitude}" +
+                                FormattableString.Invariant($"lat={GeoLocation.Latitude}") +
+                                FormattableString.Invariant($"&lon={GeoLocation.Longitude}") +
                                 $"&obsId=0&userId={_Variables.ObsUserIDVal}" +
                                 $"&lang={language.GetLangInt()}";
         }
