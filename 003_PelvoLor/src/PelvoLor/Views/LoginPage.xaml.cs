@@ -213,11 +213,11 @@ namespace PelvoLor.Views
                 else
                 {
                     // On first attempt, check username, then initiate a full login.
-                    await SendLoginStepOne();
-                    // Step two runs whatever step one returned. It sends _Variables.UsersEmail,
-                    // which step one updates only on "Valid Username", so other results send
-                    // whatever email was stored before.
-                    await SendLoginStepTwo();
+                    string stepOneResult = await SendLoginStepOne();
+                    // Step two runs only when step one returned "Valid Username", the only result
+                    // that stores the entered email in _Variables.UsersEmail.
+                    if (stepOneResult == "Valid Username")
+                        await SendLoginStepTwo();
                 }
             }
         }
@@ -369,8 +369,7 @@ namespace PelvoLor.Views
             result = await
                 _RestService.UserLoginStepOneAsync(EmailEntry.Text);
 
-            // A blank result means no usable reply. Step two still runs afterwards and shows its
-            // own alert.
+            // A blank result means no usable reply, and step two does not run afterwards.
             if (string.IsNullOrWhiteSpace(result))
             {
                 await _DialogService.DisplayAlert(AppResources.TitleAlert, AppResources.AlertMsgInvalidLogin, AppResources.AlertLableOk);
