@@ -127,6 +127,7 @@ namespace BrilaRio.Services
             // The exit command is created once and shared by every module shell this instance
             // starts.
             _ExitCommand = new Command(PerformAppExit);
+            _UnauthorizedCommand = new Command(PerformAppExit);
         }
 
         public async Task StartSRForms()
