@@ -44,9 +44,9 @@ namespace BrilaRio.Services.Incidents
         public bool IsTablet()
         {
             var deviceIdiom = DeviceInfo.Idiom;
-            var idiom = deviceIdiom.ToString();
+            var idiom = deviceIdiom.ToString().ToLowerInvariant();
             var devicePlattform = DeviceInfo.Platform;
-            var platform = devicePlattform.ToString();
+            var platform = devicePlattform.ToString().ToLowerInvariant();
             var displayInfo = DeviceDisplay.MainDisplayInfo;
 
             switch (platform)
