@@ -47,10 +47,13 @@ namespace BrilaRio.Services.Jsa
         public bool FileExists(string url)
         {
             bool exists = true;
-            var request = WebRequest.Create(url);
-            request.Timeout = 1200;
-            request.Method = "HEAD";
-            try { request.GetResponse(); }
+            try
+            {
+                var request = WebRequest.Create(url);
+                request.Timeout = 1200;
+                request.Method = "HEAD";
+                using (request.GetResponse()) { }
+            }
             catch { exists = false; }
             return exists;
         }
@@ -106,7 +109,7 @@ namespace BrilaRio.Services.Jsa
             var destPath = Path.Combine(GetPhotosFolderPath(), newfileName);
             // File.Copy throws if the source is missing. The destination name was just found free.
             File.Copy(sourcePath, destPath);
-            return newfileName;
+            return Path.GetFileName(newfileName);
         }
 
         public string CreatePdfFilePath(string fileName)
