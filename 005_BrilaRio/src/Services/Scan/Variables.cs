@@ -246,6 +246,8 @@ namespace BrilaRio.Services.Scan
             AllowEditAsset = string.Empty;
             AllowReplaceAsset = string.Empty;
             SessionToken = null;
+            AccessToken = null;
+            RefreshToken = null;
         }
 
         /// <summary>
