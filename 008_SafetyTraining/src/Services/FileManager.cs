@@ -127,7 +127,7 @@ namespace SafetyTraining.Services
 
             File.Copy(fullPathOfFileToCopy, fullPathOfNewFile);
 
-            return newFilename;
+            return Path.GetFileName(newFilename);
         }
 
         public string CreatePdfFilePath(string fileName)
