@@ -78,8 +78,8 @@ namespace BrilaRio.ViewModels
 
             }
             else{
-                // Single throws if the device language is not in the supported list.
-                SelectedLanguage = Languages.Single(pro => pro.Value == Xamarin.CommunityToolkit.Helpers.LocalizationResourceManager.Current.CurrentCulture.TwoLetterISOLanguageName);
+                // Leaves no selection if the device language is not in the supported list.
+                SelectedLanguage = Languages.SingleOrDefault(pro => pro.Value == Xamarin.CommunityToolkit.Helpers.LocalizationResourceManager.Current.CurrentCulture.TwoLetterISOLanguageName);
             }
             
         }
