@@ -160,10 +160,9 @@ namespace SafetyJSA
             DisplayInfo info = DeviceDisplay.MainDisplayInfo;
             var width = (int)info.Width;
             var height = (int)info.Height;
-            // Density is truncated to a whole number. 1080×1920 at density 3 gives 360×640, which
-            // is small. 720 wide at density 1.5 divides by 1 and stays 720. A density below 1
-            // becomes 0, and the division throws.
-            var density = (int)info.Density;
+            // Density is used as reported, fractions included. 1080×1920 at density 3 gives 360×640,
+            // which is small. 720 wide at density 1.5 gives 480.
+            var density = info.Density;
 
             var logicalScreenWidth = width / density;
             var logicalScreenHeight = height / density;
