@@ -623,7 +623,7 @@ namespace SafetyJSA.Converters
             foreach (DisplayTaskViewModel task in tasks)
             {
                 // Rowspans need to span the total number of controls
-                int rowSpanCount = task.Hazards.Sum(x => x.Controls.Count);
+                int rowSpanCount = Math.Max(1, task.Hazards.Sum(x => Math.Max(1, x.Controls.Count)));
 
                 // TASK#              
                 sb.AppendLine("<tr>");
@@ -648,11 +648,10 @@ namespace SafetyJSA.Converters
                     }
 
                     // HAZARD DESC
-                    int hazardControlCount = hazard.Controls.Count;
+                    int hazardControlCount = Math.Max(1, hazard.Controls.Count);
 
-                    // The hazard cell spans its own controls. A hazard with no controls gets
-                    // rowspan 0, and no cell is written after it and no row is closed for it, so
-                    // the next hazard's cells end up on that same row.
+                    // The hazard cell spans its own controls. A hazard with no controls spans one
+                    // row, which gets an empty control cell and is closed after the hazard cell.
                     sb.AppendLine("<td valign=\"top\" rowspan=\"" + hazardControlCount.ToString() + "\" style=\"height:100%; width:" + col3width + ";\">");
                     sb.AppendLine("<div style=\"\">");
 
@@ -685,6 +684,11 @@ namespace SafetyJSA.Converters
                     sb.AppendLine("</div>");
                     sb.AppendLine("</td>");
 
+                    if (hazard.Controls.Count == 0)
+                    {
+                        sb.AppendLine("<td valign=\"top\" style=\"width:" + col4width + ";\">&nbsp;</td></tr>");
+                    }
+
                     // Loop Controls for Hazard
                     foreach (DisplayControlViewModel control in hazard.Controls)
                     {
@@ -701,11 +705,16 @@ namespace SafetyJSA.Converters
                         sb.AppendLine("</div>");
                         sb.AppendLine("</td>");
 
-                        // Only a control closes a row. That one tag ends the row the task or
+                        // A control closes its row. That one tag ends the row the task or
                         // hazard cells opened, and also every row opened here, so the number of
                         // rows written equals the sum computed for rowspanCount.
                         sb.AppendLine("</tr>");
                     }
+                }
+
+                if (task.Hazards.Count == 0)
+                {
+                    sb.AppendLine("<td style=\"width:" + col3width + ";\">&nbsp;</td><td style=\"width:" + col4width + ";\">&nbsp;</td></tr>");
                 }
             }
 
