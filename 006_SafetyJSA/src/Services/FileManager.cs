@@ -62,7 +62,7 @@ namespace SafetyJSA.Services
             request.Method = "HEAD";
             try
             {
-                request.GetResponse();
+                request.GetResponse().Dispose();
             }
             catch
             {
