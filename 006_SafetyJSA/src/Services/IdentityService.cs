@@ -89,8 +89,8 @@ namespace SafetyJSA.Services
             }
             catch
             {
-                // Reached only when showing the first alert throws, because the service call
-                // already swallows its own errors.
+                // Reached when the service call fails (for example, when the device is offline)
+                // or when showing the first alert throws.
                 await _DialogService.DisplayAlert("Alert", "Unable to verify your account. Please ensure your device is online.", "OK");
 
                 return false;
@@ -99,14 +99,7 @@ namespace SafetyJSA.Services
 
         private async Task<bool> TryToVerifyUUIDInTheService()
         {
-            try
-            {
-                return await _RestService.VerifyUUIDAsync();
-            }
-            catch
-            {
-                return false;
-            }
+            return await _RestService.VerifyUUIDAsync();
         }
     }
 }
