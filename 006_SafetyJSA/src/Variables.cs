@@ -135,8 +135,28 @@ namespace SafetyJSA
 
 		public string PassCode
 		{
-			get { return Preferences.Get(_PassCode, ""); }
-			set { Preferences.Set(_PassCode, value); }
+			get { return GetSecure(_PassCode, ""); }
+			set { SetSecure(_PassCode, value); }
+		}
+
+		private static string GetSecure(string key, string defaultValue)
+		{
+			var value = SecureStorage.GetAsync(key).GetAwaiter().GetResult();
+			if (value == null && Preferences.ContainsKey(key))
+			{
+				value = Preferences.Get(key, defaultValue);
+				SetSecure(key, value);
+			}
+			return value ?? defaultValue;
+		}
+
+		private static void SetSecure(string key, string value)
+		{
+			if (value == null)
+				SecureStorage.Remove(key);
+			else
+				SecureStorage.SetAsync(key, value).GetAwaiter().GetResult();
+			Preferences.Remove(key);
 		}
 
 		public string UsersEmail
@@ -201,14 +221,14 @@ namespace SafetyJSA
 
 		public string AccessToken
 		{
-			get { return Preferences.Get(_AccessToken, ""); }
-			set { Preferences.Set(_AccessToken, value); }
+			get { return GetSecure(_AccessToken, ""); }
+			set { SetSecure(_AccessToken, value); }
 		}
 
 		public string RefreshToken
 		{
-			get { return Preferences.Get(_RefreshToken, ""); }
-			set { Preferences.Set(_RefreshToken, value); }
+			get { return GetSecure(_RefreshToken, ""); }
+			set { SetSecure(_RefreshToken, value); }
 		}
 
 		public string OnlineStatus
@@ -260,8 +280,8 @@ namespace SafetyJSA
 		public string SessionToken
 		{
 			// Null when no session has been stored.
-			get { return Preferences.Get(_SessionToken, null); }
-			set { Preferences.Set(_SessionToken, value); }
+			get { return GetSecure(_SessionToken, null); }
+			set { SetSecure(_SessionToken, value); }
 		}
 
 		/// <summary>
