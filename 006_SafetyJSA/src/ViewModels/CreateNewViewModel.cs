@@ -351,15 +351,11 @@ namespace SafetyJSA.ViewModels
             // Returns 0 when the save throws.
             var newTopicId = await TryToSaveToDataProvider(bankTopicId, newTopic);
 
-            // A zero id sends the user back with no message.
+            // A zero id keeps the user on the form after the error has been shown.
             if (newTopicId != 0)
             {
                 // Go to the new document to begin entering info. The "isnew" parameter tells the editing form to set itself up for that new document.
                 await Routing.NavigateTo($"../edit?id={newTopicId}&isnew=true");
-            }
-            else
-            {
-                await Routing.GoBack();
             }
 
             IsBusy = false;
@@ -480,7 +476,7 @@ namespace SafetyJSA.ViewModels
         #region Data methods
 
         /// <summary>
-        /// Each Try method swallows every exception and returns 0 or null, which callers treat as
+        /// Each Try method catches every exception and returns 0 or null, which callers treat as
         /// failure.
         /// </summary>
         private async Task<int> TryToSaveToDataProvider(int bankTopicId, Topic newTopic) 
@@ -489,8 +485,9 @@ namespace SafetyJSA.ViewModels
             {
                 return await DataProvider.Save(newTopic, bankTopicId);
             }
-            catch
+            catch (Exception ex)
             {
+                await _DialogService.DisplayAlert(string.Empty, ex.Message, AppResources.BtnOK);
             }
 
             return 0;
