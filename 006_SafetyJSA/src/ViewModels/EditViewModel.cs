@@ -169,6 +169,11 @@ namespace SafetyJSA.ViewModels
 
         private async Task GeneratePdf()
         {
+            if (Topic == null)
+            {
+                return;
+            }
+
             using (ShowBusyWhileExecuting())
             {
                 var htmlConverter = new TopicToHtmlConverter(Variables);
