@@ -86,26 +86,37 @@ namespace SafetyJSA.ViewModels.PPE
 
         /// <summary>
         /// Every checked item is saved again on each update. An unchecked item is deleted only if
-        /// it was stored before. Failures are ignored and the page still navigates back.
+        /// it was stored before. If any save or delete fails, the page stays open.
         /// </summary>
         private async Task Update()
         {
             IsBusy = true;
+            var failed = false;
             foreach (var item in PPE)
             {
                 if (item.IsSelected)
                 {
                     var result = await TryToSaveToDataProvider(item);
+                    if (!result)
+                    {
+                        failed = true;
+                    }
                 }
                 else
                 {
                     if (item.TopicReqPPEId != 0)
                     {
-                        await TryToDeleteFromDataProvider(item);
+                        if (!await TryToDeleteFromDataProvider(item))
+                        {
+                            failed = true;
+                        }
                     }
                 }
             }
-            await Routing.GoBack();
+            if (!failed)
+            {
+                await Routing.GoBack();
+            }
             IsBusy = false;
         }
 
