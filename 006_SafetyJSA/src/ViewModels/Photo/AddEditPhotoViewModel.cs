@@ -190,15 +190,15 @@ namespace SafetyJSA.ViewModels.Photo
         }
 
         /// <summary>
-        /// The same stream instance is returned on every call, so it is read from its current
-        /// position after the first read.
+        /// A new stream over the same bytes is returned on every call, so each read starts at
+        /// the beginning.
         /// </summary>
         private void LoadImageSourceFromBytes()
         {
-            var imageStream = new MemoryStream(PhotoBytes);
+            var imageBytes = PhotoBytes;
             PhotoImageSource = ImageSource.FromStream(() =>
             {
-                return imageStream;
+                return new MemoryStream(imageBytes);
             });
         }
 
