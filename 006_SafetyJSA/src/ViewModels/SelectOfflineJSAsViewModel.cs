@@ -85,7 +85,8 @@ namespace SafetyJSA.ViewModels {
             if (propertyName == nameof(SelectedBankGroup)) {
                 // The handler is async void, so an exception from LoadBankJSAs here is not
                 // observed by the setter that raised the change.
-                await LoadBankJSAs();
+                try { await LoadBankJSAs(); }
+                catch { }
             }
         }
 
@@ -111,24 +112,27 @@ namespace SafetyJSA.ViewModels {
 
             IsBusy = true;
 
-            // Selected items are re-read from the checkbox state rather than the selection lists,
-            // so an item unchecked after the "already downloaded" prompt is left out here.
-            IEnumerable<int> ids = JSAs.Where(x => x.IsChecked).Select(x => int.Parse(x.Value));
+            try {
+                // Selected items are re-read from the checkbox state rather than the selection lists,
+                // so an item unchecked after the "already downloaded" prompt is left out here.
+                IEnumerable<int> ids = JSAs.Where(x => x.IsChecked).Select(x => int.Parse(x.Value));
 
-            //Adding any bank JSAs that may also be selected
-            ids = ids.Union(BankJSAs.Where(x => x.IsChecked).Select(x => int.Parse(x.Value)));
+                //Adding any bank JSAs that may also be selected
+                ids = ids.Union(BankJSAs.Where(x => x.IsChecked).Select(x => int.Parse(x.Value)));
 
-            // Delete runs before download so the fresh copy replaces the stored one instead of
-            // sitting beside it.
-            foreach (int id in ids) {
-                await _Database.Delete(id);
-                await _SyncService.DownloadJSA(id);
+                // Delete runs before download so the fresh copy replaces the stored one instead of
+                // sitting beside it.
+                foreach (int id in ids) {
+                    await _Database.Delete(id);
+                    await _SyncService.DownloadJSA(id);
+                }
+
+                await Routing.GoBack();
+                await _DialogService.DisplayToast(ResourceStrings.MsgDownloadComplete, 3.5);
             }
-
-            await Routing.GoBack();
-            await _DialogService.DisplayToast(ResourceStrings.MsgDownloadComplete, 3.5);
-
-            IsBusy = false;
+            finally {
+                IsBusy = false;
+            }
         }
 
         async Task<bool> IsAlreadyDownloaded(CheckboxListItem item) {
