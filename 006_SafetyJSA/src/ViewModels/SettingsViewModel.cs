@@ -204,18 +204,34 @@ namespace SafetyJSA.ViewModels
 
             // UploadJSA returns the id to use afterwards, and the local copy under that id is
             // deleted and downloaded again so the device holds the server's version.
-            int topicId = await _SyncService.UploadJSA(int.Parse(SelectedJSA.Value));
-            await _Database.Delete(topicId);
-            await _SyncService.DownloadJSA(topicId);
+            string error = null;
+            try
+            {
+                int topicId = await _SyncService.UploadJSA(int.Parse(SelectedJSA.Value));
+                await _Database.Delete(topicId);
+                await _SyncService.DownloadJSA(topicId);
 
-            // The list reloads after the round trip and the selection is cleared so the sync
-            // command disables again.
-            await LoadJSAs();
-            SelectedJSA = null;
+                // The list reloads after the round trip and the selection is cleared so the sync
+                // command disables again.
+                await LoadJSAs();
+                SelectedJSA = null;
+            }
+            catch (Exception ex)
+            {
+                error = ex.Message;
+            }
+            finally
+            {
+                IsBusy = false;
+                // BusyMessage is reset because sync progress events overwrite it.
+                BusyMessage = ResourceStrings.BusyMessagePleaseWait;
+            }
 
-            IsBusy = false;
-            // BusyMessage is reset because sync progress events overwrite it.
-            BusyMessage = ResourceStrings.BusyMessagePleaseWait;
+            if (error != null)
+            {
+                await _DialogService.DisplayAlert(ResourceStrings.TitleErrorDownloading, error, ResourceStrings.BtnOK);
+                return;
+            }
             await _DialogService.DisplayAlert(ResourceStrings.TitleSyncComplete, ResourceStrings.SyncCompleteMsg, ResourceStrings.BtnOK);
         }
      
