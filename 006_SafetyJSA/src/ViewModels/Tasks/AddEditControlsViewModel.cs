@@ -68,9 +68,9 @@ namespace SafetyJSA.ViewModels.Tasks
             // Taken from the locator regardless of the argument, so it is set even when the
             // parameterless constructor passes null.
             _Variables = Locator.Current.GetService<IVariables>();
-           // Multiple executions are allowed, so a second tap can start another save before the
-           // first finishes.
-           SaveNewControlCommand = new AsyncCommand(SaveNewControl, allowsMultipleExecutions: true);
+           // Multiple executions are not allowed, so a second tap cannot start another save before
+           // the first finishes.
+           SaveNewControlCommand = new AsyncCommand(SaveNewControl, allowsMultipleExecutions: false);
             Controls = new ObservableCollection<TaskHazardControl>();
             UpdateCommand = new AsyncCommand(Update, allowsMultipleExecutions: false);
         }
