@@ -99,9 +99,9 @@ namespace SafetyJSA.ViewModels.Tasks
             // parameterless constructor passes null.
             _Variables = Locator.Current.GetService<IVariables>();
 
-            // Multiple executions are allowed, so a second tap can start another save before the
-            // first finishes.
-            SaveNewHazardCommand = new AsyncCommand(SaveNewHazard, allowsMultipleExecutions: true);
+            // Multiple executions are not allowed, so a second tap cannot start another save before
+            // the first finishes.
+            SaveNewHazardCommand = new AsyncCommand(SaveNewHazard, allowsMultipleExecutions: false);
 
             Hazards = new ObservableCollection<TaskHazard>();
 
