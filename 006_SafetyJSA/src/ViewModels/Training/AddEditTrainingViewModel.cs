@@ -94,22 +94,25 @@ namespace SafetyJSA.ViewModels.Training
 
             // Checked rows are saved and unchecked rows that were linked are deleted; unchecked
             // rows that were never linked need no call.
+            var allSucceeded = true;
             foreach (var t in Trainings)
             {
                 if (t.IsSelected)
                 {
-                    // The save result is not checked, so a failed save still leads on to
-                    // navigating back.
+                    // A failed save keeps the page open so the changes are not lost.
                     var result = await TryToSaveToDataProvider(t);
+                    if (!result)
+                        allSucceeded = false;
                 }
                 else
                 {
-                    if (t.TopicReqTrainingId != 0)
-                        await TryToDeleteFromDataProvider(t);
+                    if (t.TopicReqTrainingId != 0 && !await TryToDeleteFromDataProvider(t))
+                        allSucceeded = false;
                 } // If selected
             } // For each
 
-            await Routing.GoBack();
+            if (allSucceeded)
+                await Routing.GoBack();
 
             IsBusy = false;
         }
