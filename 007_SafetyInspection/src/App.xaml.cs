@@ -129,12 +129,12 @@ namespace SafetyInspection
             DisplayInfo mainDisplayInfo = DeviceDisplay.MainDisplayInfo;
             int width = (int)mainDisplayInfo.Width;
             int height = (int)mainDisplayInfo.Height;
-            int density = (int)mainDisplayInfo.Density;
+            double density = mainDisplayInfo.Density;
             // Converts pixels to device-independent units. Example: 1080 px wide at density 3
-            // gives 360, which is at most 480. Density is truncated to int, so 2.75 becomes 2, and
-            // a density below 1 becomes 0, which throws DivideByZeroException.
-            int Screenwidth = width / density;
-            height = height / density;
+            // gives 360, which is at most 480. Density keeps its fractional part, so 2.75 and
+            // values below 1 are used as reported.
+            int Screenwidth = (int)(width / density);
+            height = (int)(height / density);
 
             bool IsASmallDevice = false;
             // Both dimensions must fit for the compact styles to apply. Width and height are taken
