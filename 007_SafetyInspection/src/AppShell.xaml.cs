@@ -119,9 +119,9 @@ namespace SafetyInspection
             var bottomTabs = (shell.CurrentPage as BottomTabsPage);
             bottomTabs.SwitchToTab1();
 
-            // .Result blocks until the account-flow check finishes; HomePage is pushed only for
+            // The account-flow check is awaited; HomePage is pushed only for
             // SelectedApp 0.
-            if (_Variables.SelectedApp == 0 && _RestService.IsNewInspectionsAccountCreationFlow().Result)
+            if (_Variables.SelectedApp == 0 && await _RestService.IsNewInspectionsAccountCreationFlow())
             {
                 await Application.Current.MainPage.Navigation.PushAsync(new HomePage());
                 await GoToAsync($"///home");
