@@ -33,12 +33,11 @@ namespace SafetyInspection.Templates
             var mainDisplayInfo = DeviceDisplay.MainDisplayInfo;
             int width = (int)mainDisplayInfo.Width;
             int height = (int)mainDisplayInfo.Height;
-            // Density is truncated to an int, so 2.625 becomes 2 and the computed width comes out
-            // larger than the true logical width. A density below 1 becomes 0 and the division
-            // throws.
-            int density = (int)mainDisplayInfo.Density;
-            width = width / density;
-            height = height / density;
+            // Density is kept as a double, so fractional values such as 2.625 or values below 1
+            // give the true logical width.
+            double density = mainDisplayInfo.Density;
+            width = (int)(width / density);
+            height = (int)(height / density);
             if (DeviceInfo.Platform == DevicePlatform.iOS)
             {
                 return (width <= _SmallWidthResolution);
