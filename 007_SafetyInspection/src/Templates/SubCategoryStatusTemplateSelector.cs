@@ -25,7 +25,7 @@ namespace SafetyInspection.Templates
             return TabletTemplate;
         }
         /// <summary>
-        /// Width divided by the truncated integer density gives logical units, for example 1080 / 3
+        /// Width divided by the display density gives logical units, for example 1080 / 3
         /// = 360, which counts as small. iOS uses the limit 480, other platforms 540, and height
         /// plays no part.
         /// </summary>
@@ -34,11 +34,10 @@ namespace SafetyInspection.Templates
             var mainDisplayInfo = DeviceDisplay.MainDisplayInfo;
             int width = (int)mainDisplayInfo.Width;
             int height = (int)mainDisplayInfo.Height;
-            // A density below 1 truncates to 0 and the division throws. A fractional density such
-            // as 2.625 truncates to 2 and inflates the computed width.
-            int density = (int)mainDisplayInfo.Density;
-            width = width / density;
-            height = height / density;
+            // The density stays fractional, so a value such as 2.625 or one below 1 scales exactly.
+            double density = mainDisplayInfo.Density;
+            width = (int)(mainDisplayInfo.Width / density);
+            height = (int)(mainDisplayInfo.Height / density);
             if (DeviceInfo.Platform == DevicePlatform.iOS)
             {
                 return (width <= _SmallWidthResolution);
