@@ -1541,9 +1541,9 @@ namespace SafetyInspection.ViewModels
 
             InputModeList.Add(newDDLI);
 
-            // The default input mode must be numeric or int.Parse throws. Only mode 0 is
+            // A default input mode that is not numeric selects nothing. Only mode 0 is
             // preselected; any other default leaves the picker empty.
-            if (int.Parse(defaultInputMode) == 0)
+            if (int.TryParse(defaultInputMode, out int inputMode) && inputMode == 0)
             {
                 SelectedInputMode = InputModeList.FirstOrDefault(x => x.Value == defaultInputMode);
             }
@@ -2287,8 +2287,8 @@ namespace SafetyInspection.ViewModels
                         // all digits. An id of 0 gets no comments row.
                         if (int.Parse(jsonString) != 0)
                         {
-                            string uddD1String = SelectedUDDDOne != null ? SelectedUDDDOne.Value.Replace("'", "''") : "";
-                            string uddD2String = SelectedUDDDTwo != null ? SelectedUDDDTwo.Value.Replace("'", "''") : "";
+                            string uddD1String = SelectedUDDDOne != null ? SelectedUDDDOne.Value : "";
+                            string uddD2String = SelectedUDDDTwo != null ? SelectedUDDDTwo.Value : "";
 
                             queries.Add("INSERT INTO jobcomments(j, cc, pm, dm, cm, mo, mt) VALUES("
                                         + jsonString + ",'','"
@@ -2485,8 +2485,8 @@ namespace SafetyInspection.ViewModels
                     }
                 }
 
-                string uddD1String = SelectedUDDDOne != null ? SelectedUDDDOne.Value.Replace("'", "''") : "";
-                string uddD2String = SelectedUDDDTwo != null ? SelectedUDDDTwo.Value.Replace("'", "''") : "";
+                string uddD1String = SelectedUDDDOne != null ? SelectedUDDDOne.Value : "";
+                string uddD2String = SelectedUDDDTwo != null ? SelectedUDDDTwo.Value : "";
 
                 // sortcnt is always negative by this point, so the comments row is always written
                 // offline.
