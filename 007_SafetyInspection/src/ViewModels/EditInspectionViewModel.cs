@@ -828,7 +828,7 @@ namespace SafetyInspection.ViewModels
 
 				await _Service.PostAsync(_Variables.GetServerDomain() + "/loginserv.asmx/updaterespparty", new FormUrlEncodedContent(dict));
 
-				_Variables.CurrentSubContractors = SelectedSubContractorList.Replace("'", "''");
+				_Variables.CurrentSubContractors = SelectedSubContractorList;
 			}
 			catch
 			{
@@ -1233,6 +1233,7 @@ namespace SafetyInspection.ViewModels
 						{
 							SelectedProject = planGridProjectParts[1];
 							SelectedAdmin = AdminList.FirstOrDefault(x => x.Value == planGridProjectParts[0]);
+							await LoadPlanGridProjects();
 						}
 
 						if (useProcore == "Y")
@@ -1244,6 +1245,7 @@ namespace SafetyInspection.ViewModels
 								SelectedProcoreProject = ProcoreProjectList.FirstOrDefault(x => x.Value == SelectedProject);
 							}
 							SelectedAdmin = AdminList.FirstOrDefault(x => x.Value == planGridProjectParts[0]);
+							await LoadProcoreCompanies();
 						}
 					}
 
@@ -1867,7 +1869,7 @@ namespace SafetyInspection.ViewModels
 
 					ArrayList queryString = new ArrayList();
 
-					queryString.Add("UPDATE jobs SET n = '" + InspectionName.Replace("'", "''") + "', cn = '" + CustomerName + "', ci = " + cId + ", d = '" + DescOfWork.Replace("'", "''") + "', dv = '" + Division.Replace("'", "''") + "', l = '" + Location.Replace("'", "''") + "', t = '" + _Variables.CurrentJobType.ToString() + "', c = '" + Contact.Replace("'", "''") + "', s = 'A', p = '" + PositionTitle.Replace("'", "''") + "', g = '" + Contractor.Replace("'", "''") + "', m = " + _Variables.CurrentJobId.ToString() + ", r = '" + (reportType ?? "").Replace("'", "''") + "', i = " + _Variables.CurrentJobMode.ToString() + ", u = 'N',dd = '" + Date.ToString("MM-dd-yyyy") + "', scl = '" + SelectedSubContractorList.Replace("'", "''") + "' WHERE j = " + _Variables.CurrentJobId.ToString());
+					queryString.Add("UPDATE jobs SET n = '" + InspectionName.Replace("'", "''") + "', cn = '" + CustomerName + "', ci = " + (cId == "" ? "0" : cId) + ", d = '" + DescOfWork.Replace("'", "''") + "', dv = '" + Division.Replace("'", "''") + "', l = '" + Location.Replace("'", "''") + "', t = '" + _Variables.CurrentJobType.ToString() + "', c = '" + Contact.Replace("'", "''") + "', s = 'A', p = '" + PositionTitle.Replace("'", "''") + "', g = '" + Contractor.Replace("'", "''") + "', m = " + _Variables.CurrentJobId.ToString() + ", r = '" + (reportType ?? "").Replace("'", "''") + "', i = " + _Variables.CurrentJobMode.ToString() + ", u = 'N',dd = '" + Date.ToString("MM-dd-yyyy") + "', scl = '" + SelectedSubContractorList.Replace("'", "''") + "' WHERE j = " + _Variables.CurrentJobId.ToString());
 
 					if (EmployeesOnSite == "")
 					{
@@ -1904,7 +1906,7 @@ namespace SafetyInspection.ViewModels
 					}
 
 					_Variables.CurrentCompany = CustomerName;
-					_Variables.CurrentJobName = InspectionName.Replace("'", "''");
+					_Variables.CurrentJobName = InspectionName;
 					_Variables.DueDate = Date.ToString("MM-dd-yyyy");
 					_Variables.CurrentLocation = Location.Replace("'", "''");
 
@@ -1921,7 +1923,7 @@ namespace SafetyInspection.ViewModels
 			{
 				ArrayList queryString = new ArrayList();
 
-				queryString.Add("UPDATE jobs SET n = '" + InspectionName.Replace("'", "''") + "', cn = '" + CustomerName + "', ci = " + cId + ", d = '" + DescOfWork.Replace("'", "''") + "', dv = '" + Division.Replace("'", "''") + "', l = '" + Location.Replace("'", "''") + "', t = " + _Variables.CurrentJobType.ToString() + ", c = '" + Contact.Replace("'", "''") + "', s = 'A', p = '" + PositionTitle.Replace("'", "''") + "', g = '" + Contractor.Replace("'", "''") + "', m = " + _Variables.CurrentJobId.ToString() + ", r = '" + (reportType ?? "").Replace("'", "''") + "', i = " + _Variables.CurrentJobMode.ToString() + ", u = 'Y',dd = '" + Date.ToString("MM-dd-yyyy") + "', scl = '" + SelectedSubContractorList.Replace("'", "''") + "' WHERE j = " + _Variables.CurrentJobId.ToString());
+				queryString.Add("UPDATE jobs SET n = '" + InspectionName.Replace("'", "''") + "', cn = '" + CustomerName + "', ci = " + (cId == "" ? "0" : cId) + ", d = '" + DescOfWork.Replace("'", "''") + "', dv = '" + Division.Replace("'", "''") + "', l = '" + Location.Replace("'", "''") + "', t = " + _Variables.CurrentJobType.ToString() + ", c = '" + Contact.Replace("'", "''") + "', s = 'A', p = '" + PositionTitle.Replace("'", "''") + "', g = '" + Contractor.Replace("'", "''") + "', m = " + _Variables.CurrentJobId.ToString() + ", r = '" + (reportType ?? "").Replace("'", "''") + "', i = " + _Variables.CurrentJobMode.ToString() + ", u = 'Y',dd = '" + Date.ToString("MM-dd-yyyy") + "', scl = '" + SelectedSubContractorList.Replace("'", "''") + "' WHERE j = " + _Variables.CurrentJobId.ToString());
 
 				if (EmployeesOnSite == "")
 				{
@@ -1958,11 +1960,11 @@ namespace SafetyInspection.ViewModels
 				}
 
 				_Variables.CurrentCompany = CustomerName;
-				_Variables.CurrentJobName = InspectionName.Replace("'", "''");
+				_Variables.CurrentJobName = InspectionName;
 				_Variables.DueDate = Date.ToString("MM-dd-yyyy");
 				_Variables.CurrentLocation = Location.Replace("'", "''");
 
-				_Variables.CurrentSubContractors = SelectedSubContractorList.Replace("'", "''");
+				_Variables.CurrentSubContractors = SelectedSubContractorList;
 
 				await _DialogService.DisplayAlert(AppResources.InspectionAlertTitle, AppResources.InspectionUpdatedSuccessMsg, AppResources.BtnOkay);
 
@@ -1988,7 +1990,7 @@ namespace SafetyInspection.ViewModels
 
 			await UpdateJobComments(updateJson);
 
-			if (SelectedSubContractorList != "")
+			if (SelectedSubContractorList != "" || _Variables.CurrentSubContractors != "")
 			{
 				await TryToSaveInspectionRPs(_Variables.CurrentJobId.ToString());
 			}
