@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using System.Globalization;
 using Xamarin.Forms;
 using SafetyInspection.Services;
 using Xamarin.Essentials;
@@ -117,7 +118,7 @@ namespace SafetyInspection.ViewModels
                             selectedlang = Preferences.Get("UserPreferedLanguage", null);
                         }
                         GeoURL = $"{_Variables.GetServerDomain()}/geoLocation.aspx" +
-                           $"?lat={location.Latitude}&lon={location.Longitude}&" +
+                           $"?lat={location.Latitude.ToString(CultureInfo.InvariantCulture)}&lon={location.Longitude.ToString(CultureInfo.InvariantCulture)}&" +
                            $"jobId={_Variables.CurrentJobId}&userId={_Variables.Userid}" +
                            $"&dt={date}&lang={selectedlang.GetLangInt()}";
 
@@ -132,7 +133,7 @@ namespace SafetyInspection.ViewModels
             }
             catch
             {
-
+                await _DialogService.DisplayAlert(AppResources.NotificationAlertTitle, AppResources.ErrorGettingLocationMsg, AppResources.BtnOkay);
             }
 
         }
