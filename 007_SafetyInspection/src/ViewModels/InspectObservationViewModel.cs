@@ -54,6 +54,7 @@ namespace SafetyInspection.ViewModels {
         private bool _IsSavingPhotos;
         private int _MaxNumberOfImages = 6;
         private bool _IsCreatingObs;
+        private bool _CloseAfterSave = true;
         private ObservableCollection<byte[]> _Photos;
         private IObservable<EventPattern<NotifyCollectionChangedEventArgs>> _ItemAddedObservable;
         private Photo _SelectedPhoto;
@@ -234,8 +235,8 @@ namespace SafetyInspection.ViewModels {
                 handler => Photos.CollectionChanged += handler,
                 handler => Photos.CollectionChanged -= handler)
                 .Throttle(TimeSpan.FromMilliseconds(3000));
-            // Throttle delivers on a timer thread, so UpdateFromDatabase runs off the UI thread.
-            _ItemAddedObservable.Subscribe(query => UpdateFromDatabase());
+            // Throttle delivers on a timer thread, so UpdateFromDatabase is posted to the UI thread.
+            _ItemAddedObservable.Subscribe(query => Device.BeginInvokeOnMainThread(UpdateFromDatabase));
             PhotosForDisplay = new ObservableCollection<Photo>();
             UpdatCommand = new Command(async () => await UpdateInspection(true));
             DeleteCommand = new Command(async () => await DeleteInspection());
@@ -328,6 +329,7 @@ namespace SafetyInspection.ViewModels {
                 }
                 else {
                     IsNegativeObservation = true;
+                    RPsIsVisible = true;
                     await ShowSelectedRPs(true);
                 }
             }
@@ -584,6 +586,7 @@ namespace SafetyInspection.ViewModels {
                 PassedSelectedItem.cf = "";
             }
             if (_Variables.JobStat == "online") {
+                _CloseAfterSave = closeScreen;
                 Observations.Clear();
                 Observations.Add(PassedSelectedItem);
                 // A null result means the request failed and an error has already been shown, so
@@ -596,15 +599,15 @@ namespace SafetyInspection.ViewModels {
                 // Only the first element of the server's reply is read, as the reply for the
                 // single observation just sent.
                 var jobobsObj = JsonConvert.DeserializeObject<List<jobobs>>(jsonString);
-                // cid "0" means the observation is new. The local INSERT runs before the server
-                // keys are copied, so it is written with the old keys (scid "0", ii "-1"). An
+                // cid "0" means the observation is new. The local INSERT runs after the server
+                // keys are copied, so it is written with those keys. An
                 // existing observation is updated only after it takes the keys the server
                 // returned, so the WHERE clause matches those keys.
                 if (PassedSelectedItem.cid == "0") {
-                    await InsertUpdateObsOfflineAfterSave(true);
                     PassedSelectedItem.cid = jobobsObj[0].cid;
                     PassedSelectedItem.scid = jobobsObj[0].scid;
                     PassedSelectedItem.ii = jobobsObj[0].ii;
+                    await InsertUpdateObsOfflineAfterSave(true);
                 }
                 else {
                     PassedSelectedItem.cid = jobobsObj[0].cid;
@@ -659,9 +662,9 @@ namespace SafetyInspection.ViewModels {
                 }
                 if (PassedSelectedItem.scid != "0" && PassedSelectedItem.ii != "-1")
                     MaxNumberOfImages = 6;
-                // Every call closes the screen, whether or not closeScreen was set, and even when
-                // saving is triggered by adding a photo.
-                await Routing.GoBack();
+                // The screen closes only when the caller of UpdateInspection asked for it.
+                if (_CloseAfterSave)
+                    await Routing.GoBack();
             }
             catch {
 
@@ -911,10 +914,9 @@ namespace SafetyInspection.ViewModels {
                 if (item.IsChecked) {
                     if (scl == "") scl = item.Value;
                     else {
-                        // Skips an id that already occurs in scl. The test is a substring match,
-                        // so an id contained inside one already present (for example "1" inside
-                        // "12") is skipped.
-                        if (scl.IndexOf(item.Value) < 0)
+                        // Skips an id that already occurs in scl. Whole ids are compared, so "1"
+                        // is not taken as a match for "12".
+                        if (!scl.Split(',').Contains(item.Value))
                             scl = scl + "," + item.Value;
                     }
                     RPCount += 1;
@@ -984,14 +986,16 @@ namespace SafetyInspection.ViewModels {
         private async Task AddNewRPs() {
             string scl = "";
             string sclIds = "";
-            // Every party already listed is kept, checked or not, and the newly checked ones are
+            // Every party already on the job is kept, checked or not, and the newly checked ones are
             // appended. The result is the full id~name^id~name list for the job and a
             // comma-separated list of ids.
-            foreach (CheckboxListItem item in RPList) {
-                if (scl == "") scl = item.Value + "~" + item.Label;
-                else scl = scl + "^" + item.Value + "~" + item.Label;
-                if (sclIds == "") sclIds = item.Value;
-                else sclIds = sclIds + "," + item.Value;
+            foreach (string sub in AvailableSubContractorList.Split('^')) {
+                if (sub == "") continue;
+                string subId = sub.Split('~')[0];
+                if (scl == "") scl = sub;
+                else scl = scl + "^" + sub;
+                if (sclIds == "") sclIds = subId;
+                else sclIds = sclIds + "," + subId;
             }
             foreach (CheckboxListItem item in AddNewRPList) {
                 if (item.IsChecked) {
