@@ -321,7 +321,7 @@ namespace SafetyInspection.ViewModels
 
             // A second subscription on the same CollectionChanged event is throttled to 3 seconds,
             // so one reload runs after a burst of added photos settles rather than once per photo.
-            // The throttle fires on a background scheduler.
+            // The throttle fires on a background scheduler, so the reload is posted to the main thread.
             _ItemAddedObservable =
                 Observable
                     .FromEventPattern<NotifyCollectionChangedEventHandler,
@@ -331,7 +331,7 @@ namespace SafetyInspection.ViewModels
                     .Throttle(TimeSpan.FromMilliseconds(3000));
             // UpdateFromDatabase only acts while _IsSavingPhotos is set, so clears and reloads
             // that also raise CollectionChanged produce no extra reload.
-            _ItemAddedObservable.Subscribe(query => UpdateFromDatabase());
+            _ItemAddedObservable.Subscribe(query => Xamarin.Forms.Device.BeginInvokeOnMainThread(UpdateFromDatabase));
 
             PhotosForDisplay = new ObservableCollection<SafetyInspection.Models.Photo>();
 
@@ -1075,9 +1075,8 @@ namespace SafetyInspection.ViewModels
                     }
                     else
                     {
-                        // This duplicate check is a substring test, so an id contained in an
-                        // earlier id, such as 1 inside 12, is skipped.
-                        if (result.IndexOf(c.Value) < 0) //--make sure there are no duplicates
+                        // This duplicate check compares whole ids already in the list.
+                        if (!result.Split(',').Contains(c.Value)) //--make sure there are no duplicates
                         {
                             result = result + "," + c.Value;
                         }
@@ -1146,9 +1145,9 @@ namespace SafetyInspection.ViewModels
         {
             string scl = "";
             string res = "";
-            // RPList only holds the parties that passed the current search, so the rebuilt list
-            // keeps only those plus the newly checked ones.
-            foreach (CheckboxListItem c in RPList) //add the RPs
+            // The rebuilt list keeps every existing party, whatever the current search, plus the
+            // newly checked ones.
+            foreach (CheckboxListItem c in AvailableSubContractorList.Split('^').Where(s => s != "").Select(s => s.Split('~')).Select(p => new CheckboxListItem { Value = p[0], Label = p[1] })) //add the RPs
             {
                 if (scl == "")
                 {
