@@ -162,6 +162,11 @@ namespace SafetyInspection.ViewModels
                 }
                 // The lambda returns this same stream instance on every call rather than a new
                 // one.
+                if (CurrentImage == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 var stream = new MemoryStream(CurrentImage);
                 InspPhotoFile = ImageSource.FromStream(() => stream);
                 // Set only after CurrentImage is loaded, so the load above does not set
@@ -301,6 +306,8 @@ namespace SafetyInspection.ViewModels
                 }
                 else
                 {
+                    IsBusy = false;
+                    IsUpdateEnabled = true;
                     //If Command has a message saying that the user needs to upgrade display the error
                     int i = response.IndexOf("!");
                     int n = response.IndexOf("*");
@@ -348,6 +355,7 @@ namespace SafetyInspection.ViewModels
                     // shown.
                     if (response == null)
                     {
+                        IsBusy = false;
                         return;
                     }
 
