@@ -35,7 +35,7 @@ namespace SafetyInspection.ViewModels
         }
 
         /// <summary>
-        /// Any exception is swallowed, which can leave the app on the loading screen.
+        /// Any exception is logged and the app falls back to the home route.
         /// </summary>
         protected override async Task OnPageAppearing()
         {
@@ -106,9 +106,18 @@ namespace SafetyInspection.ViewModels
 
                 IsBusy = false;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 IsBusy = false;
+                System.Diagnostics.Debug.WriteLine(ex);
+                try
+                {
+                    await _NavigationService.NavigateTo("///home");
+                }
+                catch (Exception navEx)
+                {
+                    System.Diagnostics.Debug.WriteLine(navEx);
+                }
             }
         }
     }
