@@ -660,8 +660,8 @@ namespace SafetyInspection.ViewModels
                         if (PassedSelectedItem.PhotoBytes == null)
                         {
                             // The downloaded bytes are cached on the shared photo so later visits
-                            // need no second download. A failed download leaves null, and the
-                            // MemoryStream below then throws.
+                            // need no second download. A failed download leaves null, and then
+                            // no image is shown.
                             PassedSelectedItem.PhotoBytes = await TryToGetByteArrayAsync();
                         }
                         CurrentImage = PassedSelectedItem.PhotoBytes;
@@ -677,8 +677,11 @@ namespace SafetyInspection.ViewModels
                     }
                     // The stream is captured by the lambda and read when the image loads. It is
                     // never reset, so the source can be read only once.
-                    Stream fileStream = new MemoryStream(CurrentImage);
-                    InspPhotoFile = ImageSource.FromStream(() => fileStream);
+                    if (CurrentImage != null)
+                    {
+                        Stream fileStream = new MemoryStream(CurrentImage);
+                        InspPhotoFile = ImageSource.FromStream(() => fileStream);
+                    }
                     // Set last, so that property changes made during loading do not trigger the
                     // handlers in OnPropertyChanged.
                     _initialLoad = true;
@@ -765,7 +768,7 @@ namespace SafetyInspection.ViewModels
                 {
                     // Ticking "add instance" blanks the answers and details, so the new instance
                     // starts empty. The severity is reset to the "-1" entry and the contributing
-                    // factor to the entry whose value is "-1".
+                    // factor to its "None" entry, whose value is empty.
                     if (AddInstanceCb == true)
                     {
                         foreach (subCatDisplay subCat in SubCategories)
@@ -785,7 +788,7 @@ namespace SafetyInspection.ViewModels
                         Comments = "";
                         ImmediatelyCorrectedCb = false;
                         SelectedSeverityRating = SeverityRatingList.FirstOrDefault(x => x.Value == "-1");
-                        SelectedContributingFactor = ContributingFactorList.FirstOrDefault(x => x.Value == "-1");
+                        SelectedContributingFactor = ContributingFactorList.FirstOrDefault(x => x.Value == "");
 
                         DetailOneIsVisible = true;
                         DetailTwoIsVisible = false;
@@ -1755,6 +1758,7 @@ namespace SafetyInspection.ViewModels
                 if (_Variables.JobStat == "online")
                 {
                     string rtnVal = await TryToDeletePicture();
+                    IsBusy = false;
                     // An empty reply means the server call failed (a dialog was already shown), so
                     // the screen stays open. Any non-empty text counts as deleted.
                     if (rtnVal != "")
@@ -1897,9 +1901,8 @@ namespace SafetyInspection.ViewModels
                 {
                     // Shows the observation fields.
                     IsObservationSelected = true;
-                    // This returns the first type without selecting it, so the type selection is
-                    // left unchanged.
-                    ObservationType.FirstOrDefault();
+                    // Selects the first type, which is negative.
+                    SelectedObservationType = ObservationType.FirstOrDefault();
                     DescribeObservation = "";
                     EnterRecommendation = "";
                     ImmediatelyCorrectedCb = false;
@@ -2478,9 +2481,17 @@ namespace SafetyInspection.ViewModels
             this.MainStackIsVisible = true;
             this.RPStackOneIsVisible = false;
 
-            // Builds the comma list of ticked ids in list order.
+            // Keeps selected ids not shown by the search, then adds the ticked ids in list order.
             string RPs = "";
             int ttl = 0;
+            foreach (string prev in SelectedSubContractorList.Split(','))
+            {
+                if (prev != "" && !RPList.Any(x => x.Value == prev))
+                {
+                    RPs = RPs == "" ? prev : RPs + "," + prev;
+                    ttl = ttl + 1;
+                }
+            }
             foreach (CheckboxListItem RP in RPList)
             {
                 if (RP.IsChecked == true)
@@ -2491,10 +2502,8 @@ namespace SafetyInspection.ViewModels
                     }
                     else
                     {
-                        // Duplicates are skipped by substring test. An id that is contained in one
-                        // already listed, such as 1 after 12, is not added, although the count
-                        // still includes it.
-                        if (RPs.IndexOf(RP.Value) < 0)
+                        // Duplicate ids are skipped, although the count still includes them.
+                        if (!RPs.Split(',').Contains(RP.Value))
                         {
                             RPs = RPs + "," + RP.Value;
                         }
@@ -2585,10 +2594,10 @@ namespace SafetyInspection.ViewModels
             string subContrs = "";
             string subContrIds = "";
 
-            // Every party currently listed is kept, ticked or not, and the newly ticked ones are
+            // Every party on the job is kept, ticked or not, and the newly ticked ones are
             // appended. The saved job list is therefore rebuilt as "id~name^id~name" and the
             // server list as comma-separated ids.
-            foreach (CheckboxListItem RP in this.RPList)
+            foreach (CheckboxListItem RP in AvailableSubContractorList.Split('^').Where(x => x != "").Select(x => new CheckboxListItem() { Value = x.Split('~')[0], Label = x.Split('~')[1] }))
             {
                 if (subContrs == "")
                 {
