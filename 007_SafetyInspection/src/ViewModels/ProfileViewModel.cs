@@ -29,7 +29,7 @@ namespace SafetyInspection.ViewModels
         public SafetyReports.ViewModels.CalendlyViewModel model;
         public ProfileViewModel() : this(null, null, null, null) { }
         /// <summary>
-        /// Only this constructor sets model; the navigation after a successful save depends on it.
+        /// Only this constructor sets model; its Email and CompanyName are passed on after a successful save.
         /// </summary>
         public ProfileViewModel(CalendlyViewModel model = null) : this(null, null, null, null) { 
             this.model = model;
@@ -212,13 +212,13 @@ namespace SafetyInspection.ViewModels
             {
                 // Reads Email and CompanyName from model, which is null unless the
                 // CalendlyViewModel constructor was used; the other constructors leave it null and
-                // this line would throw after a successful save.
+                // then Email and CompanyName are passed on as null.
                 var updatedModel = new SafetyReports.ViewModels.CalendlyViewModel
                 {
                     FullName = FirstName + " " + LastName,
                     Phone = PhoneNumber,
-                    Email = model.Email,
-                    CompanyName = model.CompanyName
+                    Email = model?.Email,
+                    CompanyName = model?.CompanyName
                 };
                 // The checklist page is pushed on top of this one, so back navigation returns to
                 // the profile form.
