@@ -1158,6 +1158,8 @@ namespace SafetyInspection.ViewModels
         private async Task CheckAppModeSetting(string setting)
         {
             IsBusy = true;
+            try
+            {
             Dictionary<string, string> requestParams = new Dictionary<string, string>();
             requestParams["syskey"] = "YOUR_SYSKEY";
             requestParams["uuid"] = _Variables.UUID;
@@ -1212,9 +1214,16 @@ namespace SafetyInspection.ViewModels
             {
                 await Application.Current.MainPage.Navigation.PushAsync(new InAppUpgradePage());
             }
-            // IsBusy is cleared only when nothing above throws; an exception from the service call
-            // leaves it set.
-            IsBusy = false;
+            }
+            catch
+            {
+                await _DialogService.DisplayAlert(AppResources.ErrorAlertTitle, AppResources.AppModeSettingErrorMsg, AppResources.BtnOkay);
+            }
+            finally
+            {
+                // IsBusy is cleared whether or not anything above throws.
+                IsBusy = false;
+            }
         }
 
         /// <summary>
@@ -1363,8 +1372,11 @@ namespace SafetyInspection.ViewModels
             //Update web server
             string Results = await TryToEmailReport(report);
             // An empty or "OK" reply means the report was sent. A null reply, from a failed
-            // request, falls through to the later branches. On a null reply Results.IndexOf in the
-            // "required" test throws, and nothing here catches it.
+            // request, has already shown its error alert, so nothing more is done.
+            if (Results == null)
+            {
+                return;
+            }
             if (Results == "" || Results == "OK")
             {
                 await _DialogService.DisplayAlert(AppResources.InspectionAlertTitle, AppResources.ReportSendCompleteMsg, AppResources.BtnOkay);
