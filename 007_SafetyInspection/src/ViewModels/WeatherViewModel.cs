@@ -353,8 +353,11 @@ namespace SafetyInspection.ViewModels
             } else
             {
                 _Variables.CurrentWxSet = "1";
-                var location = await Geolocation.GetLastKnownLocationAsync();
-                await LoadWx(location.Latitude.ToString(), location.Longitude.ToString());
+                var location = await Geolocation.GetLastKnownLocationAsync() ?? await Geolocation.GetLocationAsync();
+                if (location != null)
+                    await LoadWx(location.Latitude.ToString(), location.Longitude.ToString());
+                else
+                    await _DialogService.DisplayAlert(AppResources.NotificationAlertTitle, AppResources.ErrorGettingLocationMsg, AppResources.BtnOkay);
             }
         }
         /// <summary>
