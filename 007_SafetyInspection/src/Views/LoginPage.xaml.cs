@@ -331,7 +331,7 @@ namespace SafetyInspection.Views
 
             LogoutLbl.GestureRecognizers.Add(new TapGestureRecognizer
             {
-                Command = new Command(() =>
+                Command = new Command(async () =>
                 {
                     // The session is cleared before the form is reset, so the fields and labels
                     // below describe a logged-out state. The reset and create-account labels are
@@ -364,12 +364,12 @@ namespace SafetyInspection.Views
                         TwoLetterISOLanguageName);
                     }
 
-                    // The account-creation-flow check blocks on .Result inside the tap handler, so
-                    // the UI thread waits for the REST call before the page is pushed. When it
+                    // The account-creation-flow check is awaited inside the tap handler, so the
+                    // page is pushed only after the REST call completes. When it
                     // returns true, Auth is reset to 0 and the user is sent to the LandingPage
                     // instead of staying on this login form.
                     if (_Variables.SelectedApp == 0
-                        && _RestService.IsNewInspectionsAccountCreationFlow().Result)
+                        && await _RestService.IsNewInspectionsAccountCreationFlow())
                     {
                         _Variables.Auth = 0;
                         Application.Current.MainPage.Navigation.PushAsync(new LandingPage());
