@@ -436,7 +436,15 @@ namespace SafetyInspection.Views
 				}
 				else
 				{
-					SendLoginStepOne();
+					try
+					{
+						await SendLoginStepOne();
+					}
+					catch
+					{
+						IsBusy = false;
+						await _DialogService.DisplayAlert("Error", "There was a problem logging in. Please ensure you have a network connection.", "OK");
+					}
 				}
 			}
 		}
@@ -515,6 +523,13 @@ namespace SafetyInspection.Views
 
 			MicrosoftAuthResponse microsoftObj = JsonConvert.DeserializeObject<MicrosoftAuthResponse>(microsoftResponse);
 
+			//check tokens
+			if (string.IsNullOrWhiteSpace(microsoftResponse) || microsoftObj?.IdToken == null)
+			{
+				await _DialogService.DisplayAlert("Alert", "Invalid Login", "Ok");
+				return;
+			}
+
 			var tokens = microsoftObj.IdToken.Split('.');
 			var decodedTokenPayload = tokens[1];
 
@@ -523,13 +538,6 @@ namespace SafetyInspection.Views
 			_Variables.RefreshToken = microsoftObj.RefreshToken;
 
 			InspUser user = await _RestService.ProcessLoginTokenAsync(decodedTokenPayload);
-
-			//check tokens
-			if (string.IsNullOrWhiteSpace(microsoftResponse))
-			{
-				await _DialogService.DisplayAlert("Alert", "Invalid Login", "Ok");
-				return;
-			}
 
 			await ProcessUserAfterLogin(user);
 		}
@@ -673,6 +681,7 @@ namespace SafetyInspection.Views
 					await Application.Current.MainPage.Navigation.PushAsync(new ProfilePage(calendlyUserData));
 				}
 
+				IsBusy = false;
 				return "";
 			}
 			else
@@ -1037,7 +1046,7 @@ namespace SafetyInspection.Views
 				List<company> companyObj = null;
 
 				string wsCustomers = await _RestService.PostWebServiceAsync($"{_Variables.GetSyncDomain()}/loginserv.asmx/getcustomers", responseValues);
-				wsCustomers.RemoveXmlElements();
+				wsCustomers = wsCustomers.RemoveXmlElements();
 
 				string responseContent = FormatResponseContent(wsCustomers);
 
@@ -1088,7 +1097,7 @@ namespace SafetyInspection.Views
 			try
 			{
 				string wsCategoresAndSubCategories = await _RestService.PostWebServiceAsync($"{_Variables.GetSyncDomain()}/loginserv.asmx/getCatsAndSubs", responseValues);
-				wsCategoresAndSubCategories.RemoveXmlElements();
+				wsCategoresAndSubCategories = wsCategoresAndSubCategories.RemoveXmlElements();
 
 				List<catDownload> catDownloadObj = null;
 				string responseContent = FormatResponseContent(wsCategoresAndSubCategories);
@@ -1208,7 +1217,7 @@ namespace SafetyInspection.Views
 			{
 				List<wsAccountSettings> accountSettingsObj = null;
 				string wsAccountSettings = await _RestService.PostWebServiceAsync($"{_Variables.GetSyncDomain()}/loginserv.asmx/getAccountSettings", values);
-				wsAccountSettings.RemoveXmlElements();
+				wsAccountSettings = wsAccountSettings.RemoveXmlElements();
 				string responseContent = FormatResponseContent(wsAccountSettings);
 
 				if (!string.IsNullOrWhiteSpace(responseContent) && responseContent.Equals("Invalid UUID"))
@@ -1308,7 +1317,7 @@ namespace SafetyInspection.Views
 			values["uuid"] = _Variables.UUID;
 			values["userid"] = _Variables.Userid;
 			string contributingFactorKeysResponse = await _RestService.PostWebServiceAsync($"{_Variables.GetSyncDomain()}/loginserv.asmx/selectContributingFactors", values);
-			contributingFactorKeysResponse.RemoveXmlElements();
+			contributingFactorKeysResponse = contributingFactorKeysResponse.RemoveXmlElements();
 
 			List<contributingFactors> contributingFactorKeysObj = null;
 			string responseContent = FormatResponseContent(contributingFactorKeysResponse);
@@ -1344,7 +1353,7 @@ namespace SafetyInspection.Views
 			values["accountID"] = _Variables.AccountID.ToString();
 
 			string responsiblePartyResponse = await _RestService.PostWebServiceAsync($"{_Variables.GetSyncDomain()}/loginserv.asmx/getrespparty", values);
-			responsiblePartyResponse.RemoveXmlElements();
+			responsiblePartyResponse = responsiblePartyResponse.RemoveXmlElements();
 
 			List<responsibleParties> responsiblePartyObj = null;
 			string responseContent = FormatResponseContent(responsiblePartyResponse);
@@ -1445,7 +1454,7 @@ namespace SafetyInspection.Views
 			values["accountid"] = _Variables.AccountID.ToString();
 
 			string jobbankgroupsResponse = await _RestService.PostWebServiceAsync($"{_Variables.GetSyncDomain()}/loginserv.asmx/getjobbankgroups", values);
-			jobbankgroupsResponse.RemoveXmlElements();
+			jobbankgroupsResponse = jobbankgroupsResponse.RemoveXmlElements();
 
 			List<wsJobBankGroups> jobBankGroupsObj = null;
 			string responseContent = FormatResponseContent(jobbankgroupsResponse);
@@ -1487,7 +1496,7 @@ namespace SafetyInspection.Views
 			values["jobbankgroupid"] = "0";
 
 			string jobbankjobsResponse = await _RestService.PostWebServiceAsync($"{_Variables.GetSyncDomain()}/loginserv.asmx/getjobbankjobs", values);
-			jobbankjobsResponse.RemoveXmlElements();
+			jobbankjobsResponse = jobbankjobsResponse.RemoveXmlElements();
 
 			List<wsJobBankJobs> jobBankJobsObj = null;
 			string responseContent = FormatResponseContent(jobbankjobsResponse);
@@ -1710,6 +1719,9 @@ namespace SafetyInspection.Views
 			catch
 			{
 				await _DialogService.DisplayAlert("Error", "There was a problem synching table. Please ensure you have a network connection.", "OK");
+				_DownloadDefaultStarted = 0;
+				_Variables.Downloading = _DownloadDefaultStarted;
+				IsBusy = false;
 				return;
 			}
 		}
@@ -1725,7 +1737,7 @@ namespace SafetyInspection.Views
 			DefaultDownloadStatusTwoLbl = "Processing Changes: 0%";
 
 			// With an empty list this goes straight to the else branch. Entries whose SyncTable is
-			// none of the three names below do not call back with the next index.
+			// none of the three names below are skipped.
 			if (syncTableIndex <= incrementalDBDownload.Count - 1)
 			{
 				syncTable st = (syncTable)incrementalDBDownload[syncTableIndex];
@@ -1743,6 +1755,10 @@ namespace SafetyInspection.Views
 				{
 					await LoadCompanyIncremental(syncTableIndex, st.SyncId);
 					await LoadCustomerArchive(st.SyncId);
+				}
+				else
+				{
+					await LoadIncrementalDBDownload(syncTableIndex + 1);
 				}
 			}
 			else
