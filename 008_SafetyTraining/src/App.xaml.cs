@@ -149,7 +149,7 @@ namespace SafetyTraining
             var displayInfo = DeviceDisplay.MainDisplayInfo;
             var width = (int)(displayInfo.Width);
             var height = (int)(displayInfo.Height);
-            var density = (int)(displayInfo.Density);
+            var density = displayInfo.Density;
 
             // Converts pixels to device-independent units. For example, 1080×1920 at density 3
             // gives 360×640, which is within 460×768, so the device counts as small.
