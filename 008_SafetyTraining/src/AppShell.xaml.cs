@@ -73,15 +73,17 @@ namespace SafetyTraining
         {
             // Starts empty so a failed request saves nothing instead of hitting a null list.
             List<SafetyTraining.Models.MenuItem> menuObj = new List<SafetyTraining.Models.MenuItem>();
+            bool menuFetched = false;
             try {
                 menuObj = await _RestService.GetMenuAsync();
+                menuFetched = true;
             } catch (Exception) {
                 await _DialogService.DisplayAlert(string.Empty, AppResources.ServerErrorMsg, AppResources.BtnOK);
             }
 
-            // The stored menu is replaced even when the request failed; in that case menuObj stays
-            // empty, the table ends up empty, and ReLoadMenuFromDB keeps the existing items.
-            if ((await _MenuItemDatabase.GetAllMenuItems()).Count > 0) {
+            // The stored menu is replaced only when the request succeeded; when it failed the
+            // stored menu is kept and ReLoadMenuFromDB rebuilds the shell from it.
+            if (menuFetched && (await _MenuItemDatabase.GetAllMenuItems()).Count > 0) {
                 await _MenuItemDatabase.DeleteAllMenuItems();
             }
             foreach (var item in menuObj) {
