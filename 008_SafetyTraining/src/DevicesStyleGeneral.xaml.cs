@@ -166,7 +166,7 @@ namespace SafetyTraining
                     new Setter { Property = VisualElement.WidthRequestProperty, Value = new OnIdiom<double> { Phone = 240, Tablet = 420 } },
                     new Setter { Property = Entry.FontSizeProperty, Value = new OnIdiom<double> { Phone = 18, Tablet = 25 } },
                     new Setter { Property = Entry.FontAttributesProperty, Value = FontAttributes.None },
-                    new Setter { Property = Entry.FontFamilyProperty, Value = this["PrimaryFont"] },
+                    new Setter { Property = Entry.FontFamilyProperty, Value = ((Font) this["PrimaryFont"]).FontFamily },
                     new Setter { Property = Entry.TextColorProperty, Value = this["EntryDefaultColor"] },
                     new Setter { Property = InputView.KeyboardProperty, Value = Keyboard.Text },
                     new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.Center },
@@ -180,7 +180,7 @@ namespace SafetyTraining
                     new Setter { Property = VisualElement.WidthRequestProperty, Value = new OnIdiom<double> { Phone = 220, Tablet = 400 } },
                     new Setter { Property = Entry.FontSizeProperty, Value = new OnIdiom<double> { Phone = 18, Tablet = 25 } },
                     new Setter { Property = Entry.FontAttributesProperty, Value = FontAttributes.None },
-                    new Setter { Property = Entry.FontFamilyProperty, Value = this["PrimaryFont"] },
+                    new Setter { Property = Entry.FontFamilyProperty, Value = ((Font) this["PrimaryFont"]).FontFamily },
                     new Setter { Property = Entry.TextColorProperty, Value = this["EntryDefaultColor"] },
                     new Setter { Property = InputView.KeyboardProperty, Value = Keyboard.Text },
                     new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.Center },
@@ -194,7 +194,7 @@ namespace SafetyTraining
                     new Setter { Property = Label.FontSizeProperty, Value = new OnIdiom<double> { Phone = 18, Tablet = 25 } },
                     new Setter { Property = Label.TextColorProperty, Value = Color.Black },
                     new Setter { Property = Label.FontAttributesProperty, Value = FontAttributes.Bold },
-                    new Setter { Property = Label.FontFamilyProperty, Value = this["PrimaryFont"] },
+                    new Setter { Property = Label.FontFamilyProperty, Value = ((Font) this["PrimaryFont"]).FontFamily },
                     new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.Center },
                     new Setter { Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Start },
                 } };
@@ -286,6 +286,7 @@ namespace SafetyTraining
                 };
                 var layout = new StackLayout { Style = (Style) this["HeaderStackLayout"] };
                 Grid.SetRow (layout, 0);
+                Grid.SetColumn (layout, 1);
                 layout.Children.Add (new Label { Text = (string) this["AppTitle"], Style = (Style) this["HeaderLabel"] });
                 layout.Children.Add (new Image { Source = ImageSource.FromFile ("valvoto_training_app.png"), HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center, Style = (Style) this["HeaderImage"] });
                 grid.Children.Add (layout);
@@ -337,7 +338,7 @@ namespace SafetyTraining
                     new Setter { Property = Label.FontSizeProperty, Value = new OnIdiom<double> { Phone = 18, Tablet = 25 } },
                     new Setter { Property = Label.TextColorProperty, Value = this["EntryDefaultColor"] },
                     new Setter { Property = Label.FontAttributesProperty, Value = FontAttributes.Bold },
-                    new Setter { Property = Label.FontFamilyProperty, Value = this["PrimaryFont"] },
+                    new Setter { Property = Label.FontFamilyProperty, Value = ((Font) this["PrimaryFont"]).FontFamily },
                     new Setter { Property = VisualElement.BackgroundColorProperty, Value = Color.Transparent },
                 } };
                 this.Add ("ControlHeaderLabelStyle", style);
