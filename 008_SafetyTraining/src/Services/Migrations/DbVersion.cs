@@ -15,10 +15,10 @@ namespace SafetyTraining.Services.Migrations
         public String CurrentVersion { get; set; }
 
         /// <summary>
-        /// A missing version parses as "0", which sorts below every real version, so all migrators
+        /// A missing version parses as "0.0", which sorts below every real version, so all migrators
         /// run.
         /// </summary>
         [Ignore]
-        public Version ParsedVersion => new Version(CurrentVersion ?? "0");
+        public Version ParsedVersion => new Version(CurrentVersion ?? "0.0");
     }
 }
