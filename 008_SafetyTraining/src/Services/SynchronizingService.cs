@@ -90,9 +90,9 @@ namespace SafetyTraining.Services
 
             OnProgress(AppResources.LogUploadingMeeting + " '" + meeting.Title + "'...");
 
-            // The result is not checked, so the later steps and the final reset of Modified run
-            // even when the meeting upload failed.
-            await TryToSaveMeetingInService(meeting);
+            // The result is recorded, and the later steps still run even when the meeting upload
+            // failed.
+            var allUploaded = await TryToSaveMeetingInService(meeting);
 
             if (!String.IsNullOrWhiteSpace(meeting.PictureFile))
             {
@@ -102,7 +102,7 @@ namespace SafetyTraining.Services
                 {
                     OnProgress(AppResources.LogUploadingPhoto);
 
-                    await TryToSavePhotoInService(trainingEventId, fullPhotoPath);
+                    allUploaded &= await TryToSavePhotoInService(trainingEventId, fullPhotoPath);
                 }
             }
 
@@ -111,7 +111,7 @@ namespace SafetyTraining.Services
 
             OnProgress(AppResources.LogUploadingAttendanceRecor);
 
-            await TryToSaveAttendanceInService(trainingEventId, allUsers);
+            allUploaded &= await TryToSaveAttendanceInService(trainingEventId, allUsers);
 
             // Only signatures whose local file still exists are sent.
             var usersWithSignature = allUsers.Where(x => !String.IsNullOrWhiteSpace(x.SignatureFile));
@@ -124,14 +124,16 @@ namespace SafetyTraining.Services
                     OnProgress(AppResources.LogUploadingSignatureUser + 
                                string.Format(" {0}...", user.TrainingUserId));
 
-                    await TryToSaveSignatureInService(trainingEventId, user, localFilePath);
+                    allUploaded &= await TryToSaveSignatureInService(trainingEventId, user, localFilePath);
                 }
             }
 
             OnProgress(AppResources.LogFinishingUpload);
 
-            // Modified is cleared only after every upload step has been tried, whatever their
-            // results.
+            // Modified is cleared only after every upload step has been tried, and only when all
+            // of them succeeded.
+            if (!allUploaded)
+                return;
             meeting.Modified = 0;
             await TryToSaveMeetingInDatabase(meeting);
         }
