@@ -222,24 +222,18 @@ namespace SafetyTraining.ViewModels.Edit
 
         private async Task TryToSavePdfLocally(string pdfUrl, string localPdfPath)
         {
-            try
+            // The old file is deleted first; if the download then fails, no file remains and
+            // the error is passed on so the caller does not publish the path.
+            if (File.Exists(localPdfPath))
             {
-                // The old file is deleted first; if the download then fails, no file remains and
-                // the path is still published.
-                if (File.Exists(localPdfPath))
-                {
-                    File.Delete(localPdfPath);
-                }
-
-                string downloadUrl = localPdfPath;
-
-                byte[] downloadedPdf = await DataProvider.GetPhotoBytes(pdfUrl);
-
-                File.WriteAllBytes(downloadUrl, downloadedPdf);
+                File.Delete(localPdfPath);
             }
-            catch
-            {
-            }
+
+            string downloadUrl = localPdfPath;
+
+            byte[] downloadedPdf = await DataProvider.GetPhotoBytes(pdfUrl);
+
+            File.WriteAllBytes(downloadUrl, downloadedPdf);
         }
 
         #endregion
