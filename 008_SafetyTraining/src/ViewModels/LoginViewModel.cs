@@ -236,8 +236,8 @@ namespace SafetyTraining.ViewModels
                 return;
             }
 
-            // A thrown exception during login becomes null, which is reported below as a bad
-            // username or password.
+            // A thrown exception during login becomes null, which is reported below as a failed
+            // login without resetting the stored device id.
             TrainingUser user = await TryUserLoginOnRestService();
             await ProcessUserAfterLogin(user);
         }
@@ -269,7 +269,13 @@ namespace SafetyTraining.ViewModels
         /// </summary>
         private async Task ProcessUserAfterLogin(TrainingUser user)
         {
-            if (user == null || user.UserId == "Invalid")
+            if (user == null)
+            {
+                await _DialogService.DisplayAlert(AppResources.TitleAlert, AppResources.InvalidLoginMsg, AppResources.BtnOK);
+                return;
+            }
+
+            if (user.UserId == "Invalid")
             {
                 // Resets the stored device id after invalid credentials.
                 Variables.UUID = "xxxxxx";
@@ -376,7 +382,11 @@ namespace SafetyTraining.ViewModels
                     return;
                 }
 
-                string code = authResult?.Properties["code"];
+                if (!authResult.Properties.TryGetValue("code", out string code))
+                {
+                    await _DialogService.DisplayAlert(AppResources.TitleAlert, AppResources.InvalidLoginMsg, AppResources.BtnOK);
+                    return;
+                }
                 await ProcessSsoCode(code);
             }
             catch (TaskCanceledException) { } // Swallow error.
@@ -496,6 +506,13 @@ namespace SafetyTraining.ViewModels
                     // leading line breaks.
                     if (response.TrimStart(new Char[] { '\r', '\n' }) == "\"Success\"")
                     {
+                        SetVariablesAfterLogout();
+                        _SentryLogger.RemoveUserInfo();
+                        LoggedInAsName = string.Empty;
+                        IsLogoutShown = false;
+                        IsLoginShown = true;
+                        IsDeleteShown = false;
+                        LoggedInAsLbl = AppResources.LblLoggedInAs + ": " + LoggedInAsName;
                         await _DialogService.DisplayAlert(AppResources.TitleNotification, AppResources.DeleteAccountSuccessMsg, AppResources.BtnOkSmall);
                     }
                     else
