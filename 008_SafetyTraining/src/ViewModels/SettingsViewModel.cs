@@ -157,9 +157,9 @@ namespace SafetyTraining.ViewModels
             using (ShowBusyWhileExecuting())
             {
                 // Downloading clears all local data, so it is refused while any modified meeting
-                // is still waiting to be uploaded.
+                // is still waiting to be uploaded, or when the modified meetings cannot be read.
                 var trainings = await TryToGetModifiedMeetingsFromTheDatabase();
-                if (trainings != null && trainings.Count > 0)
+                if (trainings == null || trainings.Count > 0)
                 {
                     await _DialogService.DisplayAlert(string.Empty, AppResources.ModifiedMeetingsMsg, AppResources.BtnOK);
                     return;
