@@ -217,14 +217,14 @@ namespace BrilaRio.Services.Jsa
 
         public string AccessToken
         {
-            get => Preferences.Get(_AccessToken, "");
-            set => Preferences.Set(_AccessToken, value);
+            get => GetSecureValue(_AccessToken);
+            set => SetSecureValue(_AccessToken, value);
         }
 
         public string RefreshToken
         {
-            get => Preferences.Get(_RefreshToken, "");
-            set => Preferences.Set(_RefreshToken, value);
+            get => GetSecureValue(_RefreshToken);
+            set => SetSecureValue(_RefreshToken, value);
         }
 
         public string OnlineStatus
