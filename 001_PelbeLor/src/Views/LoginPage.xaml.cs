@@ -208,14 +208,17 @@ namespace PelbeLor.Views
                 var callbackUrl = new Uri("pelbelor://auth");
 
                 var authResult = await WebAuthenticator.AuthenticateAsync(authUrl, callbackUrl);
-                // Only cancellation is caught below. A callback without a "code" property makes
-                // the indexer throw out of this async void handler.
+                // A callback without a "code" property shows the invalid-login alert below.
                 string authCode = authResult?.Properties["code"];
                 await ProcessSSOCode(authCode);
             }
             catch (TaskCanceledException)
             {
                 // User stopped auth
+            }
+            catch (System.Collections.Generic.KeyNotFoundException)
+            {
+                await _DialogService.DisplayAlert(AppResources.AlertTiteAlert, AppResources.AlertMessInvaidLogin, AppResources.AlertBtnOK);
             }
         }
         private async Task ProcessSSOCode(string code)
@@ -238,6 +241,11 @@ namespace PelbeLor.Views
             }
 
             var responseObj = Newtonsoft.Json.JsonConvert.DeserializeObject<MicrosoftAuthResponse>(microsoftResponse);
+            if (responseObj?.IdToken == null)
+            {
+                await _DialogService.DisplayAlert(AppResources.AlertTiteAlert, AppResources.AlertMessInvaidLogin, AppResources.AlertBtnOK);
+                return;
+            }
             // An ID token has the JWT form header.payload.signature, so index 1 is the base64url
             // payload that carries the user's claims.
             string[] emailParse = responseObj.IdToken.Split('.');

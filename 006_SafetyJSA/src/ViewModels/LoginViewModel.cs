@@ -433,6 +433,10 @@ namespace SafetyJSA.ViewModels
                 await ProcessSsoCode(code);
             }
             catch (TaskCanceledException) { } // Swallow error.
+            catch (KeyNotFoundException)
+            {
+                await _DialogService.DisplayAlert(AppResources.TitleAlert, AppResources.InvalidLoginMsg, AppResources.BtnOK);
+            }
         }
 
         /// <summary>

@@ -1143,8 +1143,7 @@ namespace SafetyInspection.Views
                 }
 
                 // This indexer throws KeyNotFoundException when the callback carries no "code",
-                // and only TaskCanceledException is caught below, so that case is not handled in
-                // this method.
+                // which shows the invalid sign-in alert below.
                 var code = authenticationResult.Properties["code"];
 
                 await ProcessSSOCode(code);
@@ -1152,6 +1151,10 @@ namespace SafetyInspection.Views
             catch (TaskCanceledException)
             {
                 // User stopped auth
+            }
+            catch (KeyNotFoundException)
+            {
+                await _DialogService.DisplayAlert(AppResources.ProcessSSOAlertTitle, AppResources.ProcessSSOInvalidAlertMsg, AppResources.BtnOkay);
             }
         }
 
@@ -1201,9 +1204,14 @@ namespace SafetyInspection.Views
                 return;
             }
 
-            // Deserialization gives null for a body like "null", and IdToken can be null, so
-            // either one fails on the next line.
+            // Deserialization gives null for a body like "null", and IdToken can be null; either
+            // is shown as an invalid sign-in.
             var authResponse = JsonConvert.DeserializeObject<MicrosoftAuthResponse>(microsoftResponse);
+            if (authResponse?.IdToken == null)
+            {
+                await _DialogService.DisplayAlert(AppResources.ProcessSSOAlertTitle, AppResources.ProcessSSOInvalidAlertMsg, AppResources.BtnOkay);
+                return;
+            }
 
             // An ID token is three dot-separated base64url parts, header.payload.signature, so
             // index 1 is the claims payload passed on below; a token with fewer than two parts

@@ -503,6 +503,10 @@ namespace SafetyInspection.Views
 			{
 				// User stopped auth
 			}
+			catch (KeyNotFoundException)
+			{
+				await _DialogService.DisplayAlert("Alert", "Invalid Login", "Ok");
+			}
 		}
 
 		/// <summary>
