@@ -2439,7 +2439,7 @@ namespace SafetyInspection.Views
             try
             {
                 var _Content = await _RestService.PostWebServiceAsync(_Variables.GetSyncDomain() + "/loginserv.asmx/getcustomers", post);
-                _Content.RemoveXmlElements();
+                _Content = _Content.RemoveXmlElements();
                 List<company> _Items = null;
 
                 string content = FormatResponseContent(_Content);
@@ -2494,7 +2494,7 @@ namespace SafetyInspection.Views
             try
             {
                 var _Content = await _RestService.PostWebServiceAsync(_Variables.GetSyncDomain() + "/loginserv.asmx/getCatsAndSubs", post);
-                _Content.RemoveXmlElements();
+                _Content = _Content.RemoveXmlElements();
                 List<catDownload> _Items = null;
 
                 string content = FormatResponseContent(_Content);
@@ -2598,7 +2598,7 @@ namespace SafetyInspection.Views
             try
             {
                 var _Content = await _RestService.PostWebServiceAsync(_Variables.GetSyncDomain() + "/loginserv.asmx/getAccountSettings", post);
-                _Content.RemoveXmlElements();
+                _Content = _Content.RemoveXmlElements();
                 List<wsAccountSettings> _Items = null;
 
                 string content = FormatResponseContent(_Content);
