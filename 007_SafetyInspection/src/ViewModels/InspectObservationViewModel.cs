@@ -910,6 +910,13 @@ namespace SafetyInspection.ViewModels {
             RPStackOneIsVisible = false;
             string scl = "";
             int RPCount = 0;
+            // Selected parties that the search does not show are kept.
+            foreach (string prev in (PassedSelectedItem.scl ?? "").Split(',')) {
+                if (prev != "" && !RPList.Any(x => x.Value == prev)) {
+                    scl = scl == "" ? prev : scl + "," + prev;
+                    RPCount += 1;
+                }
+            }
             foreach (CheckboxListItem item in RPList) {
                 if (item.IsChecked) {
                     if (scl == "") scl = item.Value;

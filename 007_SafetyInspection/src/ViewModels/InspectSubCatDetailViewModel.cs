@@ -1062,9 +1062,17 @@ namespace SafetyInspection.ViewModels
         {
             MainStackIsVisible = true;
             RPStackOneIsVisible = false;
-            //Retrieve All Selected Contractor IDs
+            //Retrieve All Selected Contractor IDs, keeping those the search does not show
             string result = "";
             int counter = 0;
+            foreach (string prev in (PassedSelectedItem.scl ?? "").Split(','))
+            {
+                if (prev != "" && !RPList.Any(x => x.Value == prev))
+                {
+                    result = result == "" ? prev : result + "," + prev;
+                    counter++;
+                }
+            }
             foreach (CheckboxListItem c in RPList)
             {
                 if (c.IsChecked == true)
