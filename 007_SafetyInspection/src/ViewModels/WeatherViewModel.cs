@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -211,7 +212,7 @@ namespace SafetyInspection.ViewModels
                     {
                         // Coordinates are sent as strings using the current culture's ToString,
                         // and they are also copied into SavedWx.lat and SavedWx.lon.
-                        await LoadWx(location.Latitude.ToString(), location.Longitude.ToString());
+                        await LoadWx(location.Latitude.ToString(CultureInfo.InvariantCulture), location.Longitude.ToString(CultureInfo.InvariantCulture));
                     } else
                     {
                         await _DialogService.DisplayAlert(AppResources.NotificationAlertTitle, AppResources.ErrorGettingLocationMsg, AppResources.BtnOkay);
@@ -355,7 +356,7 @@ namespace SafetyInspection.ViewModels
                 _Variables.CurrentWxSet = "1";
                 var location = await Geolocation.GetLastKnownLocationAsync() ?? await Geolocation.GetLocationAsync();
                 if (location != null)
-                    await LoadWx(location.Latitude.ToString(), location.Longitude.ToString());
+                    await LoadWx(location.Latitude.ToString(CultureInfo.InvariantCulture), location.Longitude.ToString(CultureInfo.InvariantCulture));
                 else
                     await _DialogService.DisplayAlert(AppResources.NotificationAlertTitle, AppResources.ErrorGettingLocationMsg, AppResources.BtnOkay);
             }

@@ -635,9 +635,9 @@ namespace SafetyIncidents.ViewModels.Sections
                 return;
 
             // A missing location is sent as "0","0". The coordinates are formatted with the
-            // current culture.
-            var latitude = GeoLocation?.Latitude.ToString() ?? "0";
-            var longitude = GeoLocation?.Longitude.ToString() ?? "0";
+            // invariant culture.
+            var latitude = GeoLocation?.Latitude.ToString(CultureInfo.InvariantCulture) ?? "0";
+            var longitude = GeoLocation?.Longitude.ToString(CultureInfo.InvariantCulture) ?? "0";
 
             GeoLocationMapUrl = RestService.CreateGeoLocationMapUrl(latitude, longitude, Incident?.IncidentId);
             
