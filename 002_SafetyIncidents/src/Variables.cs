@@ -283,6 +283,8 @@ namespace SafetyIncidents
             UsersEmail = string.Empty;
             UsersFullName = string.Empty;
             // Null deletes the session token from secure storage, so it reads back as null.
+            AccessToken = "";
+            RefreshToken = "";
             SessionToken = null;
         }
         public bool IsValvoToEHS

@@ -339,6 +339,8 @@ namespace SafetyJSA
 
 			this.IsFreeAccount = true;
 
+			this.AccessToken = "";
+			this.RefreshToken = "";
 			this.SessionToken = null;
 		}
 	}

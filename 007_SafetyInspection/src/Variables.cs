@@ -829,6 +829,7 @@ namespace SafetyInspection
             UsersEmail = "";
             UsersName = "";
             RefreshToken = "";
+            AccessToken = "";
             SessionToken = null;
         }
 

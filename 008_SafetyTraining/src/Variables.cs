@@ -258,7 +258,7 @@ namespace SafetyTraining
         public void Logout()
         {
             // AccountID -1 differs from the getter's default of 0, so a logged-out state can be
-            // told apart from one never set. The CC addresses, tokens and language choice are kept
+            // told apart from one never set. The CC addresses and language choice are kept
             // across logout.
             Auth = 0;
             AccountID = -1;
@@ -268,6 +268,8 @@ namespace SafetyTraining
             PassCode = string.Empty;
             UsersEmail = string.Empty;
             UsersFullName = string.Empty;
+            AccessToken = "";
+            RefreshToken = "";
             SessionToken = null;
         }
     }

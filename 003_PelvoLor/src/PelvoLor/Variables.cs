@@ -200,6 +200,7 @@ namespace PelvoLor
             this.UsersEmail = "";
             this.UsersFullName = "";
             this.RefreshToken = "";
+            this.AccessToken = "";
             this.SessionToken = null;
         }
 

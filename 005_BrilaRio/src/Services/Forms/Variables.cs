@@ -222,6 +222,7 @@ namespace BrilaRio.Services.Forms
             UsersEmail = "";
             UsersFullName = "";
             RefreshToken = "";
+            AccessToken = "";
             SessionToken = null;
         }
         /// <summary>

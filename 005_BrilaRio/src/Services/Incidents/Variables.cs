@@ -260,6 +260,8 @@ namespace BrilaRio.Services.Incidents
             PassCode = string.Empty;
             UsersEmail = string.Empty;
             UsersFullName = string.Empty;
+            AccessToken = "";
+            RefreshToken = "";
             SessionToken = null;
         }
 

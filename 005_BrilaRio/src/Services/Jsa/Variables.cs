@@ -326,6 +326,8 @@ namespace BrilaRio.Services.Jsa
             IsFreeAccount = true;
             // Setting this to null writes null under the key, and the getter's default is also
             // null.
+            AccessToken = "";
+            RefreshToken = "";
             SessionToken = null;
         }
     }
