@@ -145,6 +145,7 @@ namespace SafetyIncidents.ViewModels.Sections
 
                 // Subscribed just before navigating so the handler sees this page's close; it
                 // removes itself when it runs.
+                BodyFeaturesViewModel.PageClosed -= BodyFeaturesViewModel_PageClosed;
                 BodyFeaturesViewModel.PageClosed += BodyFeaturesViewModel_PageClosed;
 
                 await _RoutingService.BodyFeatures(result, methodResult);

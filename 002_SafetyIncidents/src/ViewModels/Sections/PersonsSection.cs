@@ -81,6 +81,7 @@ namespace SafetyIncidents.ViewModels.Sections
         {
             // Subscribes to a static event, and the handler removes itself on its first call, so
             // each open page causes one save or delete.
+            EditPersonViewModel.PageClosed -= EditPerson_PageClosed;
             EditPersonViewModel.PageClosed += EditPerson_PageClosed;
 
             await _RoutingService.EditPerson(person, false);
@@ -88,6 +89,7 @@ namespace SafetyIncidents.ViewModels.Sections
 
         private async Task AddPerson()
         {
+            EditPersonViewModel.PageClosed -= EditPerson_PageClosed;
             EditPersonViewModel.PageClosed += EditPerson_PageClosed;
 
             // IncidentWitnessStatementId "0" marks a claimant the service does not have yet.
