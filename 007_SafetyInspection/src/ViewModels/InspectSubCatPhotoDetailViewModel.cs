@@ -160,15 +160,14 @@ namespace SafetyInspection.ViewModels
                 {
                     IsTablet = false;
                 }
-                // The lambda returns this same stream instance on every call rather than a new
-                // one.
                 if (CurrentImage == null)
                 {
                     IsBusy = false;
                     return;
                 }
-                var stream = new MemoryStream(CurrentImage);
-                InspPhotoFile = ImageSource.FromStream(() => stream);
+                // The lambda returns a new stream over the same bytes on every call.
+                var imageBytes = CurrentImage;
+                InspPhotoFile = ImageSource.FromStream(() => new MemoryStream(imageBytes));
                 // Set only after CurrentImage is loaded, so the load above does not set
                 // ImageEdited through OnPropertyChanged.
                 _initialLoad = true;
@@ -196,8 +195,8 @@ namespace SafetyInspection.ViewModels
                     // CurrentImage2 is the editor's copy. Accepting it becomes the current image,
                     // rebuilds the displayed source and returns to the main stack.
                     CurrentImage = CurrentImage2;
-                    var stream = new MemoryStream(CurrentImage2);
-                    InspPhotoFile = ImageSource.FromStream(() => stream);
+                    var imageBytes = CurrentImage2;
+                    InspPhotoFile = ImageSource.FromStream(() => new MemoryStream(imageBytes));
                     MainStackIsVisible = true;
                     EditPhotoIsVisible = false;
                 }

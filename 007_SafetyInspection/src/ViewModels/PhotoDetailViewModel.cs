@@ -675,12 +675,12 @@ namespace SafetyInspection.ViewModels
                         }
                         CurrentImage = PassedSelectedItem.PhotoBytes;
                     }
-                    // The stream is captured by the lambda and read when the image loads. It is
-                    // never reset, so the source can be read only once.
+                    // The bytes are captured by the lambda, which opens a new stream over them
+                    // each time the image loads.
                     if (CurrentImage != null)
                     {
-                        Stream fileStream = new MemoryStream(CurrentImage);
-                        InspPhotoFile = ImageSource.FromStream(() => fileStream);
+                        byte[] imageBytes = CurrentImage;
+                        InspPhotoFile = ImageSource.FromStream(() => new MemoryStream(imageBytes));
                     }
                     // Set last, so that property changes made during loading do not trigger the
                     // handlers in OnPropertyChanged.
@@ -809,8 +809,8 @@ namespace SafetyInspection.ViewModels
                     // done.
                     ImageEdited = true;
                     CurrentImage = CurrentImage2;
-                    Stream fileStream = new MemoryStream(CurrentImage2);
-                    InspPhotoFile = ImageSource.FromStream(() => fileStream);
+                    byte[] imageBytes = CurrentImage2;
+                    InspPhotoFile = ImageSource.FromStream(() => new MemoryStream(imageBytes));
                     MainStackIsVisible = true;
                     EditPhotoIsVisible = false;
                     RPStackOneIsVisible = false;
