@@ -75,13 +75,14 @@ namespace SafetyJSA
             List<MenuItem> menuObj = await _RestService.GetMenuAsync();
 
             // The cache is fully replaced, not merged: old items are deleted before the fresh list
-            // is saved, so the stored menu mirrors the last server response.
-            if ((await _MenuItemDatabase.GetAllMenuItems()).Count > 0)
+            // is saved, so the stored menu mirrors the last server response. A failed request
+            // (null) keeps the stored menu.
+            if (menuObj != null && (await _MenuItemDatabase.GetAllMenuItems()).Count > 0)
             {
                 await _MenuItemDatabase.DeleteAllMenuItems();
             }
 
-            foreach (var note in menuObj)
+            foreach (var note in menuObj ?? new List<MenuItem>())
             {
                 await _MenuItemDatabase.Save(note);
             }
