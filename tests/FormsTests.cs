@@ -59,7 +59,7 @@ namespace BrilaRio.Tests
         // ---- the jobs ----
 
         [Fact]
-        public void Job01_LogInWithPasswordAndNewDeviceCodeShowsForms()
+        public void LogInWithPasswordAndNewDeviceCodeShowsForms()
         {
             using var phone = new TestPhone("PelbeLor.App");
             phone.Do("type EmailEntry alice", "type PasswordEntry wrong", "tap Login");
@@ -79,7 +79,7 @@ namespace BrilaRio.Tests
         }
 
         [Fact]
-        public void Job02_MenuFromServerOpensSafetyDocs()
+        public void MenuFromServerOpensSafetyDocs()
         {
             using var phone = LogIn();
             Assert.Equal(new[] { "pelbelor", "docs", "settings" }, PelbeLor.App.Database.GetMenuAsync().Result.OrderBy(m => m.Order).Select(m => m.Action));
@@ -90,7 +90,7 @@ namespace BrilaRio.Tests
         }
 
         [Fact]
-        public void Job03_ListOpensPdfOfCompletedAndEditorOfOpenForm()
+        public void ListOpensPdfOfCompletedAndEditorOfOpenForm()
         {
             using var phone = LogIn();
             Shown(phone, "tap completeStatusCell", "[open] https://login.formsportal.example/Reports/801.html");
@@ -100,7 +100,7 @@ namespace BrilaRio.Tests
         }
 
         [Fact]
-        public void Job04_CreateFormFromServerListsOpensIt()
+        public void CreateFormFromServerListsOpensIt()
         {
             using var phone = LogIn();
             phone.Do("tap BtnStartNew");
@@ -116,7 +116,7 @@ namespace BrilaRio.Tests
         }
 
         [Fact]
-        public void Job04_CustomerGroupNarrowsCustomers()
+        public void CustomerGroupNarrowsCustomers()
         {
             using var phone = LogIn("bob", "bob-pass", "731546");
             phone.Do("tap BtnStartNew");
@@ -126,7 +126,7 @@ namespace BrilaRio.Tests
         }
 
         [Fact]
-        public void Job05_SectionsPreviousNextAndAnsweredCounts()
+        public void SectionsPreviousNextAndAnsweredCounts()
         {
             using var phone = LogIn();
             OpenForm802(phone);
@@ -139,7 +139,7 @@ namespace BrilaRio.Tests
         }
 
         [Fact]
-        public void Job06_AnswerWithNotesActionAndPhotoSavesThenPhotoDeleted()
+        public void AnswerWithNotesActionAndPhotoSavesThenPhotoDeleted()
         {
             using var phone = LogIn();
             OpenForm802(phone);
@@ -176,7 +176,7 @@ namespace BrilaRio.Tests
         [InlineData(2, "Serial numbers of the power tools", "type 9 SN-1|type 10 SN-2", 714, "item_option_value", "SN-1~SN-2~")]
         [InlineData(3, "Inspector's signature", "tap Accept", 715, "substr(item_option_value, 1, 12)", "Uploads/sig_")]
         [InlineData(3, "Was the site supervisor present?", "tap ( ) No", 716, "item_option_value", "F")]
-        public void Job06_EachQuestionTypeSavesItsAnswer(int section, string question, string commands, long questionId, string column, string expected)
+        public void EachQuestionTypeSavesItsAnswer(int section, string question, string commands, long questionId, string column, string expected)
         {
             using var phone = LogIn();
             OpenForm802(phone, section);
@@ -189,7 +189,7 @@ namespace BrilaRio.Tests
         }
 
         [Fact]
-        public void Job07_FollowupQuestionSavedThroughParent()
+        public void FollowupQuestionSavedThroughParent()
         {
             using var phone = LogIn();
             OpenForm802(phone);
@@ -205,7 +205,7 @@ namespace BrilaRio.Tests
         }
 
         [Fact]
-        public void Job08_CompletePreviewsEmailsWithDocsAndKeepsCc()
+        public void CompletePreviewsEmailsWithDocsAndKeepsCc()
         {
             using var phone = LogIn();
             OpenForm802(phone);
@@ -231,7 +231,7 @@ namespace BrilaRio.Tests
         }
 
         [Fact]
-        public void Job09_DeleteMarksFormDeleted()
+        public void DeleteMarksFormDeleted()
         {
             using var phone = LogIn();
             OpenForm802(phone);
@@ -244,7 +244,7 @@ namespace BrilaRio.Tests
         }
 
         [Fact]
-        public void Job10_ResetPasswordLoginAssistanceAndLogOut()
+        public void ResetPasswordLoginAssistanceAndLogOut()
         {
             using (var phone = new TestPhone("PelbeLor.App"))
             {
@@ -269,7 +269,7 @@ namespace BrilaRio.Tests
         }
 
         [Fact]
-        public void Job11_CancelledSsoSignInStaysOnLogin()
+        public void CancelledSsoSignInStaysOnLogin()
         {
             using var phone = new TestPhone("PelbeLor.App");
             Shown(phone, "tap Login With SSO", "(cancelled)");
@@ -278,7 +278,7 @@ namespace BrilaRio.Tests
         }
 
         [Fact]
-        public void Job12_ExpiredSessionSendsUserBackToLogin()
+        public void ExpiredSessionSendsUserBackToLogin()
         {
             using var phone = LogIn();
             phone.Server.Store.Exec("UPDATE sessions SET expires = '2000-01-01T00:00:00Z'");
