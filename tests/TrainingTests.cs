@@ -351,7 +351,13 @@ namespace BrilaRio.Tests
 
             phone.Do("alert Btn OK", "tap Settings", "tap Tab Download", "tap BtnSaveMeetingsOffline");
             phone.Until("Modified Meetings Msg");
+            // A meeting the server refuses stays modified on the phone, to be synced again.
+            phone.Server.Store.Exec("UPDATE training_events SET account_id = account_id + 1 WHERE id = 5004");
             phone.Do("alert Btn OK", "tap Tab Sync", "select \"Ddl Sync Training\" 0", "tap BtnSyncTrainingCloud");
+            phone.Until("Meeting Synced Msg");
+            Assert.Equal(1L, LocalScalar("SELECT Modified FROM trainingEvents WHERE te = 5004"));
+            phone.Server.Store.Exec("UPDATE training_events SET account_id = account_id - 1 WHERE id = 5004");
+            phone.Do("alert Btn OK", "select \"Ddl Sync Training\" 0", "tap BtnSyncTrainingCloud");
             phone.Until("Meeting Synced Msg");
             var meeting = phone.Server.Store.Row("SELECT * FROM training_events WHERE id = 5004");
             Assert.Equal("Yard 4", meeting["location"]);
