@@ -282,9 +282,9 @@ namespace SafetyIncidents
             PassCode = string.Empty;
             UsersEmail = string.Empty;
             UsersFullName = string.Empty;
-            // Null deletes the session token from secure storage, so it reads back as null.
             AccessToken = "";
             RefreshToken = "";
+            // Null deletes the session token from secure storage, so it reads back as null.
             SessionToken = null;
         }
         public bool IsValvoToEHS

@@ -324,10 +324,10 @@ namespace BrilaRio.Services.Jsa
             UsersEmail = string.Empty;
             UsersFullName = string.Empty;
             IsFreeAccount = true;
-            // Setting this to null writes null under the key, and the getter's default is also
-            // null.
             AccessToken = "";
             RefreshToken = "";
+            // Setting this to null writes null under the key, and the getter's default is also
+            // null.
             SessionToken = null;
         }
     }
