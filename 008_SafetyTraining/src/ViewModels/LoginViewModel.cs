@@ -176,11 +176,7 @@ namespace SafetyTraining.ViewModels
             // Clears any leftover state when nobody is logged in by either method.
             if (string.IsNullOrWhiteSpace(Variables.UsersLogin) && Variables.Auth == 0)
             {
-                SetVariablesAfterLogout();
-                LoggedInAsName = string.Empty;
-                IsLogoutShown = false;
-                IsLoginShown = true;
-                IsDeleteShown = false;
+                ShowSignedOut();
             }
 
             LoggedInAsLbl = AppResources.LblLoggedInAs + ": " + LoggedInAsName;
@@ -348,6 +344,18 @@ namespace SafetyTraining.ViewModels
             Variables.Logout();
         }
 
+        /// <summary>
+        /// Clears the local session and shows the signed-out form.
+        /// </summary>
+        private void ShowSignedOut()
+        {
+            SetVariablesAfterLogout();
+            LoggedInAsName = string.Empty;
+            IsLogoutShown = false;
+            IsLoginShown = true;
+            IsDeleteShown = false;
+        }
+
         private Task LoginAssistance() => Routing.NavigateTo("///loginassistance");
 
         private Task CreateAccount() => Routing.NavigateTo("///registration");
@@ -464,13 +472,8 @@ namespace SafetyTraining.ViewModels
         /// </summary>
         private async Task Logout()
         {
-            SetVariablesAfterLogout();
+            ShowSignedOut();
             _SentryLogger.RemoveUserInfo();
-
-            LoggedInAsName = string.Empty;
-            IsLogoutShown = false;
-            IsLoginShown = true;
-            IsDeleteShown = false;
 
             await _DialogService.DisplayAlert(AppResources.TitleNotification, AppResources.LogoutSuccessMsg, AppResources.BtnOK);
 
@@ -506,12 +509,8 @@ namespace SafetyTraining.ViewModels
                     // leading line breaks.
                     if (response.TrimStart(new Char[] { '\r', '\n' }) == "\"Success\"")
                     {
-                        SetVariablesAfterLogout();
+                        ShowSignedOut();
                         _SentryLogger.RemoveUserInfo();
-                        LoggedInAsName = string.Empty;
-                        IsLogoutShown = false;
-                        IsLoginShown = true;
-                        IsDeleteShown = false;
                         LoggedInAsLbl = AppResources.LblLoggedInAs + ": " + LoggedInAsName;
                         await _DialogService.DisplayAlert(AppResources.TitleNotification, AppResources.DeleteAccountSuccessMsg, AppResources.BtnOkSmall);
                     }
