@@ -54,7 +54,6 @@ namespace SafetyInspection.ViewModels {
         private bool _IsSavingPhotos;
         private int _MaxNumberOfImages = 6;
         private bool _IsCreatingObs;
-        private bool _CloseAfterSave = true;
         private ObservableCollection<byte[]> _Photos;
         private IObservable<EventPattern<NotifyCollectionChangedEventArgs>> _ItemAddedObservable;
         private Photo _SelectedPhoto;
@@ -586,7 +585,6 @@ namespace SafetyInspection.ViewModels {
                 PassedSelectedItem.cf = "";
             }
             if (_Variables.JobStat == "online") {
-                _CloseAfterSave = closeScreen;
                 Observations.Clear();
                 Observations.Add(PassedSelectedItem);
                 // A null result means the request failed and an error has already been shown, so
@@ -599,22 +597,14 @@ namespace SafetyInspection.ViewModels {
                 // Only the first element of the server's reply is read, as the reply for the
                 // single observation just sent.
                 var jobobsObj = JsonConvert.DeserializeObject<List<jobobs>>(jsonString);
-                // cid "0" means the observation is new. The local INSERT runs after the server
-                // keys are copied, so it is written with those keys. An
-                // existing observation is updated only after it takes the keys the server
-                // returned, so the WHERE clause matches those keys.
-                if (PassedSelectedItem.cid == "0") {
-                    PassedSelectedItem.cid = jobobsObj[0].cid;
-                    PassedSelectedItem.scid = jobobsObj[0].scid;
-                    PassedSelectedItem.ii = jobobsObj[0].ii;
-                    await InsertUpdateObsOfflineAfterSave(true);
-                }
-                else {
-                    PassedSelectedItem.cid = jobobsObj[0].cid;
-                    PassedSelectedItem.scid = jobobsObj[0].scid;
-                    PassedSelectedItem.ii = jobobsObj[0].ii;
-                    await InsertUpdateObsOfflineAfterSave(false);
-                }
+                // cid "0" means the observation is new and is inserted locally; an existing one is
+                // updated. Either way the server's keys are copied first, so the new row carries
+                // them and the update's WHERE clause matches them.
+                bool isNew = PassedSelectedItem.cid == "0";
+                PassedSelectedItem.cid = jobobsObj[0].cid;
+                PassedSelectedItem.scid = jobobsObj[0].scid;
+                PassedSelectedItem.ii = jobobsObj[0].ii;
+                await InsertUpdateObsOfflineAfterSave(isNew, closeScreen);
                 if (PassedSelectedItem.scid != "0" && PassedSelectedItem.ii != "-1")
                     MaxNumberOfImages = 6;
             }
@@ -622,7 +612,7 @@ namespace SafetyInspection.ViewModels {
                 await InsertUpdateObsOffline(closeScreen);
             }
         }
-        private async Task InsertUpdateObsOfflineAfterSave(bool insertObs) {
+        private async Task InsertUpdateObsOfflineAfterSave(bool insertObs, bool closeScreen) {
             try {
                 ArrayList queries = new ArrayList();
                 // Encodes the observation type two ways: yb/nb as "on"/"off", and p/f (also op/of)
@@ -662,8 +652,8 @@ namespace SafetyInspection.ViewModels {
                 }
                 if (PassedSelectedItem.scid != "0" && PassedSelectedItem.ii != "-1")
                     MaxNumberOfImages = 6;
-                // The screen closes only when the caller of UpdateInspection asked for it.
-                if (_CloseAfterSave)
+                // The screen closes only when closeScreen is set.
+                if (closeScreen)
                     await Routing.GoBack();
             }
             catch {
