@@ -67,11 +67,8 @@ namespace PelbeLor.ViewModels.Questions
 					Value = value,
 				};
 				Options.Add(option);
-				if (option.Value == Item.ItemValue)
-					SelectedOption = option;
 			}
-			if (SelectedOption == null)
-				SetSelectedValue(Item.ItemValue);
+			SetSelectedValue(Item.ItemValue);
 		}
 
 		private void SetSelectedValue(string value)
