@@ -36,8 +36,8 @@ namespace SafetyInspection.Templates
             int height = (int)mainDisplayInfo.Height;
             // The density stays fractional, so a value such as 2.625 or one below 1 scales exactly.
             double density = mainDisplayInfo.Density;
-            width = (int)(mainDisplayInfo.Width / density);
-            height = (int)(mainDisplayInfo.Height / density);
+            width = (int)(width / density);
+            height = (int)(height / density);
             if (DeviceInfo.Platform == DevicePlatform.iOS)
             {
                 return (width <= _SmallWidthResolution);

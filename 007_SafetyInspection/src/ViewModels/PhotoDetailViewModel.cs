@@ -2597,7 +2597,7 @@ namespace SafetyInspection.ViewModels
             // Every party on the job is kept, ticked or not, and the newly ticked ones are
             // appended. The saved job list is therefore rebuilt as "id~name^id~name" and the
             // server list as comma-separated ids.
-            foreach (CheckboxListItem RP in AvailableSubContractorList.Split('^').Where(x => x != "").Select(x => new CheckboxListItem() { Value = x.Split('~')[0], Label = x.Split('~')[1] }))
+            foreach (CheckboxListItem RP in AvailableSubContractorList.Split('^').Where(x => x != "").Select(x => x.Split('~')).Select(x => new CheckboxListItem() { Value = x[0], Label = x[1] }))
             {
                 if (subContrs == "")
                 {
