@@ -18,9 +18,15 @@ namespace BrilaRio.Tests
         {
             using var phone = new TestPhone(app);
             Assert.Contains("> LoginPage", phone.Screen);
+            // The styles' font family is the family's name, not a whole font written out as text.
+            Assert.DoesNotContain(phone.Phone.Ui.Invoke(() => FontFamilies(Xamarin.Forms.Shell.Current.CurrentPage).ToList()), f => f.StartsWith("FontFamily:"));
             Assert.DoesNotContain(phone.Server.Store.Requests, p => p.Equals(loginCall, StringComparison.OrdinalIgnoreCase));
             phone.Do($"type {userEntry} nobody", $"type {passwordEntry} secret", "tap " + loginButton);
             Assert.True(SpinWait.SpinUntil(() => phone.Server.Store.Requests.Any(p => p.Equals(loginCall, StringComparison.OrdinalIgnoreCase)), 15000));
         }
+
+        static System.Collections.Generic.IEnumerable<string> FontFamilies(Xamarin.Forms.Element element) =>
+            new[] { (element as Xamarin.Forms.Entry)?.FontFamily ?? (element as Xamarin.Forms.Label)?.FontFamily }.Where(f => f != null)
+                .Concat(((Xamarin.Forms.IElementController)element).LogicalChildren.SelectMany(FontFamilies));
     }
 }

@@ -29,7 +29,7 @@ namespace SafetyIncidents
         {
             Add("Primary", new Color(0.03921568766236305, 0.6117647290229797, 0.29019609093666077, 1d));
             Add("EntryDefaultColor", new Color(0.29019609093666077, 0.29019609093666077, 0.29019609093666077, 1d));
-            Add("PrimaryFont", (Font)new FontTypeConverter().ConvertFromInvariantString("Arial"));
+            Add("PrimaryFont", ((Font)new FontTypeConverter().ConvertFromInvariantString("Arial")).FontFamily);
 
             Add("Btn_Green_Submit", new Style(typeof(Button))
             {

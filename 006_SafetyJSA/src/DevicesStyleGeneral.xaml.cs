@@ -26,9 +26,9 @@ namespace SafetyJSA {
             // Black text colour shared by Standard_Entry, Search_Entry and
             // ControlHeaderLabelStyle.
             this.Add("EntryDefaultColor", (Color.FromRgb(0,0,0)));
-            // Read by the entry, Standard_Label and ControlHeaderLabelStyle setters through
-            // this["PrimaryFont"].
-            this.Add("PrimaryFont", (Font.OfSize("Arial", NamedSize.Default)));
+            // The font family's name, read by the entry, Standard_Label and ControlHeaderLabelStyle
+            // setters through this["PrimaryFont"].
+            this.Add("PrimaryFont", (Font.OfSize("Arial", NamedSize.Default).FontFamily));
             
             // The two header views below refer to this style through the local variable, not the
             // key, so it must be built before them.
@@ -150,7 +150,7 @@ namespace SafetyJSA {
                 Setters = {
                     new Setter { Property = Button.HeightRequestProperty, Value = new OnIdiom<double> { Phone = 50, Tablet = 60 } },
                     new Setter { Property = Button.WidthRequestProperty, Value = new OnIdiom<double> { Phone = 100, Tablet = 140 } },
-                    new Setter { Property = Button.CornerRadiusProperty, Value = new OnIdiom<double> { Phone = 20, Tablet = 40 } },
+                    new Setter { Property = Button.CornerRadiusProperty, Value = new OnIdiom<int> { Phone = 20, Tablet = 40 } },
                     new Setter { Property = Button.FontSizeProperty, Value = new OnIdiom<double> { Phone = 14, Tablet = 18 } },
                     new Setter { Property = Button.BorderColorProperty, Value = Color.Black },
                     new Setter { Property = Button.BorderWidthProperty, Value = 2d },

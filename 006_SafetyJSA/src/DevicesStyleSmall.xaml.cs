@@ -26,7 +26,7 @@ namespace SafetyJSA
         private void InitializeComponent() {
             Add("Primary", new Color(0.03921568766236305, 0.6117647290229797, 0.29019609093666077, 1.0));
             Add("EntryDefaultColor", new Color(0.0, 0.0, 0.0, 1.0));
-            Add("PrimaryFont", (Font)new FontTypeConverter().ConvertFromInvariantString("Arial"));
+            Add("PrimaryFont", ((Font)new FontTypeConverter().ConvertFromInvariantString("Arial")).FontFamily);
 
             Add("HeaderStackLayout", new Style(typeof(StackLayout)) {
                 Setters = {
@@ -117,7 +117,7 @@ namespace SafetyJSA
                 Setters = {
                     new Setter { Property = VisualElement.HeightRequestProperty, Value = new OnIdiom<double> { Phone = 50, Tablet = 60 } },
                     new Setter { Property = VisualElement.WidthRequestProperty, Value = new OnIdiom<double> { Phone = 105, Tablet = 120 } },
-                    new Setter { Property = Button.CornerRadiusProperty, Value = new OnIdiom<double> { Phone = 20, Tablet = 40 } },
+                    new Setter { Property = Button.CornerRadiusProperty, Value = new OnIdiom<int> { Phone = 20, Tablet = 40 } },
                     new Setter { Property = Button.FontSizeProperty, Value = new OnIdiom<double> { Phone = 14, Tablet = 24 } },
                     new Setter { Property = Button.BorderColorProperty, Value = Color.Black },
                     new Setter { Property = Button.BorderWidthProperty, Value = 2.0 },

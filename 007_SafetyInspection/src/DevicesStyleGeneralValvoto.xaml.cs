@@ -50,7 +50,7 @@ namespace SafetyInspection
 
 			var primary = Color.FromHex("#4C84FC");
 			var entryDefaultColor = Color.FromHex("#20333C");
-			var primaryFont = (Font)new FontTypeConverter().ConvertFromInvariantString("Arial");
+			var primaryFont = ((Font)new FontTypeConverter().ConvertFromInvariantString("Arial")).FontFamily;
 			this.Add("Primary", primary);
 			this.Add("EntryDefaultColor", entryDefaultColor);
 			this.Add("PrimaryFont", primaryFont);

@@ -29,7 +29,7 @@ namespace SafetyTraining
 			var primary = Color.FromHex ("#4C84FC");
 			// This colour is reused as the entry text colour and the control header label colour.
 			var entryDefaultColor = Color.FromHex ("#20333C");
-			var primaryFont = (Font)new FontTypeConverter ().ConvertFromInvariantString ("Arial");
+			var primaryFont = ((Font)new FontTypeConverter ().ConvertFromInvariantString ("Arial")).FontFamily;
 
 			// Each key can be added only once; ResourceDictionary.Add throws on a duplicate key.
 			Add ("Primary", primary);
@@ -214,7 +214,7 @@ namespace SafetyTraining
 		/// The two entry styles differ only in width: 240/420 for Standard_Entry and 220/400 for
 		/// Search_Entry.
 		/// </summary>
-		private static Style CreateEntryStyle (double phoneWidth, double tabletWidth, Font primaryFont, Color textColor)
+		private static Style CreateEntryStyle (double phoneWidth, double tabletWidth, string primaryFont, Color textColor)
 		{
 			return new Style (typeof (Entry)) {
 				Setters = {
