@@ -400,6 +400,15 @@ namespace BrilaRio.Tests
             phone.Do("tap workers.png", "tap \"( ) Civil Crew\"");
             phone.Until("( ) Turner, Tom");
             Assert.DoesNotContain("Garcia", phone.Screen);
+            // The search key tapped twice at once: the two loads show each user once.
+            phone.Phone.Ui.Invoke(() =>
+            {
+                var users = ((SafetyJSA.ViewModels.EditViewModel)Xamarin.Forms.Shell.Current.CurrentPage.BindingContext).UsersViewModel;
+                users.SearchCommand.Execute(null);
+                users.SearchCommand.Execute(null);
+                return users;
+            });
+            Assert.Single(phone.Do("wait 1000").Split('\n'), l => l.Contains("Turner, Tom"));
             phone.Do("tap \"( ) Lee, Sam\"", "tap \"Btn Save Users\"", "alert Btn OK");
             Assert.Equal(5007L, Scalar(phone, "SELECT jsa_user_id FROM jsa_topic_users WHERE topic_id = 7002"));
             phone.Do("tap signatureNav.png", "tap Lee", "tap Accept", "tap SaveButton");

@@ -271,9 +271,6 @@ namespace SafetyJSA.ViewModels
 
         private async Task LoadUsers()
         {
-            // Clearing first also disables saving until the new list arrives.
-            Users.Clear();
-
             CheckCanSaveUsers();
 
             // Group values were written from integer GroupIds, so int.Parse holds for them.
@@ -283,6 +280,9 @@ namespace SafetyJSA.ViewModels
 
             // A failed request yields null, which leaves the list empty and saving disabled.
             _UserList = await TryToGetUsersFromRestService(selectedGroupIds);
+            // Cleared after the fetch, so two loads running at once each replace the list rather
+            // than add to it.
+            Users.Clear();
             if ((_UserList == null) || (_UserList.Count == 0))
             {
                 return;
