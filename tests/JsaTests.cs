@@ -228,6 +228,10 @@ namespace BrilaRio.Tests
             phone.Until("Title Save JSA");
             Assert.Equal("Roofing East", Scalar(phone, "SELECT division FROM jsa_topics WHERE id = 7001"));
             Assert.Equal("Y", Scalar(phone, "SELECT force_page_break FROM jsa_topic_sections WHERE topic_id = 7001 AND section_id = 4"));
+            // A blank name is refused by the server, and the page says so.
+            phone.Do("alert Btn OK", "type \"Txt JSA Name\"", "tap BtnUpdateJSA");
+            phone.Until("Title Error Saving");
+            Assert.Equal("Roof Membrane Replacement", Scalar(phone, "SELECT name FROM jsa_topics WHERE id = 7001"));
         }
 
         [Fact]

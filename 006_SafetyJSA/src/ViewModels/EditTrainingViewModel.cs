@@ -341,13 +341,17 @@ namespace SafetyJSA.ViewModels
 
 			SetValuesBackToTopic();
 
-			// Any exception from the data provider is turned into 0, so the alert appears only
-			// when the provider returns a value other than 0.
+			// Any exception from the data provider is turned into 0, which shows the error alert as
+			// a save the provider refused does.
 			int status = await TryToSaveTopicToDataProvider();
 
 			if (status != 0)
 			{
 				await _DialogService.DisplayAlert(AppResources.TitleSaveJSA, AppResources.MsgSaveJSA, AppResources.BtnOK);
+			}
+			else
+			{
+				await _DialogService.DisplayAlert(AppResources.TitleErrorSaving, string.Empty, AppResources.BtnOK);
 			}
 
 			IsBusy = false;
