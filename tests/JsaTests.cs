@@ -487,6 +487,15 @@ namespace BrilaRio.Tests
             var pdf = Shown(phone, "tap " + Line(phone.Screen, "JSA-7001.pdf"), "[share] Roof Membrane Replacement: ").Split("[share] Roof Membrane Replacement: ")[1].Split('\n')[0].Trim();
             Assert.StartsWith("%PDF", File.ReadAllText(pdf));
             Assert.Equal("Roofing", Scalar(phone, "SELECT division FROM jsa_topics WHERE id = 7001"));
+            // Deleted on the server before it is downloaded again and synced: the phone keeps its copy.
+            phone.Do("tap \"Menu Settings\"", "tap \"Tab Download\"", "tap BtnJSAsOffline", "tap \"( ) Roof Membrane Replacement\"", "alert Yes");
+            phone.Server.Store.Exec("UPDATE jsa_topics SET deleted = 1 WHERE id = 7001");
+            phone.Do("tap \"Btn Download Selected JSAs\"", "alert Btn Download");
+            phone.Until("> SettingsPage");
+            phone.Do("tap \"Tab Sync\"");
+            phone.Until("Picker \"Ddl Sync JSA\" = none of [Roof Membrane Replacement]");
+            phone.Do("select \"Ddl Sync JSA\" 0", "tap BtnSyncJSACloud", "alert Btn OK");
+            phone.Until("Picker \"Ddl Sync JSA\" = none of [Roof Membrane Replacement]");
             phone.Do("tap \"Menu Settings\"", "tap \"Tab Download\"", "tap BtnDeleteAllOfflineJSAs", "alert Btn Delete All");
             phone.Until("Offline JSAs Deleted Msg");
             phone.Do("alert Btn OK", "tap \"Tab Sync\"");

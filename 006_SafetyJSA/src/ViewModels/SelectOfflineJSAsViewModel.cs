@@ -120,10 +120,12 @@ namespace SafetyJSA.ViewModels {
                 //Adding any bank JSAs that may also be selected
                 ids = ids.Union(BankJSAs.Where(x => x.IsChecked).Select(x => int.Parse(x.Value)));
 
-                // Delete runs before download so the fresh copy replaces the stored one instead of
-                // sitting beside it.
+                // The stored copy is deleted before the download so the fresh copy replaces it instead
+                // of sitting beside it, and only when the service has the JSA, so it stays when the
+                // service gives none.
                 foreach (int id in ids) {
-                    await _Database.Delete(id);
+                    if (await _Service.GetTopic(id) != null)
+                        await _Database.Delete(id);
                     await _SyncService.DownloadJSA(id);
                 }
 
