@@ -116,6 +116,18 @@ namespace BrilaRio.Tests
         }
 
         [Fact]
+        public void SubAccountChosenWhileTheServerIsGoneKeepsTheCreatePage()
+        {
+            using var phone = LogIn();
+            phone.Do("tap BtnStartNew");
+            phone.Until("Northwind Builders East");
+            phone.Server.Dispose();
+            phone.Do("select Account 1", "wait 3000");
+            Assert.Null(phone.Phone.Crash);
+            Assert.Contains("> CreateFormPage", phone.Screen);
+        }
+
+        [Fact]
         public void CustomerGroupNarrowsCustomers()
         {
             using var phone = LogIn("bob", "bob-pass", "731546");

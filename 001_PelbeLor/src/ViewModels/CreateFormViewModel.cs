@@ -142,22 +142,31 @@ namespace PelbeLor.ViewModels
 
         /// <summary>
         /// This is async void, so each reload runs without being awaited by the property setter.
-        /// The base notification is raised only after the awaited reload completes.
+        /// The base notification is raised only after the awaited reload completes or fails.
         /// </summary>
         protected override async void OnPropertyChanged([CallerMemberName] string propertyName = "")
         {
-            switch (propertyName)
+            try
             {
-                case nameof(SelectedCustomerGroup):
-                    await OnSelectedCustomerGroupChanged();
-                    break;
-                case nameof(SelectedSubAccount):
-                    await OnSelectedSubAccountChanged();
-                    break;
-                case nameof(SelectedForm):
-                    OnSelectedFormChanged();
-                    break;
-                default: break;
+                switch (propertyName)
+                {
+                    case nameof(SelectedCustomerGroup):
+                        await OnSelectedCustomerGroupChanged();
+                        break;
+                    case nameof(SelectedSubAccount):
+                        await OnSelectedSubAccountChanged();
+                        break;
+                    case nameof(SelectedForm):
+                        OnSelectedFormChanged();
+                        break;
+                    default: break;
+                }
+            }
+            catch
+            {
+                // A list that fails to load (for example with no network) is left as it is, and
+                // busy is cleared.
+                IsBusy = false;
             }
 
             base.OnPropertyChanged(propertyName);
@@ -174,7 +183,7 @@ namespace PelbeLor.ViewModels
         {
             IsBusy = true;
             // The four lists reload in parallel, and busy is cleared only when all of them are
-            // done. If any load throws, IsBusy stays true.
+            // done. If any load throws, OnPropertyChanged clears it.
             await Task.WhenAll(LoadForms(), LoadCustomerGroups(), LoadCustomers(), LoadLocations());
             IsBusy = false;
         }
