@@ -271,11 +271,12 @@ namespace SafetyInspection.ViewModels
                         if (await _Variables.HasNetwork(true))
                         {
                             // "11" and "22" select which signature the service updates. A failed
-                            // upload shows an alert but still marks Green below.
-                            await TryToUpdateSig(_Variables.CurrentJobId, "11", SigOne);
-
-                            SigOneBackgroundColor = "Green";
-                            _Variables.CurrentSignatureSet = "1";
+                            // upload shows an alert and leaves the signature unmarked.
+                            if (await TryToUpdateSig(_Variables.CurrentJobId, "11", SigOne))
+                            {
+                                SigOneBackgroundColor = "Green";
+                                _Variables.CurrentSignatureSet = "1";
+                            }
                         }
                     }
                     else
@@ -325,10 +326,11 @@ namespace SafetyInspection.ViewModels
                     {
                         if (await _Variables.HasNetwork(true))
                         {
-                            await TryToUpdateSig(_Variables.CurrentJobId, "22", SigTwo);
-
-                            SigTwoBackgroundColor = "Green";
-                            _Variables.CurrentSignatureSet = "1";
+                            if (await TryToUpdateSig(_Variables.CurrentJobId, "22", SigTwo))
+                            {
+                                SigTwoBackgroundColor = "Green";
+                                _Variables.CurrentSignatureSet = "1";
+                            }
                         }
                     }
                     else
@@ -516,15 +518,17 @@ namespace SafetyInspection.ViewModels
             }
         }
 
-        private async Task TryToUpdateSig(string jobId, string sigNumber, byte[] sigBytes)
+        private async Task<bool> TryToUpdateSig(string jobId, string sigNumber, byte[] sigBytes)
         {
             try
             {
                 await _Service.UpdateSigAsync(jobId, sigNumber, sigBytes);
+                return true;
             }
             catch
             {
                 await _DialogService.DisplayAlert(AppResources.ErrorAlertTitle  , AppResources.UpdateSignatureErrorMsg, AppResources.BtnOkay);
+                return false;
             }
         }
 
