@@ -3547,7 +3547,18 @@ namespace SafetyInspection.Views
                         // check above while the download is still running.
                         _DownloadInspectionsStarted = 1;
                         _Variables.Downloading = _DownloadInspectionsStarted;
-                        await this.LoadJobs();
+                        try
+                        {
+                            await this.LoadJobs();
+                        }
+                        catch
+                        {
+                            // A network error or a reply that does not parse ends the download
+                            // here; the flag is cleared so that a later tap can start it again.
+                            _DownloadInspectionsStarted = 0;
+                            _Variables.Downloading = _DownloadInspectionsStarted;
+                            await _DialogService.DisplayAlert(AppResources.ErrorAlertTitle, AppResources.JobsErrorMsg, AppResources.BtnOkay);
+                        }
                     }
                 }
             }
@@ -3675,9 +3686,8 @@ namespace SafetyInspection.Views
                 ExistingInspectionsDownloadStatusThreeLbl = "";
                 await LoadJobPictures(wsJob.j);
             }
-            // The started flag is cleared only on success. If an exception occurs earlier, the
-            // flag stays 1 and DownloadInspectionCommand keeps reporting that a download is in
-            // progress.
+            // The started flag is cleared here on success; if an exception occurs earlier,
+            // DownloadInspectionCommand clears it.
             _DownloadInspectionsStarted = 0;
             _Variables.Downloading = _DownloadInspectionsStarted;
             ExistingInspectionsDownloadStatusOneLbl = AppResources.LblDownloadComplete + "!";
