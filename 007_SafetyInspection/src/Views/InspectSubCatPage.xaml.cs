@@ -54,9 +54,10 @@ namespace SafetyInspection.Views
             };
             AbsoluteLayout.SetLayoutBounds(mainGrid, new Rectangle(0, 0, 1, 1));
             AbsoluteLayout.SetLayoutFlags(mainGrid, AbsoluteLayoutFlags.All);
+            // Row 3, the scroll view, takes the height left, so a long list scrolls above the buttons.
             for (int row = 0; row < 5; row++)
             {
-                mainGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                mainGrid.RowDefinitions.Add(new RowDefinition { Height = row == 3 ? GridLength.Star : GridLength.Auto });
             }
 
             var titleLabel = new Label
