@@ -82,7 +82,7 @@ namespace SafetyIncidents.ViewModels.Sections
         {
             SetValuesBackToIncident();
             // The incident update and the photo uploads run at the same time; each catches its own
-            // failure, so one does not stop the other.
+            // failure, so one does not stop the other. A failed incident update is shown in an alert.
             await Task.WhenAll(Save(), SavePhotos());
         }
 
@@ -102,7 +102,9 @@ namespace SafetyIncidents.ViewModels.Sections
             // applies only to vehicle incidents.
             var message = (UpdateIncidentVehicleMessage)Incident;
 
-            await TryToUpdateIncidentInService(message);
+            var error = await TryToUpdateIncidentInService(message);
+            if (error == null || !string.IsNullOrWhiteSpace(error))
+                await _DialogService.DisplayAlert(AppResources.AlertTitleErrorSaving, error, AppResources.DialogOK);
         }
 
         private async Task SavePhotos()

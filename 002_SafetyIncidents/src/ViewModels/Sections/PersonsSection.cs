@@ -7,6 +7,7 @@ using SafetyIncidents.LocalizationResources;
 using SafetyIncidents.Models;
 using SafetyIncidents.Services;
 using Splat;
+using Sri.Xamarin.Services;
 
 namespace SafetyIncidents.ViewModels.Sections
 {
@@ -17,6 +18,7 @@ namespace SafetyIncidents.ViewModels.Sections
     public class PersonsSection : SectionBase
     {
         private readonly IRoutingService _RoutingService;
+        private readonly IDialogService _DialogService;
 
         public override int SortOrder { get { return 55; } }
         public override string Title { get { return AppResources.LblTitlePersonClaimant; } }
@@ -26,17 +28,18 @@ namespace SafetyIncidents.ViewModels.Sections
 
         public ObservableCollection<Person> People { get; }
 
-        public PersonsSection(Incident incident, AccountSettings accountSettings, IRestService restService, IRoutingService routingService)
+        public PersonsSection(Incident incident, AccountSettings accountSettings, IRestService restService, IRoutingService routingService, IDialogService dialogService)
             : base(incident, accountSettings, restService)
         {
             People = new ObservableCollection<Person>();
             AddPersonCommand = new AsyncCommand(AddPerson);
             SelectPersonCommand = new AsyncCommand<Person>(SelectPerson);
             _RoutingService = routingService ?? Locator.Current.GetService<IRoutingService>();
+            _DialogService = dialogService ?? Locator.Current.GetService<IDialogService>();
         }
 
         public PersonsSection(Incident incident, AccountSettings accountSettings, IRestService restService)
-            : this(incident, accountSettings, restService, null)
+            : this(incident, accountSettings, restService, null, null)
         { }
 
         public override bool AppliesTo(IncidentType type)
@@ -125,9 +128,13 @@ namespace SafetyIncidents.ViewModels.Sections
             }
         }
 
-        private Task Save(Person passedPerson)
+        private async Task Save(Person passedPerson)
         {
-            return TryToSavePersonInTheService(passedPerson);
+            var result = await TryToSavePersonInTheService(passedPerson);
+            // As for a witness: the call threw (null), or the reply is the reason and not the
+            // person's id; the reason is shown in the alert.
+            if (result == null || (!string.IsNullOrWhiteSpace(result) && !int.TryParse(result, out _)))
+                await _DialogService.DisplayAlert(AppResources.AlertTitleErrorSaving, result, AppResources.DialogOK);
         }
 
         private async Task<string> TryToSavePersonInTheService(Person passedPerson)

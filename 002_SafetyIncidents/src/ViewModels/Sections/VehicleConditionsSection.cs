@@ -1,6 +1,7 @@
 using SafetyIncidents.Models;
 using SafetyIncidents.Services;
 using Sri.Xamarin.Models;
+using Sri.Xamarin.Services;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
@@ -32,6 +33,7 @@ namespace SafetyIncidents.ViewModels.Sections
 		string _OtherConditions;
 		private readonly IVariables _Variables;
 		private readonly ResourceManager _resourceManager;
+		private readonly IDialogService _DialogService;
 
 		public override int SortOrder
 		{
@@ -166,11 +168,11 @@ namespace SafetyIncidents.ViewModels.Sections
 		}
 
 		public VehicleConditionsSection(Incident incident, AccountSettings accountSettings, IRestService restService) :
-			this(incident, accountSettings, restService, null)
+			this(incident, accountSettings, restService, null, null)
 		{ }
 
 
-		public VehicleConditionsSection(Incident incident, AccountSettings accountSettings, IRestService restService, IVariables variables) : base(incident, accountSettings, restService)
+		public VehicleConditionsSection(Incident incident, AccountSettings accountSettings, IRestService restService, IVariables variables, IDialogService dialogService) : base(incident, accountSettings, restService)
 		{
 
 			OccurredInPlaces = new ObservableCollection<DropDownListItem>();
@@ -192,6 +194,7 @@ namespace SafetyIncidents.ViewModels.Sections
 			// registration must exist before this section is created.
 			_Variables = variables ?? Splat.Locator.Current.GetService<IVariables>();
 			_resourceManager = new ResourceManager();
+			_DialogService = dialogService ?? Locator.Current.GetService<IDialogService>();
 		}
 
 		/// <summary>
@@ -263,9 +266,11 @@ namespace SafetyIncidents.ViewModels.Sections
 
 			message.TrafficControlId = SelectedTrafficControl?.Value ?? string.Empty;
 
-			// The result is discarded and failures are swallowed, so leaving the section never
-			// reports whether the update reached the service.
-			await TryToUpdateIncidentInTheService(message);
+			// A call that threw (null) or a non-blank reply is shown in an alert, as in the other
+			// sections.
+			var error = await TryToUpdateIncidentInTheService(message);
+			if (error == null || !string.IsNullOrWhiteSpace(error))
+				await _DialogService.DisplayAlert(LocalizationResources.AppResources.AlertTitleErrorSaving, error, LocalizationResources.AppResources.DialogOK);
 		}
 
 		async Task<string> TryToUpdateIncidentInTheService(UpdateIncidentVehicleThreeMessage message)
