@@ -28,13 +28,16 @@ namespace SafetyJSA.Services
         }
 
         /// <summary>
-        /// Stores the service's copy of the JSA in the database under the same ids.
+        /// Stores the service's copy of the JSA in the database under the same ids, in place of the
+        /// stored copy. When the service gives no JSA, the stored copy is kept.
         /// </summary>
         public async Task DownloadJSA(int topicId)
         {
             var topic = await _Service.GetTopic(topicId);
             if (topic == null)
                 return;
+            // Deleted first, so the fresh copy replaces the stored one instead of sitting beside it.
+            await _Database.Delete(topicId);
 
             OnProgress($"{AppResources.LogDownloading} {topic.Name}...");
             // A freshly downloaded JSA counts as unchanged locally.

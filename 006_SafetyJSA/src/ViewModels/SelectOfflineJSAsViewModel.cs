@@ -120,12 +120,8 @@ namespace SafetyJSA.ViewModels {
                 //Adding any bank JSAs that may also be selected
                 ids = ids.Union(BankJSAs.Where(x => x.IsChecked).Select(x => int.Parse(x.Value)));
 
-                // The stored copy is deleted before the download so the fresh copy replaces it instead
-                // of sitting beside it, and only when the service has the JSA, so it stays when the
-                // service gives none.
+                // The download replaces the stored copy, which stays when the service gives none.
                 foreach (int id in ids) {
-                    if (await _Service.GetTopic(id) != null)
-                        await _Database.Delete(id);
                     await _SyncService.DownloadJSA(id);
                 }
 

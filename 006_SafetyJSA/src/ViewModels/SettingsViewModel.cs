@@ -203,14 +203,12 @@ namespace SafetyJSA.ViewModels
             BusyMessage = ResourceStrings.BusyMessageSyncingJSA;
 
             // UploadJSA returns the id to use afterwards, and the local copy under that id is
-            // deleted and downloaded again so the device holds the server's version; it is deleted
-            // only when the service has a JSA under that id, so it stays when the service has none.
+            // replaced by a fresh download so the device holds the server's version; it stays when
+            // the service has no JSA under that id.
             string error = null;
             try
             {
                 int topicId = await _SyncService.UploadJSA(int.Parse(SelectedJSA.Value));
-                if (await _Service.GetTopic(topicId) != null)
-                    await _Database.Delete(topicId);
                 await _SyncService.DownloadJSA(topicId);
 
                 // The list reloads after the round trip and the selection is cleared so the sync
