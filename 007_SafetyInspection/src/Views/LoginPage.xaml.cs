@@ -262,6 +262,8 @@ namespace SafetyInspection.Views
         }
         string _SyncLog = "";
         string JobToSync = "";
+        // Pictures (r) the server refused in this sync; they stay flagged for the next one.
+        List<int> _RefusedPics = new List<int>();
 
 
         Sri.Xamarin.Models.DropDownListItem _SelectedLanguage;
@@ -740,16 +742,16 @@ namespace SafetyInspection.Views
                 PreferedLanguage = Xamarin.Essentials.Preferences.Get("UserPreferedLanguage", null);
 
                 // Single throws when no language in the list matches, or when more than one does;
-                // this covers a stored preference and the device culture alike.
+                // a stored preference is always one of the listed values.
                 SelectedLanguage = Languages.Single(pro =>
                     pro.Value == PreferedLanguage);
 
             }
             else
             {
-                // With no saved preference, the two-letter code of the current culture must be one
-                // of the listed values.
-                SelectedLanguage = Languages.Single(pro =>
+                // With no saved preference, the language of the current culture is selected; when
+                // the list holds no entry for its two-letter code, no language is selected.
+                SelectedLanguage = Languages.SingleOrDefault(pro =>
                     pro.Value == LocalizationResourceManager.Current.CurrentCulture.TwoLetterISOLanguageName);
 
             }
@@ -2128,6 +2130,7 @@ namespace SafetyInspection.Views
             List<jobpics> jPicsList = await App.Database.QueryJobPicsTable("SELECT r, j, u, d, p, n, f, s, del, ii, f FROM jobpics WHERE j = ? AND f = 'Y'",SelectedJobToSync.Value);
 
             _SyncLog += "<br/>Job Pics: " + JsonConvert.SerializeObject(jPicsList);
+            _RefusedPics.Clear();
 
             foreach (jobpics jp in jPicsList)
             {
@@ -2169,6 +2172,8 @@ namespace SafetyInspection.Views
                         _PicSr = jp.r.ToString();
 
                     var result = await _RestService.UpdatePhotoAsync(jobId, jp.s.ToString(), _PicSr, jp.d, imageBytes, jp.ii.ToString());
+                    if (result.ToLower() != "ok")
+                        _RefusedPics.Add(jp.r);
                 }
             }
 
@@ -2251,8 +2256,8 @@ namespace SafetyInspection.Views
                 sqlArray.Add("UPDATE jobs SET u = 'N', j = " + newId + " WHERE j = " + oldId);
                 sqlArray.Add("UPDATE jobsubcat SET mj = " + newId + ", j = " + newId + " WHERE mj = " + oldId);
                 sqlArray.Add("UPDATE jobcat SET mj = " + newId + ", j = " + newId + " WHERE mj = " + oldId);
-                // Clears f on all of the job's pictures, whether or not each file was found and
-                // uploaded, so the next sync's f = 'Y' query skips them.
+                // Clears f on all of the job's pictures (those the server refused are flagged again
+                // below), so the next sync's f = 'Y' query skips them.
                 sqlArray.Add("UPDATE jobpics SET f = 'N', j = " + newId + " WHERE j = " + oldId);
                 sqlArray.Add("UPDATE jobcomments SET j = " + newId + " WHERE j = " + oldId);
             }
@@ -2268,6 +2273,13 @@ namespace SafetyInspection.Views
             {
                 await App.Database.ExecuteTrans(sqlArray);
                 sqlArray = new ArrayList();
+            }
+
+            // A picture the server refused keeps f = 'Y', and its job u = 'Y', so the next sync sends it again.
+            foreach (int r in _RefusedPics)
+            {
+                await App.Database.Execute("UPDATE jobpics SET f = 'Y' WHERE r = ?", r);
+                await App.Database.Execute("UPDATE jobs SET u = 'Y' WHERE j = (SELECT j FROM jobpics WHERE r = ?)", r);
             }
 
             SyncInspectionStatusOneLbl = AppResources.LblSyncInspectionStatusOne;
