@@ -82,7 +82,7 @@ namespace SafetyIncidents.ViewModels.Sections
         {
             SetValuesBackToIncident();
             // The incident update and the photo uploads run at the same time; each catches its own
-            // failure, so one does not stop the other. A failed incident update is shown in an alert.
+            // failure, so one does not stop the other. A failed incident update or photo is shown in an alert.
             await Task.WhenAll(Save(), SavePhotos());
         }
 
@@ -112,15 +112,21 @@ namespace SafetyIncidents.ViewModels.Sections
             // Nothing was loaded or added, so there is nothing to send.
             if (_PhotoRecords.Count == 0) return;
 
+            var saved = true;
             foreach (var photo in _PhotoRecords)
             {
                 // Photos marked for deletion are removed on the service, and the rest are uploaded
                 // again one at a time; an entry with no bytes is skipped.
                 if (photo.ShouldDelete)
-                    await TryToDeletePhotoInTheService(photo);
+                    saved &= await TryToDeletePhotoInTheService(photo) || photo.PictureId == "0";
                 else if (photo.PhotoBytes != null)
-                    await TryToUpdatePhotoInTheService(photo);
+                    saved &= await TryToUpdatePhotoInTheService(photo);
             }
+
+            // A photo the service refused or could not be reached for is reported, as a failed save is;
+            // a new photo (PictureId "0") removed before it was sent is on no server.
+            if (!saved)
+                await _DialogService.DisplayAlert(AppResources.AlertTitleErrorSaving, AppResources.AlertMessageErrorOccured, AppResources.DialogOK);
         }
 
         private async Task<bool> TryToUpdatePhotoInTheService(Photo photo)

@@ -79,15 +79,21 @@ namespace SafetyIncidents.ViewModels.Sections
             // Nothing was loaded or added, so there is nothing to send.
             if (_PhotoRecords.Count == 0) return;
 
+            var saved = true;
             foreach (var photo in _PhotoRecords)
             {
                 // Deletions go first for flagged photos, then the rest are uploaded one at a time;
                 // entries with no bytes are skipped.
                 if (photo.ShouldDelete)
-                    await TryToDeletePhotoInTheService(photo);
+                    saved &= await TryToDeletePhotoInTheService(photo) || photo.PictureId == "0";
                 else if (photo.PhotoBytes != null)
-                    await TryToUpdatePhotoInTheService(photo);
+                    saved &= await TryToUpdatePhotoInTheService(photo);
             }
+
+            // A photo the service refused or could not be reached for is reported, as a failed save is;
+            // a new photo (PictureId "0") removed before it was sent is on no server.
+            if (!saved)
+                await _DialogService.DisplayAlert(AppResources.AlertTitleErrorSaving, AppResources.AlertMessageErrorOccured, AppResources.DialogOK);
         }
 
         private async Task<bool> TryToUpdatePhotoInTheService(Photo photo)

@@ -184,8 +184,8 @@ namespace SafetyIncidents.ViewModels.Sections
             // stays ahead of the Task.WhenAll.
             SetValuesBackToIncident();
 
-            // The incident update and the photo sync run concurrently. A failed incident update is
-            // shown in an alert, while photo errors are swallowed.
+            // The incident update and the photo sync run concurrently. A failed incident update and a
+            // failed photo are each shown in an alert.
             await Task.WhenAll(
                 Save(),
                 SavePhotos());
@@ -221,13 +221,19 @@ namespace SafetyIncidents.ViewModels.Sections
             if (_PhotoRecords.Count == 0)
                 return;
 
+            var saved = true;
             foreach (var picture in _PhotoRecords)
             {
                 if (picture.ShouldDelete)
-                    await TryToDeletePhotoInTheService(picture);
+                    saved &= await TryToDeletePhotoInTheService(picture) || picture.PictureId == "0";
                 else if (picture.PhotoBytes != null)
-                    await TryToUpdatePhotoInTheService(picture);
+                    saved &= await TryToUpdatePhotoInTheService(picture);
             }
+
+            // A photo the service refused or could not be reached for is reported, as a failed save is;
+            // a new photo (PictureId "0") removed before it was sent is on no server.
+            if (!saved)
+                await _DialogService.DisplayAlert(AppResources.AlertTitleErrorSaving, AppResources.AlertMessageErrorOccured, AppResources.DialogOK);
         }
 
         private async Task<bool> TryToUpdatePhotoInTheService(Photo photo)
