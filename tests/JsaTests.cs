@@ -391,6 +391,12 @@ namespace BrilaRio.Tests
             Assert.Equal(File.ReadAllBytes(picture), File.ReadAllBytes(Path.Combine(phone.Server.Store.FilesDir, (string)photo["file"])));
             phone.Do("tap \"Gas marker post\"");
             phone.Until("Entry \"Txt Description\" = \"Gas marker post\"");
+            // Its step removed meanwhile on another phone: the refused update is said, and the page stays.
+            phone.Server.Store.Exec("DELETE FROM jsa_tasks WHERE id = 7212");
+            phone.Do("tap \"Btn Update\"");
+            phone.Until("-- alert \"Title Error Saving Photo\"");
+            phone.Do("alert Btn OK");
+            phone.Until("> AddEditPhotoPage");
             phone.Do("tap \"Btn Delete\"", "alert Btn Delete Photo");
             phone.Until("> EditPage");
             Eventually(() => (long)Scalar(phone, "SELECT COUNT(*) FROM jsa_photos") == 0);

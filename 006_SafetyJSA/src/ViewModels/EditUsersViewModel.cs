@@ -86,8 +86,6 @@ namespace SafetyJSA.ViewModels
             // The variables argument is not used here; the instance always comes from the Splat
             // locator, so it must be registered there.
             _Variables = Locator.Current.GetService<IVariables>();
-            // The dialog service is taken only from the argument, with no locator fallback, so the
-            // parameterless constructor leaves it null and SaveUsers would fail.
             _RestService = restService ?? Locator.Current.GetService<IRestService>();
 
             UserGroups = new ObservableCollection<CheckboxListItem>();
@@ -97,7 +95,7 @@ namespace SafetyJSA.ViewModels
 
             Users = new ObservableCollection<CheckboxListItem>();
 
-            _DialogService = dialogService;
+            _DialogService = dialogService ?? Locator.Current.GetService<IDialogService>();
 
             // True means the next SelectAll checks every user; false means it unchecks them.
             IsSelectAllShown = true;

@@ -154,6 +154,10 @@ namespace SafetyJSA.ViewModels.Photo
             {
                 await Routing.GoBack();
             }
+            else
+            {
+                await _DialogService.DisplayAlert(AppResources.TitleErrorSavingPhoto, string.Empty, AppResources.BtnOK);
+            }
             IsBusy = false;
         }
 
