@@ -116,13 +116,13 @@ namespace BrilaRio.Tests
         }
 
         [Fact]
-        public void SubAccountChosenWhileTheServerIsGoneKeepsTheCreatePage()
+        public void SubAccountChosenOrContinueTappedWhileTheServerIsGoneKeepsTheCreatePage()
         {
             using var phone = LogIn();
             phone.Do("tap BtnStartNew");
-            phone.Until("Northwind Builders East");
+            phone.Until("Vehicle Check");
             phone.Server.Dispose();
-            phone.Do("select Account 1", "wait 3000");
+            phone.Do("select Form 0", "tap Continue", "wait 3000", "select Account 1", "wait 3000");
             Assert.Null(phone.Phone.Crash);
             Assert.Contains("> CreateFormPage", phone.Screen);
         }

@@ -206,10 +206,16 @@ namespace PelbeLor.ViewModels
         private async Task Continue()
         {
             IsBusy = true;
-            FormItem item = await _Service.GetNewFormAsync(SelectedForm.Value,
-                                                           SelectedLocation?.Value,
-                                                           SelectedCustomer?.Value,
-                                                           IsSubAccountVisible ? SelectedSubAccount?.Value : null);
+            FormItem item = null;
+            // A call that throws (for example with no network) leaves the item null.
+            try
+            {
+                item = await _Service.GetNewFormAsync(SelectedForm.Value,
+                                                      SelectedLocation?.Value,
+                                                      SelectedCustomer?.Value,
+                                                      IsSubAccountVisible ? SelectedSubAccount?.Value : null);
+            }
+            catch { }
             IsBusy = false;
             // A null result leaves the user on this page with no message. Navigation happens only
             // when the server returned an inspection.
