@@ -527,6 +527,8 @@ namespace SafetyTraining.ViewModels
                 _CurrentSearchTerms = SearchTerms;
                 _CurrentIndustryId = 0;
                 _CurrentCategoryId = 0;
+                // A category still selected from an earlier browse would be taken by SetState.
+                SelectedCategory = null;
                 SetState(CreateNewState.ToolboxTalk);
                 await LoadToolBoxTalks();
             }
